@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MapPlaceableGraphicAssigner : ScriptableObject {
+
+    public MapPlaceableGraphicAssignerElement[] tileTypes;
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BuildSetting : MonoBehaviour {
+    public bool isReleaseBuild = false;
+    void Awake() {
+        BuildInfo.isReleaseBuild = isReleaseBuild;
+    }
+}

@@ -1,0 +1,64 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ChangeInventoryEffect : EventOptionEffect
+{
+
+    public int scrapChange;
+    public int scrapChangeMax;
+    public int crystalChange;
+    public LootTable lootTableToAdd;
+    public List<ItemInstance> itemsToAdd;
+    public List<ItemData> itemsToRemove;
+
+    public override void OnEffectApplied(GameObject target, GameObject src = null)
+    {
+        base.OnEffectApplied(target, src);
+        HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
+        if (scrapChangeMax > 0)
+        {
+            hero.Scrap += Random.Range(scrapChange, scrapChangeMax + 1);
+        }
+        else
+        {
+            hero.Scrap += scrapChange;
+        }
+        hero.Crystal += crystalChange;
+        foreach (ItemInstance item in itemsToAdd)
+        {
+            var newItemInstance = new ItemInstance();
+            newItemInstance.itemData = item.itemData;
+            newItemInstance.amount  = item.amount;
+            newItemInstance.currentCharges = item.currentCharges;
+            newItemInstance.turnsTilCharge = item.turnsTilCharge;
+            int itemResult = hero.AddToInventory(newItemInstance, true);
+            if (itemResult == -1){
+                hero.DropItem(newItemInstance);
+            }
+        }
+
+        foreach (ItemData item in itemsToRemove)
+        {
+            var itemThing = item;
+            ItemInstance itemThingAgain = hero.inventory.Find(delegate (ItemInstance tempItem) { return tempItem.itemData == itemThing; });
+            if (itemThingAgain != null)
+            {
+                hero.inventory.Remove(itemThingAgain);
+            }
+        }
+        if (lootTableToAdd != null)
+        {
+            List<ItemInstance> items = lootTableToAdd.GetItems();
+            foreach (ItemInstance item in items)
+            {
+                int itemResult = hero.AddToInventory(item, true);
+                if (itemResult == -1)
+                {
+                    hero.DropItem(item);
+                }
+            }
+        }
+
+        hero.OnInventoryChanged(-1);
+    }
+}

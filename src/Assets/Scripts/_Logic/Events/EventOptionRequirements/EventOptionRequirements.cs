@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EventOptionRequirements : ScriptableObject 
+{
+    public virtual bool CheckRequirements() 
+    {
+        return true;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIHealthBarManager : MonoBehaviour {
+	
+	
+	public GameObject HealthBarPrefab;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class InventoryChangeEvent
+{
+    public InventoryChangeEvent(bool alreadyExists, bool newlyDiscovered)
+    {
+    }
+}

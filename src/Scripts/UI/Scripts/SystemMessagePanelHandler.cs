@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class SystemMessagePanelHandler : MonoBehaviour
+{
+    public GameObject messageWindow;
+    public UILabel label;
+
+    public void ShowMessage(string text)
+    {
+        if (label != null && messageWindow != null)
+        {
+            label.text = Localization.instance.Get(text);
+            messageWindow.SetActive(true);
+        }
+    }
+
+    private void CloseMessage() {
+        messageWindow.SetActive(false);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CharacterMaskAttribute : PropertyAttribute
+{
+}
+
+public class MovementMaskAttribute : PropertyAttribute
+{
+	
+}
