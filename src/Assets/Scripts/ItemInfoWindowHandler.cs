@@ -212,7 +212,7 @@ public class ItemInfoWindowHandler : MonoBehaviour {
 			}
 			else 
 			{
-				if (itemInstance.itemData.targetMask == TargetMask.Area || itemInstance.CheckIfItemUsable() == false) 
+				if (itemInstance.itemData.targetMask == ItemTargetOption.Area || itemInstance.CheckIfItemUsable() == false) 
 				{
 					UseButton.GetComponentInChildren<UISprite>().color = Color.gray;
 					UseButton.GetComponentInChildren<UILabel>().color = Color.gray;

@@ -385,7 +385,7 @@ public class SceneLoader : MonoBehaviour {
 			}
 			
 			if(PlayerPrefs.GetInt("JustFinishedGame")>0){
-					GooglePlayManager.instance.reportAchievementById("YOUR_ACHIEVEMENT_ID");
+					Singletone<GooglePlayManager>.instance.reportAchievementById("YOUR_ACHIEVEMENT_ID");
 				PlayerPrefs.SetInt("JustFinishedGame",0);
 				PlayerPrefs.Save();
 			}
@@ -479,7 +479,7 @@ public class SceneLoader : MonoBehaviour {
 
 			if(tile!=null)
 			{
-				turnHandler.groundEffectManager.AddGroundEffect(null, ((GameObject)Resources.Load("FX/Ground FX/blightGroundEffect")), heroInstance.GetComponent<LocatableObject>().location);
+				turnHandler.groundEffectManager.AddGroundEffect(null, ((GameObject)Resources.Load("FX/Ground FX/blightGroundEffect")), heroInstance.GetComponent<LocatableObject>().location, 0f);
 				((Blight)turnHandler.groundEffectManager.groundEffects[0]).isOrigin = true;
 			}
 		}

@@ -104,7 +104,7 @@ public class ItemPlaceable : MonoBehaviour {
         placeable.serializationStrings.Add(str);
     }
 
-    public void DeserializeString(Dictionary<string, string> serializedComponent) {
+    public void DeserializeComponent(Dictionary<string, string> serializedComponent) {
         if (serializedComponent["name"] != "ItemPlaceable")
             return;
 
@@ -196,7 +196,7 @@ public class ItemPlaceable : MonoBehaviour {
 
         TileInstance tile = thisTransform.parent.GetComponent<TileInstance>();
         if (tile != null) {
-            if (tile.blight != null && tile.blight.blightState > BlightState.Generic) {
+            if (tile.blight != null && tile.blight.blightState > Blight.State.Spore) {
                 GameObject.Destroy(this.gameObject); 
             }
 

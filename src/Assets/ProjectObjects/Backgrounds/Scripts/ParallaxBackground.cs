@@ -112,7 +112,7 @@ public class ParallaxBackground : BasicBackground
 	// Update is called once per frame
 	private void Update ()
     {
-        if (hero.actionType == InputActionType.Keyboard)
+        if (hero.actionType == HeroActionType.Move)
         {
             newPos = transform.position;
 

@@ -1,0 +1,7 @@
+public enum BlightReaction
+{
+	TakesDamage,
+	Immune,
+	Corrupt,
+	Destroy
+}

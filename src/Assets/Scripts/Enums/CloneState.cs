@@ -1,0 +1,6 @@
+public enum CloneState
+{
+	Available,
+	Locked,
+	ComingSoon
+}

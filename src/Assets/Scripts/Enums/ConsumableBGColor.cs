@@ -1,0 +1,5 @@
+public enum ConsumableBGColor
+{
+	Yellow,
+	Purple
+}

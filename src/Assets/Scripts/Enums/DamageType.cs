@@ -1,0 +1,8 @@
+public enum DamageType
+{
+	None,
+	Sharp,
+	Heat,
+	Chemical,
+	Blight
+}

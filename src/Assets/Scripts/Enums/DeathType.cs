@@ -1,0 +1,9 @@
+public enum DeathType
+{
+	Normal,
+	Fall,
+	Fire,
+	Blight,
+	Chemical,
+	Teleport
+}

@@ -1,0 +1,8 @@
+public enum DefenceType
+{
+	None,
+	Sensitive,
+	Resistant,
+	Immune,
+	Absorb
+}

@@ -1,0 +1,8 @@
+public enum EnemyAIState
+{
+	Unaware,
+	Alert,
+	Following,
+	Corrupted,
+	Dead
+}

@@ -1,0 +1,5 @@
+public enum Environment
+{
+	Exterior,
+	Hub
+}

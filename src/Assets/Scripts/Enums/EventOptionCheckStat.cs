@@ -1,0 +1,7 @@
+public enum EventOptionCheckStat
+{
+	None,
+	Strength,
+	Wits,
+	Fate
+}

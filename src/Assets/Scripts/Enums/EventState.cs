@@ -1,0 +1,12 @@
+public enum EventState
+{
+	NoEvent,
+	Question,
+	WaitingForResponse,
+	Testing,
+	WaitingForTestAcknowledgement,
+	Success,
+	Failure,
+	WaitingForResultAcknowledgement,
+	GotAcknowledgement
+}

@@ -1,0 +1,7 @@
+public enum Facing
+{
+	FrontLeft,
+	FrontRight,
+	BackLeft,
+	BackRight
+}

@@ -1,0 +1,8 @@
+public enum HeroActionType
+{
+	None,
+	Move,
+	Attack,
+	Interact,
+	UseItem
+}

@@ -1,0 +1,8 @@
+public enum IAPItemType
+{
+	Crystal,
+	CrystalDoubler,
+	StarterPack,
+	Costume,
+	Companion
+}

@@ -1,0 +1,5 @@
+public enum MeleeType
+{
+	Punch,
+	Slashing
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Flags]
+public enum ObstacleType
+{
+	none = 0,
+	Mushroom = 1
+}

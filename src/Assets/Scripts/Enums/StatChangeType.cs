@@ -1,0 +1,5 @@
+public enum StatChangeType
+{
+	Add,
+	Override
+}
