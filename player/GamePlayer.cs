@@ -232,7 +232,7 @@ public class GamePlayer
 			foreach (Transform c in go.transform) children.Add(c.gameObject.name + (c.gameObject.activeSelf ? "" : " (inactive)"));
 			o.AppendLine("  children: " + string.Join(", ", children.ToArray()));
 		}
-		foreach (Component c in go.GetComponents<Component>())
+		foreach (Component c in Components(go))
 		{
 			if (c == null || c is Transform) continue;
 			Behaviour b = c as Behaviour;
@@ -240,6 +240,17 @@ public class GamePlayer
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 				o.AppendLine("    " + f.Name + " = " + Format(f.GetValue(c), 0));
 		}
+	}
+
+	// The object's own components, inactive or not (the engine stand-in keeps them in GameObject.components; its public lookups skip inactive objects).
+	static IEnumerable<Component> Components(GameObject go)
+	{
+		FieldInfo f = typeof(GameObject).GetField("components", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		IEnumerable list = f != null ? f.GetValue(go) as IEnumerable : null;
+		List<Component> result = new List<Component>();
+		if (list != null) { foreach (object c in list) result.Add(c as Component); }
+		else { foreach (Component c in go.GetComponentsInChildren<Component>()) if (c.gameObject == go) result.Add(c); }
+		return result;
 	}
 
 	// Fields Unity would serialize (public or [SerializeField]; not static, readonly or [NonSerialized]), base class first, below the engine's own bases.
