@@ -39,9 +39,10 @@ namespace UnityEngine
 		public void Clear() { }
 	}
 
+	// Its clip is there from the start (a legacy Animation lists one in Unity; the data has no clips of its own).
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
+		public AnimationClip clip = new AnimationClip();
 	}
 
 	public class GUITexture : Behaviour

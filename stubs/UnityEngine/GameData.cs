@@ -138,6 +138,8 @@ namespace UnityEngine
 						o.name = name;
 						cache[file] = o;
 						Fill(o, e, ctx, "type");
+						object enabled;
+						Messages.TryInvoke(o, "OnEnable", null, out enabled); // as Unity does when it loads a ScriptableObject
 					}
 					else
 					{

@@ -191,7 +191,6 @@ public class DataLogUI : MonoBehaviour
         {
             return;
         }
-        UIRootManager.CoverUIOpen = true;
         if (languageChanged == true)
         {
             TabClicked(0);
@@ -201,6 +200,7 @@ public class DataLogUI : MonoBehaviour
         {
             return;
         }
+        UIRootManager.CoverUIOpen = true;
         timeDataLogOpened = Time.time;
         GameObject.FindGameObjectWithTag("UIRoot").SendMessage("CloseNonEssentialUI", SendMessageOptions.DontRequireReceiver);
 		GameObject.FindGameObjectWithTag("UIRoot").SendMessage("DataViewed", SendMessageOptions.DontRequireReceiver);

@@ -112,7 +112,10 @@ public class GroundEffectManager : MonoBehaviour
 	{
 		groundEffects.Remove(groundEffect);
 		Destroy(groundEffect.transform.gameObject);
-		groundEffect.transform.parent.GetComponent<TileInstance>().groundEffect = null;
+		if (groundEffect.GetType() == typeof(Blight))
+			groundEffect.transform.parent.GetComponent<TileInstance>().blight = null;
+		else
+			groundEffect.transform.parent.GetComponent<TileInstance>().groundEffect = null;
 	}
 	
 	public IEnumerator Tick()

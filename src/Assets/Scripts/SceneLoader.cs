@@ -891,6 +891,7 @@ public class SceneLoader : MonoBehaviour {
 			
 			serializedString = serializedString + "strength : " + heroInstance._strength + ", ";
 			serializedString = serializedString + "wits : " + heroInstance._wits + ", ";
+			serializedString = serializedString + "fate : " + heroInstance._fate + ", ";
 			serializedString = serializedString + "maxHealth : " + heroInstance.maxHealth + ", ";
 			serializedString = serializedString + "level : " + heroInstance.level + ", ";
 			serializedString = serializedString + "crystalStandardMultiplier : " + heroInstance.crystalStandardMultiplier + ", ";

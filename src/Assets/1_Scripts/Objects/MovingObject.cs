@@ -392,6 +392,7 @@ public class MovingObject : MonoBehaviour
             coords.x += x;
             coords.y += y;
         }
+        destinationTile = mapInstance.GetTile(coords);
 
         // Trigger events on exit for tile
         if(currentTile != null) {

@@ -133,9 +133,9 @@ public class UIBuffIconManager : MonoBehaviour
         }
 
 
-        for (int i = 0; i < hero.buffs.Count; i++)
+        for (int i = 0; i < index; i++)
         {
-            if (!hero.buffs[i].buffData.isHidden)
+            if (buffList[i].gameObject.activeSelf)
             {
                 if (newBuffs.Contains(buffList[i].refID))
                     buffList[i].gameObject.SendMessage("StartNewAnimation", SendMessageOptions.DontRequireReceiver);

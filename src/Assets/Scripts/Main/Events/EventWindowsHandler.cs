@@ -424,6 +424,7 @@ public class EventWindowsHandler : MonoBehaviour {
 			rewardObjects[i].transform.FindChild("statLabel").gameObject.SetActive(false);
 			rewardObjects[i].SetActive(false);
 		}
+		rewardItem1 = rewardItem2 = null;
 		
 		resultsObject.SetActive(false);
 		windowsContainer.SetActive(false);

@@ -57,13 +57,13 @@ public class SimpleEnemyAttackAI : BaseAIBehaviour
 								// Look for enemy
 								EnemyInstance enemy = map.GetEnemy(new MapCoordinate(targetLocation.x, i), false);
 								if(enemy)
-									enemyRequestingCommand.target = enemy.gameObject;
+									{ enemyRequestingCommand.target = enemy.gameObject; break; }
 								else
 								{
 									// Look for follower
 									EnemyInstance follower = map.enemyHandler.GetFollower(new MapCoordinate(targetLocation.x, i));
 									if(follower)
-										enemyRequestingCommand.target = follower.gameObject;
+										{ enemyRequestingCommand.target = follower.gameObject; break; }
 									else
 									{
 										// Set to obstructing tile
@@ -85,13 +85,13 @@ public class SimpleEnemyAttackAI : BaseAIBehaviour
 								// Look for enemy
 								EnemyInstance enemy = map.GetEnemy(new MapCoordinate(targetLocation.x, i), false);
 								if(enemy)
-									enemyRequestingCommand.target = enemy.gameObject;
+									{ enemyRequestingCommand.target = enemy.gameObject; break; }
 								else
 								{
 									// Look for follower
 									EnemyInstance follower = map.enemyHandler.GetFollower(new MapCoordinate(targetLocation.x, i));
 									if(follower)
-										enemyRequestingCommand.target = follower.gameObject;
+										{ enemyRequestingCommand.target = follower.gameObject; break; }
 									else
 									{
 										// Set to obstructing tile
@@ -119,13 +119,13 @@ public class SimpleEnemyAttackAI : BaseAIBehaviour
 								// Look for enemy
 								EnemyInstance enemy = map.GetEnemy(new MapCoordinate(i, targetLocation.y), false);
 								if(enemy)
-									enemyRequestingCommand.target = enemy.gameObject;
+									{ enemyRequestingCommand.target = enemy.gameObject; break; }
 								else
 								{
 									// Look for follower
 									EnemyInstance follower = map.enemyHandler.GetFollower(new MapCoordinate(i, targetLocation.y));
 									if(follower)
-										enemyRequestingCommand.target = follower.gameObject;
+										{ enemyRequestingCommand.target = follower.gameObject; break; }
 									else
 									{
 										// Set to obstructing tile
@@ -150,13 +150,13 @@ public class SimpleEnemyAttackAI : BaseAIBehaviour
 								// Look for enemy
 								EnemyInstance enemy = map.GetEnemy(new MapCoordinate(i, targetLocation.y), false);
 								if(enemy)
-									enemyRequestingCommand.target = enemy.gameObject;
+									{ enemyRequestingCommand.target = enemy.gameObject; break; }
 								else
 								{
 									// Look for follower
 									EnemyInstance follower = map.enemyHandler.GetFollower(new MapCoordinate(i, targetLocation.y));
 									if(follower)
-										enemyRequestingCommand.target = follower.gameObject;
+										{ enemyRequestingCommand.target = follower.gameObject; break; }
 									else
 									{
 										// Set to obstructing tile
