@@ -109,6 +109,8 @@ namespace UnityEngine
 			{
 				QuitRequested = true;
 				Each(Behaviours(), "OnApplicationQuit");
+				// As Unity does on quitting: every object is destroyed (OnDisable, OnDestroy), then PlayerPrefs are written.
+				foreach (GameObject root in RootObjects.ToArray()) DestroyNow(root);
 				PlayerPrefs.Save();
 			}
 			if (pendingLevel != null)

@@ -238,8 +238,9 @@ namespace UnityEngine
 			foreach (JsonProperty p in e.EnumerateObject())
 			{
 				if (p.Name == skip) continue;
-				given.Add(p.Name);
-				FieldInfo f = Fields(type).FirstOrDefault(x => x.Name == p.Name);
+				string fieldName = p.Name.StartsWith("@") ? p.Name.Substring(1) : p.Name; // "@type": a field named like the class key
+				given.Add(fieldName);
+				FieldInfo f = Fields(type).FirstOrDefault(x => x.Name == fieldName);
 				if (f != null) { f.SetValue(target, Convert(p.Value, f.FieldType, ctx, 0)); continue; }
 				if (p.Name == "enabled" && target is Behaviour) { ((Behaviour)target).enabled = p.Value.GetBoolean(); continue; }
 				PropertyInfo prop = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);

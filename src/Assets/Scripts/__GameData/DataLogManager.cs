@@ -197,7 +197,7 @@ public class DataLogManager : MonoBehaviour {
                 if(descriptionWithBonus != "") descriptionWithBonus += "\n";
                 descriptionWithBonus += lz.Get(refID + "_desc");
                 armorList.Add(new DataLogEntry(refID, lz.Get(refID + "_name"), descriptionWithBonus, ((ItemData)allItems[i]).spriteName, rarity));
-            } else if ((((ItemData)allItems[i]).itemType == ItemType.Consumable || ((ItemData)allItems[i]).itemType == ItemType.Pet) && ((ItemData)allItems[i]).ShippableItem == true) {
+            } else if ((((ItemData)allItems[i]).itemType == ItemType.Consumable || ((ItemData)allItems[i]).itemType == ItemType.Potion || ((ItemData)allItems[i]).itemType == ItemType.Throwable || ((ItemData)allItems[i]).itemType == ItemType.Pet) && ((ItemData)allItems[i]).ShippableItem == true) {
                     consumablesList.Add(new DataLogEntry(refID, lz.Get(refID + "_name"), lz.Get(refID + "_desc"), ((ItemData)allItems[i]).spriteName, rarity));
                     if (!allConsumables.ContainsKey(((ItemData)allItems[i]).refID)) {
                         allConsumables.Add(((ItemData)allItems[i]).refID, (ItemData)allItems[i]);
@@ -404,7 +404,8 @@ public class DataLogManager : MonoBehaviour {
     }
 
     public static void SaveDataLog() {
-        GameObject.FindGameObjectWithTag("SceneLoader").SendMessage("SaveDataLog", SaveFileName, SendMessageOptions.DontRequireReceiver);
+        GameObject sceneLoaderObject = GameObject.FindGameObjectWithTag("SceneLoader");
+        if (sceneLoaderObject != null) sceneLoaderObject.SendMessage("SaveDataLog", SaveFileName, SendMessageOptions.DontRequireReceiver);
     }
 
     static void LoadDataLog() {

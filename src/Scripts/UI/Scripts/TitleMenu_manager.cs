@@ -248,6 +248,7 @@ public class TitleMenuManager : MonoBehaviour
 
     private void ChangeLanguage()
     {
+        localizationManager = Localization.instance;
         if (languageButtonLabel.text == "ENGLISH")
         {
             languageButtonLabel.text = "FRENCH";

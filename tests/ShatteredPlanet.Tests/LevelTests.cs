@@ -1,0 +1,184 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The levels: generation from the mission's theme, moves, pick-ups, locks, teleporter, mission end, death, save and the tutorial.
+public class LevelTests
+{
+	// The level as the title's Play button starts it once the tutorial is done (loadscreen, then the level scene).
+	static GamePlayer StartLevel(string dataDir = null, string mission = null)
+	{
+		GamePlayer p = Play.Start("loadscreen", 1, dataDir);
+		PlayerPrefs.SetInt("FinishedTutorialMap", 1);
+		if (mission != null) PlayerPrefs.SetString("CurrentMissionIndex", mission);
+		p.Execute("wait 3");
+		return p;
+	}
+
+	static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
+	static MapInstance Map { get { return GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>(); } }
+	static MapCoordinate HeroAt { get { return Hero.GetComponent<LocatableObject>().location; } }
+
+	static T Placeable<T>() where T : Component
+	{
+		return Map.placeableObjects.Where(o => o != null).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+	}
+
+	static int ItemCount() { return Map.placeableObjects.Count(o => o != null && o.GetComponent<ItemPlaceable>() != null); }
+
+	// A tap on the tile, at the world point where MapRenderer puts it.
+	static string Tap(GamePlayer p, MapCoordinate c)
+	{
+		Vector3 v = Map.GetComponent<MapRenderer>().ConvertToRealPosition(c);
+		return p.Execute("tap " + v.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + v.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+	}
+
+	// The player's run drives the game: an error the game logs shows in the command's output.
+	static void NoErrors(string output)
+	{
+		Assert.DoesNotContain("Error:", output);
+	}
+
+	[Fact]
+	public void LevelIsGeneratedFromTheMissionTheme()
+	{
+		StartLevel(mission: "mission_rescue");
+		MapInstance map = Map;
+		Assert.Equal("levelscene", Application.loadedLevelName);
+		Assert.Contains(map.theme, new[] { "biome_grasslands", "biome_desert" });
+		Assert.True(map.tiles.Count > 50);
+		Assert.NotNull(map.teleporter);
+		Assert.Equal("Teleporter", map.teleporter.tag);
+		Assert.NotEmpty(GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().EnemyHandler.enemies);
+		Assert.NotNull(Placeable<LockPlaceable>());
+		Assert.NotNull(Placeable<EventSpawner>());
+		Assert.NotNull(Placeable<ItemPlaceable>());
+		Assert.NotNull(Placeable<ShopSpawner>());
+		Assert.False(map.fog.IsFogAtCoordinate(HeroAt));
+		Assert.Equal(1, PlayerPrefs.GetInt("GamePlaySave"));
+	}
+
+	[Fact]
+	public void TapOnATileWalksTheHeroThere()
+	{
+		GamePlayer p = StartLevel();
+		MovingObject mover = Hero.GetComponent<MovingObject>();
+		MapCoordinate start = HeroAt;
+		TileInstance target = Map.GetNeighbouringTiles(start).First(t => mover.CanEnterTile(t) && Map.GetEnemy(t.coordinates, false) == null);
+		NoErrors(Tap(p, target.coordinates));
+		p.Execute("wait 1");
+		Assert.Equal(target.coordinates, HeroAt);
+		Assert.False(Map.fog.IsFogAtCoordinate(target.coordinates));
+	}
+
+	[Fact]
+	public void WalkingOnAnItemPicksItUp()
+	{
+		GamePlayer p = Play.Start("tutoriallevel");
+		p.Execute("wait 1");
+		Assert.Equal(0, Hero.scrap);
+		Tap(p, new MapCoordinate(2, 1));
+		p.Execute("wait 2");
+		Assert.Equal(new MapCoordinate(2, 1), HeroAt);
+		Assert.True(Hero.scrap > 0);
+		Assert.Null(Map.GetPlaceableObject(new MapCoordinate(2, 1)));
+	}
+
+	[Fact]
+	public void AFullInventoryKeepsTheItemOnTheGround()
+	{
+		StartLevel();
+		HeroInstance hero = Hero;
+		ItemPlaceable item = Placeable<ItemPlaceable>();
+		while (hero.inventory.Count < hero.maximumInventoryCapacity)
+			hero.inventory.Add(new ItemInstance { itemData = ResourceCache.GetItemData("item_glyph_chunk") });
+		item.item.itemData = ResourceCache.GetItemData("item_juice");
+		item.SendMessage("OnInteract", hero.gameObject);
+		Assert.True(item != null);
+		Assert.Equal(hero.maximumInventoryCapacity, hero.inventory.Count);
+	}
+
+	[Fact]
+	public void TheGlyphKeyOpensTheLockAndItsBridge()
+	{
+		GamePlayer p = StartLevel();
+		HeroInstance hero = Hero;
+		LockPlaceable gate = Placeable<LockPlaceable>();
+		ItemPlaceable key = Map.placeableObjects.Select(o => o.GetComponent<ItemPlaceable>()).First(i => i != null && i.item.itemData.refID == "item_glyph_key");
+		key.SendMessage("OnInteract", hero.gameObject);
+		Assert.Contains(hero.inventory, i => i.itemData.refID == "item_glyph_key");
+		gate.SendMessage("OnInteract", hero.gameObject);
+		NoErrors(p.Execute("wait 3"));
+		Assert.True(gate == null);
+		Assert.DoesNotContain(hero.inventory, i => i.itemData.refID == "item_glyph_key");
+		Assert.Equal(1, PlayerPrefs.GetInt("LockCounter"));
+		Assert.All(Map.tiles.Values.Select(t => t.GetComponent<GlyphBridgeFXHandler>()).Where(g => g != null), g => Assert.True(g.isRevealed));
+	}
+
+	[Fact]
+	public void BreakingAMushroomDropsItsLoot()
+	{
+		GamePlayer p = StartLevel();
+		HeroInstance hero = Hero;
+		((Effect)Resources.Load("Effects/MushroomBreaker")).OnEffectApplied(hero.gameObject, null);
+		Obstacle mushroom = Placeable<Obstacle>();
+		int before = ItemCount();
+		mushroom.SendMessage("OnInteract", hero.gameObject);
+		NoErrors(p.Execute("wait 2"));
+		Assert.True(mushroom == null);
+		Assert.True(ItemCount() > before);
+	}
+
+	[Fact]
+	public void TheTeleporterSavesTheHeroAndBuildsTheNextLevel()
+	{
+		GamePlayer p = StartLevel();
+		int depth = Hero.levelDepth;
+		Map.teleporter.SendMessage("OnInteract", Hero.gameObject);
+		NoErrors(p.Execute("wait 8"));
+		Assert.Equal("levelscene", Application.loadedLevelName);
+		Assert.Equal(depth + 1, Hero.levelDepth);
+		Assert.Equal(1, PlayerPrefs.GetInt("teleportCounter"));
+	}
+
+	[Fact]
+	public void LeavingAndStartingAgainContinuesTheSavedHero()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + System.Guid.NewGuid().ToString("N"));
+		StartLevel(dir);
+		ItemPlaceable scrap = Map.placeableObjects.Select(o => o.GetComponent<ItemPlaceable>()).First(i => i != null && i.item.itemData.refID == "item_scrap_small");
+		scrap.SendMessage("OnInteract", Hero.gameObject);
+		int gained = Hero.scrap;
+		Hero.SendMessage("Save");
+
+		StartLevel(dir);
+		Assert.True(gained > 0);
+		Assert.Equal(gained, Hero.scrap);
+	}
+
+	[Theory]
+	[InlineData(0, "tutoriallevel")]
+	[InlineData(1, "levelscene")]
+	public void TheLoadScreenOpensTheTutorialUntilItIsDone(int finishedTutorialMap, string scene)
+	{
+		GamePlayer p = Play.Start("loadscreen");
+		PlayerPrefs.SetInt("FinishedTutorialMap", finishedTutorialMap);
+		p.Execute("wait 1");
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
+	[Theory]
+	[InlineData(1, "biome_grasslands")]
+	[InlineData(2, "biome_grasslands")]
+	[InlineData(3, "biome_desert")]
+	[InlineData(40, "biome_desert")]
+	public void TheMissionThemeDependsOnTheDepth(int depth, string theme)
+	{
+		Play.Start("loadscreen");
+		MapThemeSelector selector = (MapThemeSelector)Resources.Load("Map/ThemeSelectors/Main");
+		Assert.Equal(theme, selector.GetTheme(depth).refID);
+		Assert.Equal("biome_finallevel", selector.uniqueThemes[selector.uniqueThemes.Count - 1].theme.refID);
+	}
+}
