@@ -66,6 +66,16 @@ namespace UnityEngine
 			GameData.LoadScene(path);
 		}
 
+		// As Unity does: a script whose object is already marked for Destroy gets no Start.
+		static bool DestroyPending(MonoBehaviour mb)
+		{
+			if (pendingDestroys.Count == 0) return false;
+			if (pendingDestroys.Contains(mb)) return true;
+			for (Transform t = mb.transform; t != null; t = t.parent)
+				if (pendingDestroys.Contains(t.gameObject)) return true;
+			return false;
+		}
+
 		public static void RunFrame()
 		{
 			Time.NextFrame();
@@ -76,7 +86,7 @@ namespace UnityEngine
 			{
 				bool any = false;
 				foreach (MonoBehaviour mb in all)
-					if (!mb.started && mb.enabledCalled && !mb.destroyed)
+					if (!mb.started && mb.enabledCalled && !mb.destroyed && !DestroyPending(mb))
 					{
 						mb.started = true;
 						any = true;

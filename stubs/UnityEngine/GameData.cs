@@ -185,9 +185,11 @@ namespace UnityEngine
 
 		static string Str(JsonElement e, string key, Context ctx)
 		{
-			JsonElement v;
-			if (e.ValueKind != JsonValueKind.Object || !e.TryGetProperty(key, out v) || v.ValueKind != JsonValueKind.String) throw Error(ctx, "missing \"" + key + "\"");
-			return v.GetString();
+			// The first "type" names the class; a second one (or "@type") is a field of that name.
+			if (e.ValueKind == JsonValueKind.Object)
+				foreach (JsonProperty p in e.EnumerateObject())
+					if (p.Name == key && p.Value.ValueKind == JsonValueKind.String) return p.Value.GetString();
+			throw Error(ctx, "missing \"" + key + "\"");
 		}
 
 		static GameObject Build(JsonElement e, Transform parent, Context ctx)
@@ -235,9 +237,10 @@ namespace UnityEngine
 			Type type = target.GetType();
 			if (e.ValueKind != JsonValueKind.Object) throw Error(ctx, "an object is needed for " + type.Name);
 			HashSet<string> given = new HashSet<string>();
+			bool skipped = false;
 			foreach (JsonProperty p in e.EnumerateObject())
 			{
-				if (p.Name == skip) continue;
+				if (p.Name == skip && !skipped) { skipped = true; continue; }
 				string fieldName = p.Name.StartsWith("@") ? p.Name.Substring(1) : p.Name; // "@type": a field named like the class key
 				given.Add(fieldName);
 				FieldInfo f = Fields(type).FirstOrDefault(x => x.Name == fieldName);

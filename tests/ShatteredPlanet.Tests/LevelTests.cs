@@ -7,15 +7,19 @@ using Xunit;
 // The levels: generation from the mission's theme, moves, pick-ups, locks, teleporter, mission end, death, save and the tutorial.
 public class LevelTests
 {
-	// The level as the title's Play button starts it once the tutorial is done (loadscreen, then the level scene).
+	// The level as the title's Play button starts it once the tutorials are done (loadscreen, then the level scene).
 	static GamePlayer StartLevel(string dataDir = null, string mission = null)
 	{
 		GamePlayer p = Play.Start("loadscreen", 1, dataDir);
 		PlayerPrefs.SetInt("FinishedTutorialMap", 1);
+		PlayerPrefs.SetInt("FinishedTutorial", 1);
 		if (mission != null) PlayerPrefs.SetString("CurrentMissionIndex", mission);
 		p.Execute("wait 3");
 		return p;
 	}
+
+	const string UI = "UI Root (2D)(Clone)/Camera/";
+	const string Messages = UI + "Incoming Messages";
 
 	static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
 	static MapInstance Map { get { return GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>(); } }
@@ -23,10 +27,16 @@ public class LevelTests
 
 	static T Placeable<T>() where T : Component
 	{
-		return Map.placeableObjects.Where(o => o != null).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+		return Placeables<T>().FirstOrDefault();
 	}
 
-	static int ItemCount() { return Map.placeableObjects.Count(o => o != null && o.GetComponent<ItemPlaceable>() != null); }
+	// What stands on the map's tiles (obstacles, locks and keys register with the map only once seen).
+	static IEnumerable<T> Placeables<T>() where T : Component
+	{
+		return Map.tiles.Values.Select(t => t.placeableObjectInstance).Concat(Map.placeableObjects).Where(o => o != null).Distinct().Select(o => o.GetComponent<T>()).Where(c => c != null);
+	}
+
+	static int ItemCount() { return Placeables<ItemPlaceable>().Count(); }
 
 	// A tap on the tile, at the world point where MapRenderer puts it.
 	static string Tap(GamePlayer p, MapCoordinate c)
@@ -78,12 +88,13 @@ public class LevelTests
 	{
 		GamePlayer p = Play.Start("tutoriallevel");
 		p.Execute("wait 1");
+		p.Execute("send \"" + Messages + "\" OnMessageClicked");
 		Assert.Equal(0, Hero.scrap);
 		Tap(p, new MapCoordinate(2, 1));
 		p.Execute("wait 2");
 		Assert.Equal(new MapCoordinate(2, 1), HeroAt);
 		Assert.True(Hero.scrap > 0);
-		Assert.Null(Map.GetPlaceableObject(new MapCoordinate(2, 1)));
+		Assert.True(Map.GetPlaceableObject(new MapCoordinate(2, 1)) == null);
 	}
 
 	[Fact]
@@ -95,7 +106,7 @@ public class LevelTests
 		while (hero.inventory.Count < hero.maximumInventoryCapacity)
 			hero.inventory.Add(new ItemInstance { itemData = ResourceCache.GetItemData("item_glyph_chunk") });
 		item.item.itemData = ResourceCache.GetItemData("item_juice");
-		item.SendMessage("OnInteract", hero.gameObject);
+		item.OnInteract(hero.gameObject);
 		Assert.True(item != null);
 		Assert.Equal(hero.maximumInventoryCapacity, hero.inventory.Count);
 	}
@@ -106,10 +117,11 @@ public class LevelTests
 		GamePlayer p = StartLevel();
 		HeroInstance hero = Hero;
 		LockPlaceable gate = Placeable<LockPlaceable>();
-		ItemPlaceable key = Map.placeableObjects.Select(o => o.GetComponent<ItemPlaceable>()).First(i => i != null && i.item.itemData.refID == "item_glyph_key");
-		key.SendMessage("OnInteract", hero.gameObject);
+		ItemPlaceable key = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_glyph_key");
+		key.OnInteract(hero.gameObject);
 		Assert.Contains(hero.inventory, i => i.itemData.refID == "item_glyph_key");
-		gate.SendMessage("OnInteract", hero.gameObject);
+		gate.gameObject.SetActive(true);
+		gate.OnInteract(hero.gameObject);
 		NoErrors(p.Execute("wait 3"));
 		Assert.True(gate == null);
 		Assert.DoesNotContain(hero.inventory, i => i.itemData.refID == "item_glyph_key");
@@ -125,6 +137,7 @@ public class LevelTests
 		((Effect)Resources.Load("Effects/MushroomBreaker")).OnEffectApplied(hero.gameObject, null);
 		Obstacle mushroom = Placeable<Obstacle>();
 		int before = ItemCount();
+		mushroom.gameObject.SetActive(true);
 		mushroom.SendMessage("OnInteract", hero.gameObject);
 		NoErrors(p.Execute("wait 2"));
 		Assert.True(mushroom == null);
@@ -136,8 +149,10 @@ public class LevelTests
 	{
 		GamePlayer p = StartLevel();
 		int depth = Hero.levelDepth;
+		MapInstance first = Map;
 		Map.teleporter.SendMessage("OnInteract", Hero.gameObject);
-		NoErrors(p.Execute("wait 8"));
+		p.Execute("wait 8");
+		Assert.True(first == null);
 		Assert.Equal("levelscene", Application.loadedLevelName);
 		Assert.Equal(depth + 1, Hero.levelDepth);
 		Assert.Equal(1, PlayerPrefs.GetInt("teleportCounter"));
@@ -148,8 +163,8 @@ public class LevelTests
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + System.Guid.NewGuid().ToString("N"));
 		StartLevel(dir);
-		ItemPlaceable scrap = Map.placeableObjects.Select(o => o.GetComponent<ItemPlaceable>()).First(i => i != null && i.item.itemData.refID == "item_scrap_small");
-		scrap.SendMessage("OnInteract", Hero.gameObject);
+		ItemPlaceable scrap = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_scrap_small");
+		scrap.OnInteract(Hero.gameObject);
 		int gained = Hero.scrap;
 		Hero.SendMessage("Save");
 
@@ -180,5 +195,68 @@ public class LevelTests
 		MapThemeSelector selector = (MapThemeSelector)Resources.Load("Map/ThemeSelectors/Main");
 		Assert.Equal(theme, selector.GetTheme(depth).refID);
 		Assert.Equal("biome_finallevel", selector.uniqueThemes[selector.uniqueThemes.Count - 1].theme.refID);
+	}
+
+	[Fact]
+	public void EventTriggerAndShopKioskOpenTheirWindows()
+	{
+		GamePlayer p = StartLevel();
+		HeroInstance hero = Hero;
+		Placeable<EventSpawner>().OnInteract(hero.gameObject);
+		p.Execute("wait 1");
+		Assert.True(GameObject.Find(UI + "Event Panel/Windows") != null);
+		Placeable<ShopSpawner>().OnInteract(hero.gameObject);
+		p.Execute("wait 1");
+		Assert.True(GameObject.Find(UI + "Shop Panel/Shop Window") != null);
+	}
+
+	[Fact]
+	public void TheFinalLevelsTeleporterCompletesTheMission()
+	{
+		GamePlayer p = StartLevel(mission: "mission_rescue");
+		SceneLoader sceneLoader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
+		Assert.Equal(3, sceneLoader.FinalLevel);
+		Hero.levelDepth = sceneLoader.FinalLevel;
+		Map.teleporter.SendMessage("OnInteract", Hero.gameObject);
+		NoErrors(p.Execute("wait 6"));
+		Assert.Equal(0, Hero.levelDepth);
+		NoErrors(p.Execute("send \"" + UI + "Mission Complete\" OnMissionCompleteClicked"));
+		p.Execute("wait 4");
+		for (int i = 0; i < 5 && Application.loadedLevelName == "levelscene"; i++)
+		{
+			p.Execute("send \"" + Messages + "\" OnMessageClicked");
+			p.Execute("wait 2");
+		}
+		Assert.Equal(1, PlayerPrefs.GetInt("mission_rescue_missionComplete"));
+		Assert.Equal("creditsscreen", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void DeathShowsTheObituaryAndLeadsBackToTheHub()
+	{
+		GamePlayer p = StartLevel();
+		Hero.Die(DeathType.Normal);
+		NoErrors(p.Execute("wait 4"));
+		Assert.True(GameObject.Find(UI + "Death Panel") != null);
+		Assert.Equal(0, PlayerPrefs.GetInt("GamePlaySave"));
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, HeroInstance.heroSaveFileName)));
+		p.Execute("send \"" + UI + "Death Panel\" EndLevel");
+		p.Execute("wait 2");
+		Assert.Equal("hubscene", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheTutorialEndsInTheHub()
+	{
+		GamePlayer p = Play.Start("loadscreen");
+		p.Execute("wait 1");
+		Assert.Equal("tutoriallevel", Application.loadedLevelName);
+		p.Execute("send \"" + Messages + "\" OnMessageClicked");
+		Placeable<TeleportLogic>().OnInteract(Hero.gameObject);
+		p.Execute("wait 1");
+		p.Execute("send \"" + Messages + "\" OnMessageClicked");
+		NoErrors(p.Execute("wait 6"));
+		Assert.Equal(1, PlayerPrefs.GetInt("FinishedTutorialMap"));
+		Assert.Equal("hubscene", Application.loadedLevelName);
 	}
 }

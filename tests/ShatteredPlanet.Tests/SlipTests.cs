@@ -67,7 +67,7 @@ public class SlipTests
 	{
 		Level l = LoadLevel(6, 0, Crablet(1), Crablet(3));
 		EnemyInstance jumper = l.enemies.enemies[0], blocker = l.enemies.enemies[1];
-		// The hero strikes with a Repulsor: its Knockback throws the target 2 tiles the way the hero faces
+		// The hero's knock-back (Effects/Knockback) throws the target 2 tiles the way the hero faces
 		l.hero.GetComponent<BaseAnimManager>().SetFacing(jumper.GetComponent<LocatableObject>().location);
 		((Jump)Resources.Load("Effects/Knockback")).OnEffectApplied(jumper.gameObject, l.hero.gameObject);
 		Run(120);
@@ -80,10 +80,13 @@ public class SlipTests
 
 	// ---- CMB3 enemy attack (SimpleEnemyAttackAI, a shooter that hits the first thing on its line) ----
 
-	[Fact]
-	public void ShooterHitsTheFirstCreatureInItsLineOfFire()
+	[Theory]
+	[InlineData(false)] // the hero to its right
+	[InlineData(true)]  // the hero to its left
+	public void ShooterHitsTheFirstCreatureInItsLineOfFire(bool mirrored)
 	{
-		Level l = LoadLevel(4, 3, Crablet(0), Crablet(1), Crablet(2));
+		Func<int, int> at = x => mirrored ? 3 - x : x;
+		Level l = LoadLevel(4, at(3), Crablet(at(0)), Crablet(at(1)), Crablet(at(2)));
 		EnemyInstance shooter = l.enemies.enemies[0], first = l.enemies.enemies[1];
 		shooter.hitFirstAvailableTarget = true;
 		shooter.attackRange = 3;
@@ -119,9 +122,150 @@ public class SlipTests
 		// Doused next to it: the blight goes out, the puddle stays
 		((Effect)Resources.Load("Effects/ExtinguishBlight")).OnEffectApplied(l.hero.gameObject, l.hero.gameObject);
 		Run(2);
-		Assert.Null(tile.blight);
+		Assert.True(tile.blight == null);
 		Assert.NotNull(tile.groundEffect);
 		tile.SendMessage("OnEnter", l.hero.gameObject);
 		Assert.Contains(l.hero.buffs, b => b.buffData.refID == "buff_poisoned");
+	}
+
+	// ---- SAV3 global profile (SceneLoader.SaveGlobalData → LoadGlobalData on the next hub load) ----
+
+	[Fact]
+	public void HeroFateOutlivesTheTripBackToTheHub()
+	{
+		GamePlayer p = Play.Start("hubscene");
+		p.Execute("wait 1");
+		SceneLoader loader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
+		HeroInstance before = loader.Hero;
+		before._fate = 4; // a clone whose fate isn't the prefab's
+		loader.SaveGlobalData(); // as the data log, level up, item info and mission complete do
+
+		Application.LoadLevel("hubscene");
+		p.Execute("wait 1");
+
+		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
+		Assert.NotSame(before, hero);
+		Assert.Equal(4, hero.fate);
+	}
+
+	// ---- SAV6 enemy serialiser (EnemyHandler/EnemyInstance.SerializeToString → DeserializeFromString) ----
+
+	[Fact]
+	public void SavedEnemyKeepsItsBuffs()
+	{
+		Level l = LoadLevel(3, 0, Crablet(2));
+		EnemyInstance crablet = l.enemies.enemies[0];
+		BuffData rooted = (BuffData)Resources.Load("Buffs/Rooted");
+		crablet.SendMessage("AddBuff", new BuffInstance(rooted, crablet.gameObject, l.hero.gameObject));
+
+		EnemyHandler loaded = EnemyHandler.DeserializeFromString(l.enemies.SerializeToString());
+
+		BuffInstance buff = Assert.Single(loaded.enemies[0].buffs);
+		Assert.Same(rooted, buff.buffData);
+		Assert.Equal(rooted.duration, buff.turnsRemaining);
+	}
+
+	// ---- DLG1 data log open/close (DataLogUI.ShowWindow, refused while the turn is locked) ----
+
+	const string DataLogButton = "send \"UI Root (2D)(Clone)/Camera/Data Log Panel/Data Log Button\" OnClick";
+
+	[Fact]
+	public void DataLogRefusedDuringALockedTurnOpensOnceTheTurnIsFree()
+	{
+		UIRootManager.CoverUIOpen = false;
+		GamePlayer p = Play.Start("hubscene");
+		p.Execute("wait 2");
+		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
+		DataLogUI dataLog = GameObject.Find("UI Root (2D)(Clone)/Camera/DataLogUI").GetComponent<DataLogUI>();
+
+		hero.turnHandler.lockTurn = true; // e.g. while an event or an animation holds the turn
+		p.Execute(DataLogButton);
+		Assert.False(dataLog.dataLogWindow.activeSelf);
+		Assert.False(UIRootManager.CoverUIOpen);
+
+		hero.turnHandler.lockTurn = false;
+		p.Execute(DataLogButton);
+		Assert.True(dataLog.dataLogWindow.activeSelf);
+		Assert.True(UIRootManager.CoverUIOpen);
+	}
+
+	// ---- EVT3 event windows (EventWindowsHandler: question → stat test → results and their reward icons) ----
+
+	const string EventWindows = "\"UI Root (2D)(Clone)/Camera/Event Panel/Windows/";
+
+	[Fact]
+	public void EventWithoutItemsShowsNoItemOfAnEarlierEvent()
+	{
+		GamePlayer p = Play.Start("hubscene");
+		p.Execute("wait 2");
+		SceneLoader loader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
+		EventWindowsHandler windows = GameObject.Find("UI Root (2D)(Clone)/Camera/Event Panel").GetComponent<EventWindowsHandler>();
+		loader.Hero._wits = 10;
+		// Workaround: the UI Root's event labels have no UILocalize yet (the code sets its key)
+		foreach (UILabel label in new[] { windows.questionTitle, windows.questionText, windows.option1Label, windows.option2Label, windows.resultsTitle, windows.resultsDescription })
+			if (label.GetComponent<UILocalize>() == null) label.gameObject.AddComponent<UILocalize>();
+
+		// Wreckage: search (a wits check) finds scrap and a Juice
+		loader.EventHandler.StartEvent((EventData)Resources.Load("Events/event_wreckage"));
+		p.Execute("send " + EventWindows + "questionObject/Option1\" OnClick");
+		p.Execute("wait 1");
+		p.Execute("send " + EventWindows + "testObject/nextButton\" OnClick");
+		p.Execute("wait 1");
+		p.Execute("send " + EventWindows + "resultsObject/Reward0\" OnClick");
+		Assert.True(windows.rewardItemWindow.activeSelf);
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Event Panel/Reward Item Window/Close\" OnClick");
+		p.Execute("send " + EventWindows + "resultsObject/OK\" OnClick");
+		p.Execute("wait 1");
+		Assert.Equal(EventState.NoEvent, loader.EventHandler.State);
+
+		// Egg: leaving it gives only experience
+		loader.EventHandler.StartEvent((EventData)Resources.Load("Events/event_egg"));
+		p.Execute("send " + EventWindows + "questionObject/Option2\" OnClick");
+		p.Execute("wait 1");
+		Assert.Equal(EventState.WaitingForResultAcknowledgement, loader.EventHandler.State);
+		p.Execute("send " + EventWindows + "resultsObject/Reward0\" OnClick");
+		Assert.False(windows.rewardItemWindow.activeSelf);
+	}
+
+	// ---- J7 HUD buff icons (UIBuffIconManager: a new buff's icon shines) ----
+
+	[Fact]
+	public void NewBuffIconShinesWhenAHiddenBuffComesFirst()
+	{
+		GamePlayer p = Play.Start("hubscene");
+		p.Execute("wait 2");
+		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
+		UIBuffIconManager icons = GameObject.Find("UI Root (2D)(Clone)/Camera/Buff Icons").GetComponent<UIBuffIconManager>();
+		BuffData hidden = (BuffData)UnityEngine.Object.Instantiate(Resources.Load("Buffs/Scavenger"));
+		hidden.isHidden = true;
+		hero.SendMessage("AddBuff", new BuffInstance(hidden, hero.gameObject, null));
+		int parts = icons.buffList[0].transform.childCount;
+
+		hero.SendMessage("AddBuff", new BuffInstance((BuffData)Resources.Load("Buffs/Strong"), hero.gameObject, null));
+		p.Execute("wait 1");
+
+		Assert.Equal("buff_strong", icons.buffList[0].refID);
+		Assert.False(icons.buffList[1].gameObject.activeSelf);
+		Assert.True(icons.buffList[0].transform.childCount > parts); // the shine's copies of its background
+	}
+
+	// ---- J118/J119 tutorial state (TutorialManagerLogic: every message shown → FinishedTutorial) ----
+
+	[Fact]
+	public void TutorialIsFinishedOnceEveryMessageHasBeenShown()
+	{
+		GamePlayer p = Play.Start("hubscene");
+		p.Execute("wait 2");
+		TutorialManagerLogic tutorial = TutorialManagerLogic.instance;
+		Assert.NotNull(tutorial);
+		Assert.True(PlayerPrefs.GetInt("HUBLevel_Load") == 1);
+
+		// The level and hub triggers show the rest (two of them, TutorialLevel_Levelup and _Pickup_Helmet, count as shown from the start)
+		foreach (TutorialMessage message in tutorial.tutorialMessages.ToArray())
+			TutorialManagerLogic.ShowTutorialMessage(message.refID);
+		p.Execute("wait 1");
+
+		Assert.Equal(1, PlayerPrefs.GetInt("FinishedTutorial"));
+		Assert.True(tutorial == null);
 	}
 }

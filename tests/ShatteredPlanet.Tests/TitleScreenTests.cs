@@ -189,6 +189,24 @@ public class TitleScreenTests
 		Assert.Contains(expected, log);
 	}
 
+	// In a level, the settings window of the UI Root restores purchases through the IAP shop panel: billing owns nothing.
+	[Fact]
+	public void RestorePurchasesInALevelRestoresNothingAndSaysItIsDone()
+	{
+		IAPShopHandler.purchasedPermanentItems.Clear();
+		GamePlayer p = Start("hubloadscreen");
+		p.Execute("wait 3");
+		string options = "UI Root (2D)(Clone)/Camera/Options Panel";
+		p.Execute("send \"" + options + "/Settings Button\" OnClick");
+		p.Execute("wait");
+
+		string log = Log(() => p.Execute("send \"" + options + "/Settings Window/Restore Purchases\" OnClick"));
+
+		Assert.Contains("Restoring purchases", log);
+		Assert.Empty(IAPShopHandler.purchasedPermanentItems);
+		Assert.Equal("Your purchases have been restored.", Get<UILabel>("UI Root (2D)(Clone)/Camera/IAPShopPanel/Message Window/Label").text);
+	}
+
 	[Fact]
 	public void TitleSignInButtonSignsOutAndBackIn()
 	{

@@ -1008,6 +1008,8 @@ public class HeroInstance : BaseCharacterInstance
 		}
 		else
 		{
+			// The pick-up is refused: told over the hero, as the item window does
+			GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().ShowMessage(Localization.instance.Get("worldText_inventoryFull"), transform.position + new Vector3(0f, 170f, 0f));
 			return -1;
 		}
 		

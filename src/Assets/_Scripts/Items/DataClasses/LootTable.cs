@@ -14,7 +14,7 @@ public class LootTable : ScriptableObject
 			totalWeight+=e.weight;
 		}
 
-		int randomDraw = ((int)Random.Range(1,totalWeight));
+		int randomDraw = ((int)Random.Range(1,totalWeight+1));
 		
 		
 		List<ItemInstance> tempList = new List<ItemInstance>();

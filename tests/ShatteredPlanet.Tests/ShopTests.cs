@@ -1,0 +1,217 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The NPC scrap shop (levels), the crystal shop (hub), the Gekko event shop (ShopPanelManager) and the IAP shop
+// (IAPShopHandler, IAPItemHandler), driven as the player does. Billing answers every purchase not paid; only the
+// granting test makes it answer paid (AndroidInAppPurchaseManager.TestMarkPurchased).
+public class ShopTests
+{
+	public const string IAPPanel = "UI Root (2D)(Clone)/Camera/IAPShopPanel";
+
+	// Starts the scene in a fresh save folder with these PlayerPrefs ints already set, then runs its start-up.
+	public static GamePlayer Start(string scene, string prefs = "", Action beforeFirstFrame = null)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"),
+			"{\"ints\": {\"FinishedTutorial\": 1, \"FinishedTutorialMap\": 1" + prefs + "}}");
+		IAPShopHandler.purchasedPermanentItems.Clear();
+		UIRootManager.CoverUIOpen = false;
+		GamePlayer p = Play.Start(scene, 1, dir);
+		if (beforeFirstFrame != null) beforeFirstFrame();
+		p.Execute("wait 3");
+		return p;
+	}
+
+	public static HeroInstance Hero() { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); }
+
+	public static T Get<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
+
+	static bool Has(System.Collections.Generic.List<ItemInstance> items, string refID)
+	{
+		return items.Exists(i => i.itemData.refID == refID);
+	}
+
+	// The card of that product in the open IAP shop.
+	public static IAPItemHandler Card(string refID)
+	{
+		foreach (UIGrid grid in GameObject.Find(IAPPanel).GetComponent<IAPShopHandler>().tabGrids)
+			foreach (Transform card in grid.transform)
+				if (card.GetComponent<IAPItemHandler>().data.refID == refID) return card.GetComponent<IAPItemHandler>();
+		return null;
+	}
+
+	[Theory]
+	[InlineData("BuyNormalItem", 500, true)]
+	[InlineData("BuyMysteryItem", 500, true)]
+	[InlineData("BuyNormalItem", 10, false)]
+	public void LevelShopSellsItsOffersForScrapOrSendsToTheIAPShop(string button, int scrap, bool bought)
+	{
+		GamePlayer p = Start("levelscene");
+		ShopPanelManager shop = Get<ShopPanelManager>("Shop Panel");
+		ItemInstance offer = button == "BuyNormalItem" ? shop.normalItem : shop.mysteryItem;
+		Assert.False(shop.isCrystalShop);
+		HeroInstance hero = Hero();
+		hero.Scrap = scrap;
+		hero.inventory.Clear();
+
+		p.Execute("send \"Shop Panel\" ShowShop");
+		Assert.Equal(offer.itemData.baseItemValue.ToString(), (button == "BuyNormalItem" ? shop.normalItemValue : shop.mysteryItemValue).text);
+		p.Execute("send \"Shop Panel\" " + button);
+		p.Execute("wait 2");
+
+		Assert.Equal(bought, Has(hero.inventory, offer.itemData.refID));
+		Assert.Equal(bought ? scrap - offer.itemData.baseItemValue : scrap, hero.Scrap);
+		Assert.Equal(!bought, GameObject.Find(IAPPanel + "/Shop Window") != null);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void HubCrystalShopSellsIntoTheInventoryOrTheVaultWhenItIsFull(bool inventoryFull)
+	{
+		GamePlayer p = Start("hubscene");
+		HeroInstance hero = Hero();
+		hero.Crystal = 50;
+		hero.inventory.Clear();
+		if (inventoryFull)
+			for (int i = 0; i < hero.maximumInventoryCapacity; i++)
+				hero.AddToInventory(new ItemInstance { itemData = (ItemData)Resources.Load("Items/Weapons/Wrench") }, false);
+
+		p.Execute("tap 576 -96"); // the crystal shop kiosk: the hero walks up to it
+		p.Execute("wait 3");
+		ShopPanelManager shop = Get<ShopPanelManager>("Shop Panel");
+		Assert.True(shop.isCrystalShop);
+		Assert.True(shop.shopWindow.activeSelf);
+		string refID = shop.normalItem.itemData.refID;
+		int cost = (DataLogManager.FindRarity(shop.normalItem.itemData.baseItemValue) + 1) * 2;
+		Assert.Equal(cost.ToString(), shop.normalItemValue.text);
+
+		p.Execute("send \"Shop Panel\" BuyNormalItem");
+		p.Execute("wait 2");
+
+		MetaGameData vault = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
+		Assert.Equal(50 - cost, hero.Crystal);
+		Assert.Equal(!inventoryFull, Has(hero.inventory, refID));
+		Assert.Equal(inventoryFull, Has(vault.metaInventory, refID));
+	}
+
+	[Fact]
+	public void GekkoShopRestocksForACreditAndGivesItsRewardOnceEveryCollectableIsFound()
+	{
+		SceneLoader.gekkoEventOn = "gekko_spring";
+		SceneLoader.gekkoEventEndDate = DateTime.Now.AddDays(3);
+		try
+		{
+			GamePlayer p = Start("hubscene");
+			HeroInstance hero = Hero();
+			hero.GekkoCredits = 5;
+			hero.inventory.Clear();
+			ShopPanelManager shop = Get<ShopPanelManager>("Gekko Shop Panel");
+			// What the event's kiosk does (ShopSpawner.OnInteract)
+			shop.SetupShop2(true, true);
+			p.Execute("send \"Gekko Shop Panel\" ShowShop");
+			Assert.Equal("CurrencyGekkos", shop.currencyIconNormal.spriteName);
+
+			p.Execute("send \"Gekko Shop Panel\" RestockItems");
+			Assert.Equal(4, hero.GekkoCredits);
+			Assert.NotNull(shop.normalItem.itemData);
+
+			// The Zapper is still to find: no reward
+			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+			Assert.False(Has(hero.inventory, "item_blink_cloak"));
+
+			DataLogManager.DiscoverGun("item_zapper");
+			shop.SetupShop2(true, true);
+			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+			Assert.Single(hero.inventory.FindAll(i => i.itemData.refID == "item_blink_cloak"));
+			Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_claimed"));
+		}
+		finally { SceneLoader.gekkoEventOn = "no"; }
+	}
+
+	[Fact]
+	public void IAPShopShowsACardPerProductWithSoldOutAndTheStarterPackCountdown()
+	{
+		GamePlayer p = Start("hubscene", ", \"starterTimerRemaining\": 3");
+		IAPShopHandler.purchasedPermanentItems.Add("crystal_doubler");
+		p.Execute("send \"UI Root (2D)(Clone)\" ShowIAPShop");
+
+		Assert.Equal("Pile of Crystals", Card("crystals_small").titleLabel.text);
+		Assert.Equal("$ 1.99", Card("crystals_small").priceLabel.text);
+		Assert.True(Card("crystals_small").buyButton.activeSelf);
+		Assert.Equal("Sold out", Card("crystal_doubler").priceLabel.text);
+		Assert.False(Card("crystal_doubler").buyButton.activeSelf);
+		Assert.NotNull(Card("clone_scientist")); // on the clones tab
+		IAPItemHandler starter = Card("starter_pack");
+		Assert.Equal("0:00:02", starter.timerLabel.text);
+
+		p.Execute("wait 3");
+		Assert.False(starter.buyButton.activeSelf);
+		Assert.Equal(1, PlayerPrefs.GetInt("disableStarterPurchase"));
+	}
+
+	[Theory]
+	[InlineData("crystals_small", 100, 1f)]
+	[InlineData("crystal_doubler", 0, 2f)]
+	public void APaidPurchaseGrantsTheProduct(string refID, int crystals, float multiplier)
+	{
+		GamePlayer p = Start("hubscene");
+		HeroInstance hero = Hero();
+		AndroidInAppPurchaseManager.instance.TestMarkPurchased(refID);
+		p.Execute("send \"UI Root (2D)(Clone)\" ShowIAPShop");
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			Card(refID).buyButton.SendMessage("OnClick");
+			p.Execute("wait 5");
+		}
+		finally { Console.SetOut(console); }
+
+		Assert.Contains("Flurry: event \"IAP Purchase Completed\" Item RefID=" + refID, log.ToString());
+
+		Assert.Equal(crystals, hero.Crystal);
+		Assert.Equal(multiplier, hero.crystalStandardMultiplier);
+		Assert.Equal(refID != "crystals_small", IAPShopHandler.purchasedPermanentItems.Contains(refID));
+	}
+
+	[Fact]
+	public void RestorePurchasesGivesBackOwnedPermanentProductsOnly()
+	{
+		GamePlayer p = Start("hubscene");
+		AndroidInAppPurchaseManager.instance.TestMarkPurchased("crystal_doubler");
+		AndroidInAppPurchaseManager.instance.TestMarkPurchased("crystals_small");
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Options Panel\" RestorePurchases");
+
+		Assert.Contains("crystal_doubler", IAPShopHandler.purchasedPermanentItems);
+		Assert.DoesNotContain("crystals_small", IAPShopHandler.purchasedPermanentItems);
+		Assert.Equal(2f, Hero().crystalStandardMultiplier);
+		Assert.Equal("Your purchases have been restored.", Get<UILabel>(IAPPanel + "/Message Window/Label").text);
+	}
+
+	[Fact]
+	public void ALockedCloneStaysLockedWhenItsPurchaseIsNotPaid()
+	{
+		GamePlayer p = Start("hubscene");
+		p.Execute("tap 384 192"); // the cloning vats
+		p.Execute("wait 3");
+		const string Vat = "CloneVatUI(Clone)/Camera/CloningVatPanel";
+		Clone scientist = Array.Find(GameObject.Find(Vat + "/Carousel").GetComponentsInChildren<Clone>(), c => c.data.iapID == "clone_scientist");
+		Assert.Equal(CloneState.Locked, scientist.data.state);
+
+		p.Execute("send \"" + Vat + "\" OnUnlockClicked");
+		Card("clone_scientist").buyButton.SendMessage("OnClick");
+		p.Execute("wait 2");
+		Assert.Equal("The purchase was not completed.", Get<UILabel>(IAPPanel + "/Message Window/Label").text);
+		p.Execute("send \"" + IAPPanel + "\" CloseWindow");
+		p.Execute("wait 1");
+
+		Assert.Empty(IAPShopHandler.purchasedPermanentItems);
+		Assert.Equal(CloneState.Locked, scientist.data.state);
+	}
+}

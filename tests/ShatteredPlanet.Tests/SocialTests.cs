@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Google Play achievements and leaderboards through the sign-in stand-in, the death screen's screenshot and share,
+// the hub's start-up windows (gift, Gekko event, daily reward) on the code's offline path, and the cheat menu.
+public class SocialTests
+{
+	const string Messages = "UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window";
+
+	static string Log(Action action)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
+	// The long press on the debug corner (CheatMenuActivator), then a frame for the menu.
+	static void OpenCheatMenu(GamePlayer p)
+	{
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Anchor(Top Left)/DebugMenuCollider\" OnPress");
+		Input.SetMouse(true, new Vector3(10, 630, 0));
+		p.Execute("wait 1.2");
+		Input.SetMouse(false, new Vector3(10, 630, 0));
+		p.Execute("wait");
+	}
+
+	[Theory]
+	[InlineData(1, true)]
+	[InlineData(0, false)]
+	public void InventingReportsItsAchievementOnlyWhenSignedIn(int useSocialPlatform, bool reported)
+	{
+		GamePlayer p = ShopTests.Start("hubscene", ", \"UseSocialPlatform\": " + useSocialPlatform);
+		ShopTests.Hero().Crystal = 50;
+		p.Execute("tap 192 96"); // the inventor
+		p.Execute("wait 2");
+		p.Execute("send \"HUB Inventor Panel\" BronzeClicked");
+		p.Execute("wait 8");
+
+		Assert.Equal(45, ShopTests.Hero().Crystal);
+		Assert.Equal(reported, GooglePlayManager.instance.unlockedAchievements.Contains("achv_inventor"));
+	}
+
+	[Fact]
+	public void DeathSubmitsTheScoresAndTheDeathScreenSharesAScreenshot()
+	{
+		GamePlayer p = ShopTests.Start("hubscene", ", \"UseSocialPlatform\": 1");
+		ShopTests.Hero().Scrap = 75;
+		OpenCheatMenu(p);
+		p.Execute("gui KILL Player");
+		p.Execute("wait 3");
+		Assert.Equal(75, GooglePlayManager.instance.leaderboardScores["YOUR_LEADERBOARD_ID_SCRAP"]);
+		Assert.NotNull(GameObject.Find("UI Root (2D)(Clone)/Camera/Death Panel"));
+
+		string log = Log(() =>
+		{
+			p.Execute("send \"UI Root (2D)(Clone)/Camera/Death Panel/Share\" OnClick");
+			p.Execute("wait 2");
+		});
+
+		byte[] png = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Screenshot.png"));
+		Assert.Equal(960, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+		Assert.Equal(640, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
+		Assert.Contains("Twitter: authorize", log);
+		Assert.Contains("Finished screenshot", log);
+	}
+
+	[Fact]
+	public void AGiftFromTheSavedGlobalVarsGoesToTheVaultOnceAndNoDailyRewardOffline()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		string vars = ((TextAsset)Resources.Load("globalvars")).text.TrimEnd().TrimEnd('}')
+			+ ", GiftItemEvent : [giftID : gift_launch,title : Welcome,giftedItemRefID : item_grenade,description : Thanks,amount : 2]}";
+		File.WriteAllText(Path.Combine(dir, "globalvars.sav"), StringCipher.Encrypt(vars, "SAVE_CIPHER_KEY_PLACEHOLDER"));
+		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"ints\": {\"FinishedTutorial\": 1, \"FinishedTutorialMap\": 1}}");
+		GamePlayer p = Play.Start("hubscene", 1, dir);
+		p.Execute("wait 3");
+
+		MetaGameData vault = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
+		Assert.Equal(2, vault.metaInventory.Find(i => i.itemData.refID == "item_grenade").amount);
+		Assert.Equal("Grenade", GameObject.Find("UI Root (2D)(Clone)/Camera/Gift Window/Item Name").GetComponent<UILabel>().text);
+		Assert.Equal(1, PlayerPrefs.GetInt("gift_launch"));
+		Assert.Null(GameObject.Find("UI Root (2D)(Clone)/Camera/Daily Reward Panel"));
+		Assert.False(PlayerPrefs.HasKey("lastBonus"));
+
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Gift Window/OK\" OnClick");
+		Application.LoadLevel("hubscene");
+		p.Execute("wait 3");
+		Assert.Equal(2, GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>().metaInventory.Find(i => i.itemData.refID == "item_grenade").amount);
+		Assert.Null(GameObject.Find("UI Root (2D)(Clone)/Camera/Gift Window"));
+	}
+
+	[Theory]
+	[InlineData(3, true)]
+	[InlineData(-1, false)]
+	public void TheGekkoEventRunsUntilItsEndDateAndAnnouncesItselfOnce(int daysLeft, bool on)
+	{
+		SceneLoader.gekkoEventOn = "gekko_spring";
+		SceneLoader.gekkoEventEndDate = DateTime.Now.AddDays(daysLeft);
+		try
+		{
+			GamePlayer p = ShopTests.Start("hubscene");
+			Assert.Equal(on ? "gekko_spring" : "no", SceneLoader.gekkoEventOn);
+			Assert.Equal(on, GameObject.Find(Messages) != null);
+			Assert.Equal(on ? 1 : 0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
+			if (on)
+			{
+				Assert.StartsWith("The Gekkos are in town!", GameObject.Find(Messages + "/Label").GetComponent<UILabel>().text);
+				p.Execute("send \"" + Messages + "/Next\" OnClick");
+				Application.LoadLevel("hubscene");
+				p.Execute("wait 3");
+				Assert.Null(GameObject.Find(Messages));
+			}
+		}
+		finally { SceneLoader.gekkoEventOn = "no"; }
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TheCheatMenuOpensOnALongPressInADevelopmentBuildOnly(bool releaseBuild)
+	{
+		try
+		{
+			// As a release build's BuildSetting does on load
+			GamePlayer p = ShopTests.Start("hubscene", "", () => BuildInfo.isReleaseBuild = releaseBuild);
+			HeroInstance hero = ShopTests.Hero();
+			int scrap = hero.Scrap, crystals = hero.Crystal;
+			OpenCheatMenu(p);
+			p.Execute("gui 1000 SCRAP");
+			p.Execute("gui 100 Crystal");
+
+			Assert.Equal(releaseBuild ? scrap : scrap + 1000, hero.Scrap);
+			Assert.Equal(releaseBuild ? crystals : crystals + 100, hero.Crystal);
+		}
+		finally { BuildInfo.isReleaseBuild = false; }
+	}
+}
