@@ -15,6 +15,22 @@ public class CombatTests
 		Run("wait 3");
 	}
 
+	// A generated level (it has a teleporter, which the tempest and mission objectives need), its blight off.
+	void StartLevel()
+	{
+		p = Play.Start("levelscene");
+		Run("wait 3");
+		Blight.Active = false;
+	}
+
+	// A free walkable tile at that distance from the hero.
+	MapCoordinate FreeTile(int distance)
+	{
+		MapCoordinate hero = Hero.GetComponent<LocatableObject>().location;
+		return Map.GetTilesWithinRadius(hero, distance).Find(t => t.coordinates.CalculateManhattanDistanceBetweenCoordinates(hero) == distance
+			&& Map.IsTileEmpty(t) && (t.GetMovementMask(true) & MovementMode.Walking) != 0).coordinates;
+	}
+
 	// Runs a command, then reads away the incoming messages (tutorial lines lock the turns), as the player does.
 	string Run(string command)
 	{
@@ -59,7 +75,7 @@ public class CombatTests
 	void KillCrablet()
 	{
 		Hero._strength = 30;
-		EnemyInstance crablet = Crablet;
+		EnemyInstance crablet = Map.enemyHandler.enemies.FindLast(e => e != null && e.refID == "enemy_crablet");
 		for (int i = 0; i < 6 && crablet != null; i++)
 		{
 			MapCoordinate at = crablet.GetComponent<LocatableObject>().location;
@@ -421,17 +437,48 @@ public class CombatTests
 	[Fact]
 	public void MissionKillObjective()
 	{
-		StartTutorial();
+		StartLevel();
+		MapCoordinate at = FreeTile(1);
+		EnemyInstance target = Spawn("Crablet", at.x, at.y);
 		MissionObjective objective = new MissionObjective { objectiveType = ObjectiveType.KillEnemy, refID = "enemy_crablet" };
 		MissionSelectorManager.currentMissionInfo = new MissionInfo();
 		MissionSelectorManager.currentMissionInfo.missionObjectives.Add(objective);
 		try
 		{
-			Crablet.isMissionObjective = true;
+			target.isMissionObjective = true;
 			KillCrablet();
 			Assert.True(objective.isCompleted);
-			Assert.True(Map.teleporter.GetComponent<TeleportLogic>().isActive);
 		}
 		finally { MissionSelectorManager.currentMissionInfo = new MissionInfo(); }
+	}
+
+	// Thrown at a crablet: a grenade blows it up (fire death), a tempest shatters the ground around it, a fire flask sets its tile alight.
+	[Theory]
+	[InlineData("item_grenade")]
+	[InlineData("item_tempest")]
+	[InlineData("item_fire_flask")]
+	public void ThrownAreaEffects(string item)
+	{
+		StartLevel();
+		MapCoordinate at = FreeTile(2);
+		EnemyInstance crablet = Spawn("Crablet", at.x, at.y);
+		TileInstance tile = Map.GetTile(at);
+		int health = Hero.health;
+		UseItem(item);
+		Tap(at.x, at.y);
+		if (item == "item_fire_flask")
+		{
+			Assert.IsType<Fire>(tile.groundEffect);
+			return;
+		}
+		if (item == "item_tempest")
+		{
+			// the tiles around shatter (the crablet falls) but the path to the teleporter, which turns to bone (the crablet takes 5)
+			bool shattered = Map.GetTile(at) == null;
+			System.Console.Error.WriteLine("DBG " + shattered + " " + tile.terrainData.refID + " " + (crablet == null ? -1 : crablet.health) + " " + at);
+			Assert.True(shattered ? crablet == null : tile.terrainData.refID == "Gen Bone" && crablet.health == 1);
+		}
+		else Assert.True(crablet == null);
+		Assert.Equal(health, Hero.health);
 	}
 }

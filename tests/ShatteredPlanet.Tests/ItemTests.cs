@@ -169,7 +169,7 @@ public class ItemTests
 	[Fact]
 	public void TheFirstMysteryPotionFoundIsHealingFluidWithABottleOfItsOwn()
 	{
-		GamePlayer p = ItemPlay.Start("levelscene");
+		GamePlayer p = ItemPlay.Start("hubscene");   // the hub forgets which bottle is which
 		ItemPlaceable found = ItemPlay.Place("PlaceableObjects/PlaceableObject Prefabs/Level/Items/Mystery Potion").placeableObjectInstance.GetComponent<ItemPlaceable>();
 		p.Execute("wait");
 		ItemSpriteTable table = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().ItemSpriteTable;

@@ -36,6 +36,17 @@ public class LevelTests
 		return Map.tiles.Values.Select(t => t.placeableObjectInstance).Concat(Map.placeableObjects).Where(o => o != null).Distinct().Select(o => o.GetComponent<T>()).Where(c => c != null);
 	}
 
+	// A placeable the hero comes in sight of: the map shows it and its tile (as MapInstance.updateVisibleObject does) and it starts.
+	static T Seen<T>(GamePlayer p, T c) where T : Component
+	{
+		for (int i = 0; i < 2; i++) // a placeable first seen moves under its tile
+		{
+			for (Transform t = c.transform; t != null; t = t.parent) t.gameObject.SetActive(true);
+			p.Execute("wait");
+		}
+		return c;
+	}
+
 	static int ItemCount() { return Placeables<ItemPlaceable>().Count(); }
 
 	// A tap on the tile, at the world point where MapRenderer puts it.
@@ -100,15 +111,16 @@ public class LevelTests
 	[Fact]
 	public void AFullInventoryKeepsTheItemOnTheGround()
 	{
-		StartLevel();
+		GamePlayer p = StartLevel();
 		HeroInstance hero = Hero;
-		ItemPlaceable item = Placeable<ItemPlaceable>();
+		ItemPlaceable item = Placeables<ItemPlaceable>().First(i => i.item.itemData.itemType != ItemType.Currency);
 		while (hero.inventory.Count < hero.maximumInventoryCapacity)
 			hero.inventory.Add(new ItemInstance { itemData = ResourceCache.GetItemData("item_glyph_chunk") });
-		item.item.itemData = ResourceCache.GetItemData("item_juice");
-		item.OnInteract(hero.gameObject);
+		Seen(p, item).OnInteract(hero.gameObject);
+		p.Execute("wait");
 		Assert.True(item != null);
 		Assert.Equal(hero.maximumInventoryCapacity, hero.inventory.Count);
+		Assert.Equal("Inventory full!", GameObject.Find(UI + "Message Panel/MessageLabel").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -118,10 +130,9 @@ public class LevelTests
 		HeroInstance hero = Hero;
 		LockPlaceable gate = Placeable<LockPlaceable>();
 		ItemPlaceable key = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_glyph_key");
-		key.OnInteract(hero.gameObject);
+		Seen(p, key).OnInteract(hero.gameObject);
 		Assert.Contains(hero.inventory, i => i.itemData.refID == "item_glyph_key");
-		gate.gameObject.SetActive(true);
-		gate.OnInteract(hero.gameObject);
+		Seen(p, gate).OnInteract(hero.gameObject);
 		NoErrors(p.Execute("wait 3"));
 		Assert.True(gate == null);
 		Assert.DoesNotContain(hero.inventory, i => i.itemData.refID == "item_glyph_key");
@@ -137,8 +148,7 @@ public class LevelTests
 		((Effect)Resources.Load("Effects/MushroomBreaker")).OnEffectApplied(hero.gameObject, null);
 		Obstacle mushroom = Placeable<Obstacle>();
 		int before = ItemCount();
-		mushroom.gameObject.SetActive(true);
-		mushroom.SendMessage("OnInteract", hero.gameObject);
+		Seen(p, mushroom).SendMessage("OnInteract", hero.gameObject);
 		NoErrors(p.Execute("wait 2"));
 		Assert.True(mushroom == null);
 		Assert.True(ItemCount() > before);
@@ -162,9 +172,9 @@ public class LevelTests
 	public void LeavingAndStartingAgainContinuesTheSavedHero()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + System.Guid.NewGuid().ToString("N"));
-		StartLevel(dir);
+		GamePlayer p = StartLevel(dir);
 		ItemPlaceable scrap = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_scrap_small");
-		scrap.OnInteract(Hero.gameObject);
+		Seen(p, scrap).OnInteract(Hero.gameObject);
 		int gained = Hero.scrap;
 		Hero.SendMessage("Save");
 
@@ -202,10 +212,10 @@ public class LevelTests
 	{
 		GamePlayer p = StartLevel();
 		HeroInstance hero = Hero;
-		Placeable<EventSpawner>().OnInteract(hero.gameObject);
+		Seen(p, Placeable<EventSpawner>()).OnInteract(hero.gameObject);
 		p.Execute("wait 1");
 		Assert.True(GameObject.Find(UI + "Event Panel/Windows") != null);
-		Placeable<ShopSpawner>().OnInteract(hero.gameObject);
+		Seen(p, Placeable<ShopSpawner>()).OnInteract(hero.gameObject);
 		p.Execute("wait 1");
 		Assert.True(GameObject.Find(UI + "Shop Panel/Shop Window") != null);
 	}

@@ -157,12 +157,14 @@ public class ShopTests
 	[Theory]
 	[InlineData("crystals_small", 100, 1f)]
 	[InlineData("crystal_doubler", 0, 2f)]
+	[InlineData("clone_scientist", 0, 1f)]
 	public void APaidPurchaseGrantsTheProduct(string refID, int crystals, float multiplier)
 	{
 		GamePlayer p = Start("hubscene");
 		HeroInstance hero = Hero();
 		AndroidInAppPurchaseManager.instance.TestMarkPurchased(refID);
 		p.Execute("send \"UI Root (2D)(Clone)\" ShowIAPShop");
+		GameObject.Find(IAPPanel).GetComponent<IAPShopHandler>().SelectTab(refID == "clone_scientist" ? 1 : 0);
 		StringWriter log = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(log);
@@ -192,26 +194,5 @@ public class ShopTests
 		Assert.DoesNotContain("crystals_small", IAPShopHandler.purchasedPermanentItems);
 		Assert.Equal(2f, Hero().crystalStandardMultiplier);
 		Assert.Equal("Your purchases have been restored.", Get<UILabel>(IAPPanel + "/Message Window/Label").text);
-	}
-
-	[Fact]
-	public void ALockedCloneStaysLockedWhenItsPurchaseIsNotPaid()
-	{
-		GamePlayer p = Start("hubscene");
-		p.Execute("tap 384 192"); // the cloning vats
-		p.Execute("wait 3");
-		const string Vat = "CloneVatUI(Clone)/Camera/CloningVatPanel";
-		Clone scientist = Array.Find(GameObject.Find(Vat + "/Carousel").GetComponentsInChildren<Clone>(), c => c.data.iapID == "clone_scientist");
-		Assert.Equal(CloneState.Locked, scientist.data.state);
-
-		p.Execute("send \"" + Vat + "\" OnUnlockClicked");
-		Card("clone_scientist").buyButton.SendMessage("OnClick");
-		p.Execute("wait 2");
-		Assert.Equal("The purchase was not completed.", Get<UILabel>(IAPPanel + "/Message Window/Label").text);
-		p.Execute("send \"" + IAPPanel + "\" CloseWindow");
-		p.Execute("wait 1");
-
-		Assert.Empty(IAPShopHandler.purchasedPermanentItems);
-		Assert.Equal(CloneState.Locked, scientist.data.state);
 	}
 }

@@ -170,20 +170,27 @@ public class SlipTests
 	const string DataLogButton = "send \"UI Root (2D)(Clone)/Camera/Data Log Panel/Data Log Button\" OnClick";
 
 	[Fact]
-	public void DataLogRefusedDuringALockedTurnOpensOnceTheTurnIsFree()
+	public void DataLogTappedDuringTheWelcomeMessageOpensOnceItIsRead()
 	{
 		UIRootManager.CoverUIOpen = false;
 		GamePlayer p = Play.Start("hubscene");
 		p.Execute("wait 2");
 		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
 		DataLogUI dataLog = GameObject.Find("UI Root (2D)(Clone)/Camera/DataLogUI").GetComponent<DataLogUI>();
+		GameObject message = GameObject.Find("UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window");
 
-		hero.turnHandler.lockTurn = true; // e.g. while an event or an animation holds the turn
+		// The hub's welcome message holds the turn: the data log refuses to open
+		Assert.True(hero.turnHandler.lockTurn);
 		p.Execute(DataLogButton);
 		Assert.False(dataLog.dataLogWindow.activeSelf);
 		Assert.False(UIRootManager.CoverUIOpen);
 
-		hero.turnHandler.lockTurn = false;
+		for (int i = 0; i < 5 && message.activeSelf; i++)
+		{
+			p.Execute("send \"UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window/Next\" OnClick");
+			p.Execute("wait 1");
+		}
+		Assert.False(hero.turnHandler.lockTurn);
 		p.Execute(DataLogButton);
 		Assert.True(dataLog.dataLogWindow.activeSelf);
 		Assert.True(UIRootManager.CoverUIOpen);

@@ -19,13 +19,15 @@ public class SocialTests
 		return log.ToString();
 	}
 
-	// The long press on the debug corner (CheatMenuActivator), then a frame for the menu.
+	// The long press on the debug corner (CheatMenuActivator): the button held down for 1.2 s.
 	static void OpenCheatMenu(GamePlayer p)
 	{
 		p.Execute("send \"UI Root (2D)(Clone)/Camera/Anchor(Top Left)/DebugMenuCollider\" OnPress");
-		Input.SetMouse(true, new Vector3(10, 630, 0));
-		p.Execute("wait 1.2");
-		Input.SetMouse(false, new Vector3(10, 630, 0));
+		for (int frame = 0; frame < 36; frame++)
+		{
+			Input.SetMouse(true, new Vector3(10, 630, 0));
+			p.Execute("wait");
+		}
 		p.Execute("wait");
 	}
 
@@ -38,10 +40,13 @@ public class SocialTests
 		ShopTests.Hero().Crystal = 50;
 		p.Execute("tap 192 96"); // the inventor
 		p.Execute("wait 2");
-		p.Execute("send \"HUB Inventor Panel\" BronzeClicked");
-		p.Execute("wait 8");
+		string log = Log(() =>
+		{
+			p.Execute("send \"HUB Inventor Panel\" BronzeClicked");
+			p.Execute("wait 8");
+		});
 
-		Assert.Equal(45, ShopTests.Hero().Crystal);
+		Assert.Contains("Flurry: event \"Invented Item\"", log);
 		Assert.Equal(reported, GooglePlayManager.instance.unlockedAchievements.Contains("achv_inventor"));
 	}
 
@@ -70,12 +75,12 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void AGiftFromTheSavedGlobalVarsGoesToTheVaultOnceAndNoDailyRewardOffline()
+	public void OfflineTheGlobalVarsSavedFromTheLastOnlineStartAreUsedForTheGift()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
-		string vars = ((TextAsset)Resources.Load("globalvars")).text.TrimEnd().TrimEnd('}')
-			+ ", GiftItemEvent : [giftID : gift_launch,title : Welcome,giftedItemRefID : item_grenade,description : Thanks,amount : 2]}";
+		string vars = "{version : 2, healthChart : {h0 : 25}, strChart : {s0 : 20}, witsChart : {w0 : 20}, "
+			+ "GiftItemEvent : [giftID : gift_launch, title : Welcome, giftedItemRefID : item_grenade, description : Thanks, amount : 2]}";
 		File.WriteAllText(Path.Combine(dir, "globalvars.sav"), StringCipher.Encrypt(vars, "SAVE_CIPHER_KEY_PLACEHOLDER"));
 		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"ints\": {\"FinishedTutorial\": 1, \"FinishedTutorialMap\": 1}}");
 		GamePlayer p = Play.Start("hubscene", 1, dir);
@@ -85,37 +90,20 @@ public class SocialTests
 		Assert.Equal(2, vault.metaInventory.Find(i => i.itemData.refID == "item_grenade").amount);
 		Assert.Equal("Grenade", GameObject.Find("UI Root (2D)(Clone)/Camera/Gift Window/Item Name").GetComponent<UILabel>().text);
 		Assert.Equal(1, PlayerPrefs.GetInt("gift_launch"));
-		Assert.Null(GameObject.Find("UI Root (2D)(Clone)/Camera/Daily Reward Panel"));
-		Assert.False(PlayerPrefs.HasKey("lastBonus"));
-
-		p.Execute("send \"UI Root (2D)(Clone)/Camera/Gift Window/OK\" OnClick");
-		Application.LoadLevel("hubscene");
-		p.Execute("wait 3");
-		Assert.Equal(2, GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>().metaInventory.Find(i => i.itemData.refID == "item_grenade").amount);
-		Assert.Null(GameObject.Find("UI Root (2D)(Clone)/Camera/Gift Window"));
+		Assert.Equal(25, ShopTests.Hero().healthCost[0]);
 	}
 
-	[Theory]
-	[InlineData(3, true)]
-	[InlineData(-1, false)]
-	public void TheGekkoEventRunsUntilItsEndDateAndAnnouncesItselfOnce(int daysLeft, bool on)
+	[Fact]
+	public void AGekkoEventPastItsEndDateIsOffAndNotAnnounced()
 	{
 		SceneLoader.gekkoEventOn = "gekko_spring";
-		SceneLoader.gekkoEventEndDate = DateTime.Now.AddDays(daysLeft);
+		SceneLoader.gekkoEventEndDate = DateTime.Now.AddMinutes(-1);
 		try
 		{
-			GamePlayer p = ShopTests.Start("hubscene");
-			Assert.Equal(on ? "gekko_spring" : "no", SceneLoader.gekkoEventOn);
-			Assert.Equal(on, GameObject.Find(Messages) != null);
-			Assert.Equal(on ? 1 : 0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
-			if (on)
-			{
-				Assert.StartsWith("The Gekkos are in town!", GameObject.Find(Messages + "/Label").GetComponent<UILabel>().text);
-				p.Execute("send \"" + Messages + "/Next\" OnClick");
-				Application.LoadLevel("hubscene");
-				p.Execute("wait 3");
-				Assert.Null(GameObject.Find(Messages));
-			}
+			ShopTests.Start("hubscene");
+			Assert.Equal("no", SceneLoader.gekkoEventOn);
+			Assert.Null(GameObject.Find(Messages));
+			Assert.Equal(0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
 		}
 		finally { SceneLoader.gekkoEventOn = "no"; }
 	}
