@@ -135,6 +135,8 @@ public class GamePlayer
 				break;
 			case "quit":
 			case "exit":
+				// The application closes as Unity's does: OnApplicationQuit, objects destroyed, PlayerPrefs written.
+				if (!Engine.QuitRequested) { Application.Quit(); Engine.RunFrame(); }
 				quit = true;
 				break;
 			default:

@@ -27,6 +27,7 @@ public static class Program
 		string line;
 		while (!player.Finished && (line = Console.ReadLine()) != null)
 			Console.Write(player.Execute(line));
+		if (!player.Finished) Console.Write(player.Execute("quit"));
 		return 0;
 	}
 }

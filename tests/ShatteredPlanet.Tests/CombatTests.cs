@@ -475,8 +475,8 @@ public class CombatTests
 		{
 			// the tiles around shatter (the crablet falls) but the path to the teleporter, which turns to bone (the crablet takes 5)
 			bool shattered = Map.GetTile(at) == null;
-			System.Console.Error.WriteLine("DBG " + shattered + " " + tile.terrainData.refID + " " + (crablet == null ? -1 : crablet.health) + " " + at);
-			Assert.True(shattered ? crablet == null : tile.terrainData.refID == "Gen Bone" && crablet.health == 1);
+			Assert.True(shattered ? crablet == null : tile.terrainData.refID == "Gen Bone" && crablet.health == 1,
+				shattered + " " + tile.terrainData.refID + " " + (crablet == null ? -1 : crablet.health) + " " + at);
 		}
 		else Assert.True(crablet == null);
 		Assert.Equal(health, Hero.health);

@@ -118,13 +118,19 @@ public class SocialTests
 			// As a release build's BuildSetting does on load
 			GamePlayer p = ShopTests.Start("hubscene", "", () => BuildInfo.isReleaseBuild = releaseBuild);
 			HeroInstance hero = ShopTests.Hero();
-			int scrap = hero.Scrap, crystals = hero.Crystal;
+			MetaGameData vault = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
+			int scrap = hero.Scrap, crystals = hero.Crystal, gekkos = hero.GekkoCredits, stored = vault.metaInventory.Count;
+			hero.Health = 1;
 			OpenCheatMenu(p);
-			p.Execute("gui 1000 SCRAP");
-			p.Execute("gui 100 Crystal");
+			foreach (string button in new[] { "1000 SCRAP", "100 Crystal", "100 Gekko", "HEAL", "INVINCIBILITY OFF", "Get All items" })
+				p.Execute("gui " + button);
 
 			Assert.Equal(releaseBuild ? scrap : scrap + 1000, hero.Scrap);
 			Assert.Equal(releaseBuild ? crystals : crystals + 100, hero.Crystal);
+			Assert.Equal(releaseBuild ? gekkos : gekkos + 100, hero.GekkoCredits);
+			Assert.Equal(releaseBuild ? 1 : hero.MaxHealth, hero.Health);
+			Assert.Equal(!releaseBuild, hero.isInvincible);
+			Assert.Equal(!releaseBuild, vault.metaInventory.Count > stored + 5);
 		}
 		finally { BuildInfo.isReleaseBuild = false; }
 	}

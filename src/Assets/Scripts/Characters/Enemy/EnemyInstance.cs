@@ -292,9 +292,9 @@ public class EnemyInstance : BaseCharacterInstance
 		jsonString = jsonString + "aiState : " + ((int)aiState).ToString() + ", ";
 		jsonString += "buffs : [";
 		
-		for(int i = 0; i < buffs.Count; ++i)
+		for(int i = 0; i < currentBuffs.Count; ++i)
 		{
-			jsonString += buffs[i].SerializeToString() + ", ";
+			jsonString += currentBuffs[i].SerializeToString() + ", ";
 		}
 		jsonString = jsonString.TrimEnd(new char[]{',', ' '});
 		jsonString += "]";
@@ -320,7 +320,7 @@ public class EnemyInstance : BaseCharacterInstance
 		List<string> buffList = JSONHelper.ConvertStringToList(content["buffs"]);
 		foreach(string str in buffList)
 		{
-			enemy.buffs.Add(BuffInstance.DeserializeFromString(str));
+			enemy.currentBuffs.Add(BuffInstance.DeserializeFromString(str));
 		}
 		
 		return enemy;
