@@ -24,7 +24,7 @@ public class DataLogTests
 
 		ItemPlay.Send(p, ItemPlay.Cam + "Data Log Panel/Data Log Button");
 		Assert.True(UIRootManager.CoverUIOpen);
-		Assert.StartsWith("Entries: " + DataLogManager.countDiscoveredEntries() + " / " + DataLogManager.totalEntries, ItemPlay.Text(Log + "Data Log Window/Progress Total"));
+		Assert.StartsWith("Entries: " + DataLogManager.countDiscoveredEntries() + " / " + DataLogManager.totalEntries, ItemPlay.Text(Log + "Progress Total"));
 		p.Execute("send \"" + Log + "\" TabClicked 4");
 		Transform grid = GameObject.Find(Log + "Data Log Window/Scroll Panel/Grid").transform;
 		Assert.Equal(DataLogManager.weaponsList.Count, grid.childCount);
@@ -36,7 +36,7 @@ public class DataLogTests
 		Assert.Null(GameObject.Find(Log + "Data Log Window/Stars/Star2"));
 		Assert.Equal(DataLogEntry.DataEntryStatus.discovered, Weapon("item_wrench").status);
 
-		grid.GetChild(1 - wrench).SendMessage("IconClicked");
+		grid.GetChild(DataLogManager.weaponsList.FindIndex(e => e.refID == "item_flame_blade")).SendMessage("IconClicked");
 		Assert.Equal("?????", ItemPlay.Text(Log + "Data Log Window/Title"));
 
 		ItemPlay.Send(p, Log + "Data Log Window/Close");
@@ -128,8 +128,9 @@ public class DataLogTests
 		Hero.tempFate = 2;
 		Hero._strength = 4;
 		Hero.OnHeroChanged();
-		p.Execute("wait");
-		Assert.Contains("3", ItemPlay.Text(ItemPlay.Cam + "Stats Panel/Mini Info/Fate").Replace("[-]", ""));
+		ItemPlay.Send(p, ItemPlay.Cam + "Stats Panel");
+		p.Execute("wait 1");
+		Assert.Contains("+ 2", ItemPlay.Text(ItemPlay.Cam + "Stats Panel/Mini Info/Fate"));
 		Assert.Contains("4", ItemPlay.Text(ItemPlay.Cam + "Stats Panel/Mini Info/Strength"));
 	}
 }

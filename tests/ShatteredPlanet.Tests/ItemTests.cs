@@ -211,6 +211,35 @@ public class ItemTests
 	}
 
 	[Theory]
+	[InlineData("Crystal", 1, 3, 0)]
+	[InlineData("Gekko Credits", 1, 2, 1)]
+	[InlineData("Scrap Pile", 6, 12, 2)]     // 5..10 scrap, +20 % a level of depth
+	public void WalkingOnCurrencyAddsItToItsCounter(string prefab, int min, int max, int counter)
+	{
+		GamePlayer p = ItemPlay.Start("levelscene");
+		Hero.levelDepth = 1;
+		int[] before = { Hero.Crystal, Hero.GekkoCredits, Hero.Scrap };
+		ItemPlay.Tap(p, ItemPlay.Place("PlaceableObjects/PlaceableObject Prefabs/Level/Items/" + prefab).gameObject);
+		p.Execute("wait 2");
+		int[] after = { Hero.Crystal, Hero.GekkoCredits, Hero.Scrap };
+		Assert.InRange(after[counter] - before[counter], min, max);
+		Assert.Empty(Hero.inventory);
+	}
+
+	[Fact]
+	public void AnArmorAbilitySpendsAChargeAndAddsItsBuff()
+	{
+		ItemPlay.Start("levelscene");
+		ItemInstance cloak = ItemPlay.Give("item_blink_cloak");
+		Hero.SelectedItem = cloak;
+		ArmorData data = (ArmorData)cloak.itemData;
+
+		data.UseItemAbility(Hero.armor, Hero.gameObject, Hero.gameObject);
+		Assert.Equal(0, Hero.armor.currentCharges);
+		Assert.Contains(Hero.buffs, b => b.buffData.refID == "buff_cloaked");
+	}
+
+	[Theory]
 	[InlineData("item_juice", 3, 1, 3)]      // stackable: one slot
 	[InlineData("item_wrench", 3, 3, 1)]     // one slot each
 	[InlineData("item_wrench", 4, 3, 1)]     // the fourth finds the inventory full

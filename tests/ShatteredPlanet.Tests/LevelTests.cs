@@ -11,6 +11,7 @@ public class LevelTests
 	static GamePlayer StartLevel(string dataDir = null, string mission = null)
 	{
 		GamePlayer p = Play.Start("loadscreen", 1, dataDir);
+		MissionSelectorManager.currentMissionInfo = null; // the mission the hub's Go button picked: here PlayerPrefs CurrentMissionIndex
 		PlayerPrefs.SetInt("FinishedTutorialMap", 1);
 		PlayerPrefs.SetInt("FinishedTutorial", 1);
 		if (mission != null) PlayerPrefs.SetString("CurrentMissionIndex", mission);
@@ -87,6 +88,8 @@ public class LevelTests
 		GamePlayer p = StartLevel();
 		MovingObject mover = Hero.GetComponent<MovingObject>();
 		MapCoordinate start = HeroAt;
+		GroundEffectManager effects = Map.GetComponent<GroundEffectManager>();
+		Assert.True(((Blight)effects.groundEffects[0]).isOrigin); // the blight starts where the hero lands
 		TileInstance target = Map.GetNeighbouringTiles(start).First(t => mover.CanEnterTile(t) && Map.GetEnemy(t.coordinates, false) == null);
 		NoErrors(Tap(p, target.coordinates));
 		p.Execute("wait 1");
@@ -157,7 +160,7 @@ public class LevelTests
 	[Fact]
 	public void TheTeleporterSavesTheHeroAndBuildsTheNextLevel()
 	{
-		GamePlayer p = StartLevel();
+		GamePlayer p = StartLevel(mission: "mission_rescue");
 		int depth = Hero.levelDepth;
 		MapInstance first = Map;
 		Map.teleporter.SendMessage("OnInteract", Hero.gameObject);
@@ -165,6 +168,7 @@ public class LevelTests
 		Assert.True(first == null);
 		Assert.Equal("levelscene", Application.loadedLevelName);
 		Assert.Equal(depth + 1, Hero.levelDepth);
+		Assert.True(GameObject.Find(Messages + "/Message Window") != null); // the mission's message for depth 1
 		Assert.Equal(1, PlayerPrefs.GetInt("teleportCounter"));
 	}
 

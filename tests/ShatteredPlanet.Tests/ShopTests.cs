@@ -17,7 +17,6 @@ public class ShopTests
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"),
 			"{\"ints\": {\"FinishedTutorial\": 1, \"FinishedTutorialMap\": 1" + prefs + "}}");
-		IAPShopHandler.purchasedPermanentItems.Clear();
 		UIRootManager.CoverUIOpen = false;
 		GamePlayer p = Play.Start(scene, 1, dir);
 		if (beforeFirstFrame != null) beforeFirstFrame();

@@ -23,6 +23,7 @@ public class SlipTests
 	static Level LoadLevel(int length, int heroX, params string[] enemies)
 	{
 		Engine.Reset();
+		UnityEngine.Random.seed = 1;
 		Directory.CreateDirectory(Application.persistentDataPath = NewDir());
 		UIRootManager.CoverUIOpen = false;
 		new GameObject("ResourceCache").AddComponent<ResourceCache>();

@@ -124,7 +124,7 @@ public class TutorialManagerLogic : MonoBehaviour
     private static bool AllTutorialsShown() {
         int incompleteTutorialCount = 0;
         foreach (TutorialMessage msg in instance.tutorialMessages) {
-            if (PlayerPrefs.GetInt(msg.refID) != 1) {
+            if (!msg.hasBeenShown) {
                 incompleteTutorialCount++;
             }
         }

@@ -292,9 +292,9 @@ public class EnemyInstance : BaseCharacterInstance
 		jsonString = jsonString + "aiState : " + ((int)aiState).ToString() + ", ";
 		jsonString += "buffs : [";
 		
-		for(int i = 0; i < currentBuffs.Count; ++i)
+		for(int i = 0; i < buffs.Count; ++i)
 		{
-			jsonString += currentBuffs[i].SerializeToString() + ", ";
+			jsonString += buffs[i].SerializeToString() + ", ";
 		}
 		jsonString = jsonString.TrimEnd(new char[]{',', ' '});
 		jsonString += "]";
@@ -320,7 +320,7 @@ public class EnemyInstance : BaseCharacterInstance
 		List<string> buffList = JSONHelper.ConvertStringToList(content["buffs"]);
 		foreach(string str in buffList)
 		{
-			enemy.currentBuffs.Add(BuffInstance.DeserializeFromString(str));
+			enemy.buffs.Add(BuffInstance.DeserializeFromString(str));
 		}
 		
 		return enemy;
