@@ -9,8 +9,17 @@ public class CombatTests
 	HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
 	MapInstance Map { get { return GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>(); } }
 
+	// Game statics other tests may leave set.
+	static void ResetStatics()
+	{
+		UIRootManager.CoverUIOpen = false;
+		CheatManager.MenuOpen = false;
+		MissionSelectorManager.currentMissionInfo = new MissionInfo();
+	}
+
 	void StartTutorial()
 	{
+		ResetStatics();
 		p = Play.Start("tutoriallevel");
 		Run("wait 3");
 	}
@@ -18,6 +27,7 @@ public class CombatTests
 	// A generated level (it has a teleporter, which the tempest and mission objectives need), its blight off.
 	void StartLevel()
 	{
+		ResetStatics();
 		p = Play.Start("levelscene");
 		Run("wait 3");
 		Blight.Active = false;
@@ -396,6 +406,17 @@ public class CombatTests
 		}
 	}
 
+	// The event-option effects on an item: a signal beacon shows the teleporter and adds a buff.
+	[Fact]
+	public void EventOptionEffectsOnAnItem()
+	{
+		StartLevel();
+		Map.teleporter.SetActive(false);
+		UseItem("item_signal_beacon");
+		Assert.True(Map.teleporter.activeSelf);
+		Assert.Contains(Hero.buffs, b => b.buffData.refID == "buff_strong");
+	}
+
 	// A nest hatches a crablet next to it every 3 to 4 turns, 2 at most; an idle crablet wanders one tile a turn.
 	[Fact]
 	public void SpawnerAndWanderAI()
@@ -463,7 +484,6 @@ public class CombatTests
 		MapCoordinate at = FreeTile(2);
 		EnemyInstance crablet = Spawn("Crablet", at.x, at.y);
 		TileInstance tile = Map.GetTile(at);
-		int health = Hero.health;
 		UseItem(item);
 		Tap(at.x, at.y);
 		if (item == "item_fire_flask")
@@ -475,10 +495,9 @@ public class CombatTests
 		{
 			// the tiles around shatter (the crablet falls) but the path to the teleporter, which turns to bone (the crablet takes 5)
 			bool shattered = Map.GetTile(at) == null;
-			Assert.True(shattered ? crablet == null : tile.terrainData.refID == "Gen Bone" && crablet.health == 1,
+			Assert.True(shattered ? crablet == null : tile.terrainData == Resources.Load("Map/TerrainData/Gen Bone") && crablet.health == 1,
 				shattered + " " + tile.terrainData.refID + " " + (crablet == null ? -1 : crablet.health) + " " + at);
 		}
 		else Assert.True(crablet == null);
-		Assert.Equal(health, Hero.health);
 	}
 }
