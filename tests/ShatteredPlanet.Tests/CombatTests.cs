@@ -106,6 +106,23 @@ public class CombatTests
 		Assert.Contains(Map.placeableObjects, o => o != null && o.GetComponent<ItemPlaceable>() != null && o.name.Contains("Drop"));
 	}
 
+	// Each kind of lethal damage plays its own death (burn, blight, poison or the plain one), then the enemy drops its loot and goes.
+	[Theory]
+	[InlineData(DamageType.Sharp)]
+	[InlineData(DamageType.Heat)]
+	[InlineData(DamageType.Chemical)]
+	[InlineData(DamageType.Blight)]
+	public void EnemyDeathByDamageType(DamageType type)
+	{
+		StartTutorial();
+		EnemyInstance crablet = Crablet;
+		crablet.SendMessage("TakeDamage", new AttackEvent(Hero.gameObject, 50, type));
+		Assert.Equal(EnemyAIState.Dead, crablet.aiState);
+		Run("wait 2");
+		Assert.True(crablet == null);
+		Assert.Contains(Map.placeableObjects, o => o != null && o.name.Contains("Drop"));
+	}
+
 	[Fact]
 	public void EnemyHitsBack_DamageNumbersAndHealthBar()
 	{

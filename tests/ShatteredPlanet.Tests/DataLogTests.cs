@@ -22,8 +22,11 @@ public class DataLogTests
 		DataLogManager.DiscoverWeapon("item_wrench");
 		Assert.Equal(crystals + 5, Hero.Crystal);   // once only
 
+		UISprite tabIcon = GameObject.Find(ItemPlay.Cam + "Data Log Panel/Data Log Button/Icon").GetComponent<UISprite>();
+		Assert.Equal("TabDatalogGlowIcon", tabIcon.spriteName);
 		ItemPlay.Send(p, ItemPlay.Cam + "Data Log Panel/Data Log Button");
 		Assert.True(UIRootManager.CoverUIOpen);
+		Assert.Equal("TabDatalogIcon", tabIcon.spriteName);
 		Assert.StartsWith("Entries: " + DataLogManager.countDiscoveredEntries() + " / " + DataLogManager.totalEntries, ItemPlay.Text(Log + "Progress Total"));
 		p.Execute("send \"" + Log + "\" TabClicked 4");
 		Transform grid = GameObject.Find(Log + "Data Log Window/Scroll Panel/Grid").transform;

@@ -105,6 +105,23 @@ public class EventTests
 	}
 
 	[Fact]
+	public void ASuccessfulPrayerChangesTheHerosStatusAndItsTitle()
+	{
+		GamePlayer p = ItemPlay.Start("levelscene");
+		Hero._fate = 10;
+		StartEvent(p, "event_shrine");
+		ItemPlay.Send(p, Win + "questionObject/Option1");
+		p.Execute("wait 4");
+		ItemPlay.Send(p, Win + "testObject/nextButton");
+		p.Execute("wait 1");
+
+		Assert.Equal("Devout", Hero.Status.statusData.statusName);
+		Assert.Equal(1, Hero.tempFate);
+		Assert.Equal(20, Hero.XP);
+		Assert.Equal("The Devout", ItemPlay.Text(ItemPlay.Cam + "Hero Info Panel/Status"));
+	}
+
+	[Fact]
 	public void AnEventCanSpawnAnEnemyWhereItsTriggerStood()
 	{
 		GamePlayer p = ItemPlay.Start("levelscene");
@@ -118,5 +135,25 @@ public class EventTests
 		EnemyInstance spawned = enemies.GetEnemy(where, false);
 		Assert.NotNull(spawned);
 		Assert.Equal("enemy_crablet", spawned.refID);
+	}
+
+	[Fact]
+	public void ABefriendedCreatureIsOfferedAsACompanionAndJoinsOnYes()
+	{
+		GamePlayer p = ItemPlay.Start("levelscene");
+		StartEvent(p, "event_glowbug");
+		ItemPlay.Send(p, Win + "questionObject/Option1");
+		p.Execute("wait");
+		ItemPlay.Send(p, Win + "resultsObject/OK");
+		p.Execute("wait 0.2");
+		Assert.Equal("Take Glowbug along as your companion?", ItemPlay.Text(ItemPlay.Cam + "Companion Panel/Label"));
+
+		int crystals = Hero.Crystal;
+		ItemPlay.Send(p, ItemPlay.Cam + "Companion Panel/Yes");
+		p.Execute("wait");
+		Assert.Equal("Glowbug", Hero.companion.enemyName);
+		Assert.True(Hero.companion.instance.GetComponent<EnemyInstance>().isFollower);
+		Assert.Null(GameObject.Find(ItemPlay.Cam + "Companion Panel"));
+		Assert.Equal(crystals + 5, Hero.Crystal);   // a new companion enters the data log
 	}
 }

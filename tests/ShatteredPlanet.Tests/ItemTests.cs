@@ -13,11 +13,17 @@ public static class ItemPlay
 		UIRootManager.CoverUIOpen = false;
 		GamePlayer p = Play.Start(scene);
 		p.Execute("wait 2");
+		ReadMessages(p);
+		return p;
+	}
+
+	// Zek's and the tutorial's messages hold the turns until read
+	public static void ReadMessages(GamePlayer p)
+	{
 		for (int i = 0; i < 10 && GameObject.Find(Cam + "Incoming Messages/Message Window") != null; i++)
 		{
 			p.Execute("send \"" + Cam + "Incoming Messages/Message Window/Next\" OnClick");
 		}
-		return p;
 	}
 
 	public static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
@@ -52,6 +58,7 @@ public static class ItemPlay
 
 	public static string Tap(GamePlayer p, GameObject target)
 	{
+		ReadMessages(p);
 		Vector3 pos = target.transform.position;
 		return p.Execute("tap " + pos.x + " " + pos.y);
 	}
@@ -224,6 +231,18 @@ public class ItemTests
 		int[] after = { Hero.Crystal, Hero.GekkoCredits, Hero.Scrap };
 		Assert.InRange(after[counter] - before[counter], min, max);
 		Assert.Empty(Hero.inventory);
+	}
+
+	[Fact]
+	public void APickedUpItemFliesIntoTheFirstFreeSlot()
+	{
+		GamePlayer p = ItemPlay.Start("levelscene");
+		ItemPlay.Tap(p, ItemPlay.Place("PlaceableObjects/PlaceableObject Prefabs/Level/Items/Juice").gameObject);
+		p.Execute("wait 3");
+		Assert.Equal("item_juice", Hero.inventory[0].itemData.refID);
+		UIInventoryItem slot = GameObject.Find(ItemPlay.Inv + "UIItemHandler/Grid/Inventory Item 0").GetComponent<UIInventoryItem>();
+		Assert.Same(Hero.inventory[0], slot.itemStack);
+		Assert.Empty(GameObject.Find(ItemPlay.Inv + "UIItemHandler").GetComponent<UIItemHandler>().itemsStillAnimating);
 	}
 
 	[Fact]

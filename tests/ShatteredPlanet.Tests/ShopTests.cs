@@ -97,6 +97,15 @@ public class ShopTests
 		Assert.Equal(inventoryFull, Has(vault.metaInventory, refID));
 	}
 
+	// The Gekko event's kiosk on the free hub tile (6;0), as the hub map would place it.
+	public static GameObject PlaceGekkoKiosk(GamePlayer p)
+	{
+		GameObject kiosk = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Shops/Gekko Shop"));
+		kiosk.GetComponent<LocatableObject>().location = new MapCoordinate(6, 0);
+		p.Execute("wait");
+		return kiosk;
+	}
+
 	[Fact]
 	public void GekkoShopRestocksForACreditAndGivesItsRewardOnceEveryCollectableIsFound()
 	{
@@ -109,9 +118,11 @@ public class ShopTests
 			hero.GekkoCredits = 5;
 			hero.inventory.Clear();
 			ShopPanelManager shop = Get<ShopPanelManager>("Gekko Shop Panel");
-			// What the event's kiosk does (ShopSpawner.OnInteract)
-			shop.SetupShop2(true, true);
-			p.Execute("send \"Gekko Shop Panel\" ShowShop");
+			PlaceGekkoKiosk(p);
+			p.Execute("send \"UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window/Next\" OnClick"); // the event's news
+			p.Execute("tap 384 -192");
+			p.Execute("wait 3");
+			Assert.True(shop.shopWindow.activeSelf);
 			Assert.Equal("CurrencyGekkos", shop.currencyIconNormal.spriteName);
 
 			p.Execute("send \"Gekko Shop Panel\" RestockItems");
@@ -123,7 +134,9 @@ public class ShopTests
 			Assert.False(Has(hero.inventory, "item_blink_cloak"));
 
 			DataLogManager.DiscoverGun("item_zapper");
-			shop.SetupShop2(true, true);
+			p.Execute("send \"Gekko Shop Panel\" CloseShopWindow");
+			p.Execute("tap 384 -192");
+			p.Execute("wait 2");
 			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
 			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
 			Assert.Single(hero.inventory.FindAll(i => i.itemData.refID == "item_blink_cloak"));

@@ -209,9 +209,6 @@ public class SlipTests
 		SceneLoader loader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
 		EventWindowsHandler windows = GameObject.Find("UI Root (2D)(Clone)/Camera/Event Panel").GetComponent<EventWindowsHandler>();
 		loader.Hero._wits = 10;
-		// Workaround: the UI Root's event labels have no UILocalize yet (the code sets its key)
-		foreach (UILabel label in new[] { windows.questionTitle, windows.questionText, windows.option1Label, windows.option2Label, windows.resultsTitle, windows.resultsDescription })
-			if (label.GetComponent<UILocalize>() == null) label.gameObject.AddComponent<UILocalize>();
 
 		// Wreckage: search (a wits check) finds scrap and a Juice
 		loader.EventHandler.StartEvent((EventData)Resources.Load("Events/event_wreckage"));

@@ -100,8 +100,9 @@ public class SocialTests
 		SceneLoader.gekkoEventEndDate = DateTime.Now.AddMinutes(-1);
 		try
 		{
-			ShopTests.Start("hubscene");
+			GamePlayer p = ShopTests.Start("hubscene");
 			Assert.Equal("no", SceneLoader.gekkoEventOn);
+			Assert.True(ShopTests.PlaceGekkoKiosk(p) == null); // its kiosk removes itself
 			Assert.Null(GameObject.Find(Messages));
 			Assert.Equal(0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
 		}
