@@ -1,25 +1,16 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Combat, enemies, companions, buffs and effects, played on the tutorial level (hero at (0;1), a crablet at (6;2)).
 public class CombatTests
 {
 	GamePlayer p;
-	HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
 	MapInstance Map { get { return GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>(); } }
-
-	// Game statics other tests may leave set.
-	static void ResetStatics()
-	{
-		UIRootManager.CoverUIOpen = false;
-		CheatManager.MenuOpen = false;
-		MissionSelectorManager.currentMissionInfo = new MissionInfo();
-	}
 
 	void StartTutorial()
 	{
-		ResetStatics();
 		p = Play.Start("tutoriallevel");
 		Run("wait 3");
 	}
@@ -27,7 +18,6 @@ public class CombatTests
 	// A generated level (it has a teleporter, which the tempest and mission objectives need), its blight off.
 	void StartLevel()
 	{
-		ResetStatics();
 		p = Play.Start("levelscene");
 		Run("wait 3");
 		Blight.Active = false;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The hub (hubscene): arriving, the cloning vats, ROSA the inventor, the survival kit, training, the mission
 // selector and the start-up windows, driven as the player does (taps on the map, the UI's messages).
@@ -20,7 +21,6 @@ public class HubTests
 	const string TapTraining = "tap 768 0";
 	const string TapTeleporter = "tap 192 -96";
 
-	static string NewDir() { return Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N")); }
 
 	// PlayerPrefs written before the game starts (the stand-in keeps them as PlayerPrefs.json).
 	static void Prefs(string dir, params string[] keys)
@@ -62,9 +62,6 @@ public class HubTests
 
 	static GamePlayer StartHub(string dir = null)
 	{
-		UIRootManager.CoverUIOpen = false;
-		IAPShopHandler.purchasedPermanentItems.Clear();
-		MissionSelectorManager.currentMissionInfo = new MissionInfo();
 		GamePlayer p = Play.Start("hubscene", 1, dir);
 		p.Execute("wait 2");
 		return p;
@@ -77,7 +74,6 @@ public class HubTests
 		p.Execute("wait 1");
 	}
 
-	static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
 	static MetaGameData Vault { get { return GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>(); } }
 	static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 

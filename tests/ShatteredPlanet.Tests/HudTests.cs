@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The HUD of the UI Root (2D) in the hub: the hero's listeners (health, scrap, crystal, level labels), the low-health pulse,
 // the stat tooltips and the Back key of UIRootManager, driven as the player does.
@@ -11,25 +12,12 @@ public class HudTests
 
 	static GamePlayer StartHub()
 	{
-		UIRootManager.CoverUIOpen = false;
 		GamePlayer p = Play.Start("hubscene");
 		p.Execute("wait 3");
 		return p;
 	}
 
-	static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
-
 	static string Text(string path) { return GameObject.Find(Cam + path).GetComponent<UILabel>().text; }
-
-	static string Log(Action action)
-	{
-		StringWriter w = new StringWriter();
-		TextWriter old = Console.Out;
-		Console.SetOut(w);
-		try { action(); }
-		finally { Console.SetOut(old); }
-		return w.ToString();
-	}
 
 	[Fact]
 	public void LabelsFollowTheHeroWhenItChanges()

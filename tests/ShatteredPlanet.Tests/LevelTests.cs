@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The levels: generation from the mission's theme, moves, pick-ups, locks, teleporter, mission end, death, save and the tutorial.
 public class LevelTests
@@ -22,7 +23,6 @@ public class LevelTests
 	const string UI = "UI Root (2D)(Clone)/Camera/";
 	const string Messages = UI + "Incoming Messages";
 
-	static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
 	static MapInstance Map { get { return GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>(); } }
 	static MapCoordinate HeroAt { get { return Hero.GetComponent<LocatableObject>().location; } }
 
@@ -175,7 +175,7 @@ public class LevelTests
 	[Fact]
 	public void LeavingAndStartingAgainContinuesTheSavedHero()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + System.Guid.NewGuid().ToString("N"));
+		string dir = NewDir();
 		GamePlayer p = StartLevel(dir);
 		ItemPlaceable scrap = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_scrap_small");
 		Seen(p, scrap).OnInteract(Hero.gameObject);

@@ -13,18 +13,17 @@ public class ShopTests
 	// Starts the scene in a fresh save folder with these PlayerPrefs ints already set, then runs its start-up.
 	public static GamePlayer Start(string scene, string prefs = "", Action beforeFirstFrame = null)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N"));
+		string dir = Play.NewDir();
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"),
 			"{\"ints\": {\"FinishedTutorial\": 1, \"FinishedTutorialMap\": 1" + prefs + "}}");
-		UIRootManager.CoverUIOpen = false;
 		GamePlayer p = Play.Start(scene, 1, dir);
 		if (beforeFirstFrame != null) beforeFirstFrame();
 		p.Execute("wait 3");
 		return p;
 	}
 
-	public static HeroInstance Hero() { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); }
+	public static HeroInstance Hero() { return Play.Hero; }
 
 	public static T Get<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
 

@@ -2,22 +2,13 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Google Play achievements and leaderboards through the sign-in stand-in, the death screen's screenshot and share,
 // the hub's start-up windows (gift, Gekko event, daily reward) on the code's offline path, and the cheat menu.
 public class SocialTests
 {
 	const string Messages = "UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window";
-
-	static string Log(Action action)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
-	}
 
 	// The long press on the debug corner (CheatMenuActivator): the button held down for 1.2 s.
 	static void OpenCheatMenu(GamePlayer p)
@@ -77,7 +68,7 @@ public class SocialTests
 	[Fact]
 	public void OfflineTheGlobalVarsSavedFromTheLastOnlineStartAreUsedForTheGift()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N"));
+		string dir = NewDir();
 		Directory.CreateDirectory(dir);
 		string vars = "{version : 2, healthChart : {h0 : 25}, strChart : {s0 : 20}, witsChart : {w0 : 20}, "
 			+ "GiftItemEvent : [giftID : gift_launch, title : Welcome, giftedItemRefID : item_grenade, description : Thanks, amount : 2]}";

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The title screen (TitleMenuManager), its settings window (SettingsPanelHandler) and the credits (CreditsScreenManager), driven as the player does.
 public class TitleScreenTests
@@ -9,20 +10,8 @@ public class TitleScreenTests
 	const string Settings = "UI Root (2D)/Settings Panel";
 	const string Window = "UI Root (2D)/Settings Panel/Settings Window";
 
-	// What the game logs (Debug.Log) while the action runs.
-	static string Log(Action action)
-	{
-		StringWriter w = new StringWriter();
-		TextWriter old = Console.Out;
-		Console.SetOut(w);
-		try { action(); }
-		finally { Console.SetOut(old); }
-		return w.ToString();
-	}
-
 	static GamePlayer Start(string scene = "titlescreen", string dataDir = null)
 	{
-		UIRootManager.CoverUIOpen = false;
 		return Play.Start(scene, 1, dataDir);
 	}
 
@@ -31,7 +20,6 @@ public class TitleScreenTests
 		return GameObject.Find(path).GetComponent<T>();
 	}
 
-	static string NewDir() { return Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N")); }
 
 	[Fact]
 	public void IntroFadesTheTitleInSlidesTheButtonsAndPlaysTheTitleMusic()
@@ -193,7 +181,6 @@ public class TitleScreenTests
 	[Fact]
 	public void RestorePurchasesInALevelRestoresNothingAndSaysItIsDone()
 	{
-		IAPShopHandler.purchasedPermanentItems.Clear();
 		GamePlayer p = Start("hubloadscreen");
 		p.Execute("wait 3");
 		string options = "UI Root (2D)(Clone)/Camera/Options Panel";
