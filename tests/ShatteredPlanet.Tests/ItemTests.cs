@@ -47,7 +47,7 @@ public static class ItemPlay
 	public static TileInstance Place(string prefab)
 	{
 		MapInstance map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
-		TileInstance tile = map.GetNeighbouringEmptyTiles(Hero.GetComponent<LocatableObject>().location, 1)[0];
+		TileInstance tile = map.GetNeighbouringEmptyTiles(Hero.GetComponent<LocatableObject>().location, 8).Find(t => !t.terrainData.isCrumbleTile); // no item targets a crumble tile
 		GameObject placed = (GameObject)Object.Instantiate(Resources.Load(prefab));
 		placed.transform.parent = tile.transform;
 		placed.transform.position = tile.transform.position;

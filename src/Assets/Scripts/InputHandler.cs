@@ -50,7 +50,7 @@ public class InputHandler : MonoBehaviour
 		if(selectedItem != null)
 		{
 			GameObject target = onHero ? heroInstance.gameObject : (enemy != null ? enemy.gameObject : tile.gameObject);
-			if(!selectedItem.itemData.IsValidTarget(target))
+			if(!selectedItem.itemData.IsValidTarget(target, selectedItem == heroInstance.weapon || selectedItem == heroInstance.armor))
 			{
 				heroInstance.SelectedItem = null;
 				return;

@@ -387,6 +387,25 @@ public class HeroInstance : BaseCharacterInstance
 	
 	/******************* Actions *************************/
 	
+	// The ability of the equipped weapon or armor (its button by the slot): used on the hero at once, else on the target tapped next
+	public void UseItemAbility(ItemInstance item)
+	{
+		SelectedItem = null;
+		selectedItem = item;
+		if(item.itemData.abilityTargetMask == ItemTargetOption.Self)
+		{
+			itemTarget = gameObject;
+			actionType = HeroActionType.UseItem;
+			turnHandler.AdvanceTurn();
+		}
+		else
+		{
+			UITargetSystem targets = GameObject.Find("TargetSystem").GetComponent<UITargetSystem>();
+			targets.hero = gameObject;
+			targets.AddTargetOverlay(item.itemData);
+		}
+	}
+	
 	public void SetMoveAction(MapCoordinate coord)
 	{
 		destination = coord.Clone();
@@ -591,7 +610,18 @@ public class HeroInstance : BaseCharacterInstance
 		{
 			AudioManager.TriggerEvent(item.itemData.sfxName, gameObject);
 		}
-		item.itemData.UseItem(item, target, gameObject);
+		if(item == weapon)
+		{
+			((WeaponData)item.itemData).UseItemAbility(item, target, gameObject);
+		}
+		else if(item == armor)
+		{
+			((ArmorData)item.itemData).UseItemAbility(item, target, gameObject);
+		}
+		else
+		{
+			item.itemData.UseItem(item, target, gameObject);
+		}
 		
 		if(item.itemData.isConsumable)
 		{

@@ -22,6 +22,9 @@ public class UIItemHandler : MonoBehaviour
 	
 	public GameObject armorSlotHighlight = null;
 	public GameObject weaponSlotHighlight = null;
+
+	public GameObject weaponAbility = null;
+	public GameObject armorAbility = null;
 	
 	public bool playingNewItemAnim = false;
 
@@ -33,6 +36,8 @@ public class UIItemHandler : MonoBehaviour
 			turnHandler = GameObject.FindGameObjectWithTag("Map").GetComponent<TurnHandler>();
 		
         hero.uiListeners.Add(this.gameObject);
+		weaponAbility.SendMessage("Init");
+		armorAbility.SendMessage("Init");
 
 		itemList = new List<UIInventoryItem>();
 		itemsStillAnimating = new List<int>();
@@ -68,6 +73,8 @@ public class UIItemHandler : MonoBehaviour
         {
             armorSlot.UpdateItem(hero.armor);
         }
+		UpdateAbilityButton(weaponAbility, hero.weapon);
+		UpdateAbilityButton(armorAbility, hero.armor);
         for (int i = 0; i < hero.inventory.Count; i++)
         {
             itemList[i].UpdateItem(hero.inventory[i]);
@@ -106,6 +113,8 @@ public class UIItemHandler : MonoBehaviour
 		{
 			armorSlot.transform.gameObject.SetActive(false);
 		}
+		UpdateAbilityButton(weaponAbility, hero.weapon);
+		UpdateAbilityButton(armorAbility, hero.armor);
 		
 		for(int i=0;i<itemList.Count;i++)
 		{	
@@ -135,6 +144,17 @@ public class UIItemHandler : MonoBehaviour
 		}
 		
 		RemoveHighlights();
+	}
+	
+	void UpdateAbilityButton(GameObject ability, ItemInstance item)
+	{
+		ability.SetActive(item.itemData != null && item.itemData.maxCharges > 0);
+		ability.SendMessage("UpdateAbility", item, SendMessageOptions.DontRequireReceiver);
+	}
+	
+	void UseAbility(GameObject ability)
+	{
+		hero.UseItemAbility(ability == weaponAbility ? hero.weapon : hero.armor);
 	}
 	
 	public void OnFXFinished(int index)
