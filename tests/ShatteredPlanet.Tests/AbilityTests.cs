@@ -32,7 +32,8 @@ public class AbilityTests
 		Assert.Equal("AbilityButtonDisabled", GameObject.Find(button + "/BackgroundSprite").GetComponent<UISprite>().spriteName);
 		Assert.Equal("15", ItemPlay.Text(button + "/Label"));
 
-		Hero.MaxHealth = Hero.Health = 999;    // the level's enemies may come meanwhile
+		Hero.MaxHealth = 999;    // the level's enemies may come meanwhile
+		Hero.Health = 999;
 		for (int turn = 0; turn < 15; turn++)
 		{
 			ItemPlay.Tap(p, Hero.gameObject);   // a turn in place
@@ -50,12 +51,9 @@ public class AbilityTests
 		ItemPlay.Send(p, Handler + "Weapon Slot/Ability");
 		Assert.Same(Hero.weapon, Hero.SelectedItem);
 		MapInstance map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
-		TileInstance tile = map.GetNeighbouringEmptyTiles(Hero.GetComponent<LocatableObject>().location, 1)[0];
-		string pre = "lock " + Hero.turnHandler.lockTurn + " proc " + Hero.turnHandler.turnStillProcessing + " cover " + UIRootManager.CoverUIOpen + " sel " + (Hero.SelectedItem != null) + " valid " + Hero.weapon.itemData.IsValidTarget(tile.gameObject, true) + " msg " + (GameObject.Find(ItemPlay.Cam + "Incoming Messages/Message Window") != null);
-		string o2 = Play.Log(() => System.Console.WriteLine(ItemPlay.Tap(p, tile.gameObject)));
-		pre += " after tap: sel " + (Hero.SelectedItem != null) + " act " + Hero.actionType + " lock " + Hero.turnHandler.lockTurn;
-		o2 += p.Execute("wait 2");
-		System.IO.File.AppendAllText("/tmp/ab4.log", pre + " hero " + Hero.GetComponent<LocatableObject>().location + " tile " + tile.coordinates + " charges " + Hero.weapon.currentCharges + "\n" + o2 + "\n====\n");
+		TileInstance tile = map.GetNeighbouringEmptyTiles(Hero.GetComponent<LocatableObject>().location, 4).Find(t => !t.terrainData.isCrumbleTile);
+		ItemPlay.Tap(p, tile.gameObject);
+		p.Execute("wait 2");
 		Assert.Equal(1, Hero.weapon.currentCharges);
 		Assert.NotNull(tile.groundEffect);
 		Assert.True(GameObject.Find(Handler + "Weapon Slot/Ability").collider.enabled);

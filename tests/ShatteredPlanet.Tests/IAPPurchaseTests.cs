@@ -22,7 +22,7 @@ public class IAPPurchaseTests
 	public void BuyingGrantsNothingWhileBillingAnswersNotPaid()
 	{
 		Engine.Reset();
-		IAPShopHandler.purchasedPermanentItems.Clear();
+		Play.FreshProcess();
 
 		IAPItemData doubler = new IAPItemData();
 		doubler.name = "iap_crystaldoubler";
