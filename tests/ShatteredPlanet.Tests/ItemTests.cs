@@ -124,7 +124,7 @@ public class ItemTests
 	[Fact]
 	public void UsingAPotionHealsTheHeroAndTakesOneFromTheStack()
 	{
-		GamePlayer p = ItemPlay.Start("levelscene");
+		GamePlayer p = ItemPlay.Start("tutoriallevel"); // no enemy next to the hero (a generated level may start one there)
 		ItemPlay.Give("item_juice", 2);
 		Hero.Health = 10;
 		OpenSlot(p, 0);
