@@ -50,6 +50,7 @@ public class EventTests
 		int crystals = Hero.Crystal;
 		ItemPlay.Send(p, Win + "resultsObject/OK");
 		p.Execute("wait 1");
+		ItemPlay.ReadMessages(p);   // an enemy come into sight may have its message up (it holds the turns)
 		Assert.Equal(EventState.NoEvent, Handler.state);
 		Assert.False(Hero.turnHandler.lockTurn);
 		Assert.Null(GameObject.Find(Win));

@@ -17,15 +17,14 @@ public class SlipTests
 		public GroundEffectManager ground;
 	}
 
-	static string NewDir() { return Path.Combine(Path.GetTempPath(), "sp-test-" + Guid.NewGuid().ToString("N")); }
 
 	// tiles (0;0)..(length-1;0); hero and enemies as "x" positions along the corridor.
 	static Level LoadLevel(int length, int heroX, params string[] enemies)
 	{
 		Engine.Reset();
 		UnityEngine.Random.seed = 1;
-		Directory.CreateDirectory(Application.persistentDataPath = NewDir());
-		UIRootManager.CoverUIOpen = false;
+		Directory.CreateDirectory(Application.persistentDataPath = Play.NewDir());
+		Play.FreshProcess();
 		new GameObject("ResourceCache").AddComponent<ResourceCache>();
 		GameObject loaderObject = new GameObject("SceneLoader");
 		loaderObject.tag = "SceneLoader";
