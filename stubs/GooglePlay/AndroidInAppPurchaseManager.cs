@@ -135,11 +135,12 @@ public class AndroidInAppPurchaseManager : Singletone<AndroidInAppPurchaseManage
 		dispatch(ON_PRODUCT_CONSUMED, result);
 	}
 
-	// For tests only: makes the item owned, so that buying it answers paid. Nothing in the game calls it.
-	public void TestMarkPurchased(string SKU)
+	// For tests only: makes the item owned, so that buying it answers paid. Nothing in the game calls it, and being
+	// static it is out of reach of SendMessage and so of every player command.
+	public static void TestMarkPurchased(string SKU)
 	{
-		if (!_inventory.IsProductPurchased(SKU))
-			_inventory.purchases.Add(new GooglePurchaseTemplate { SKU = SKU, orderId = "test." + SKU, developerPayload = "" });
+		if (!instance._inventory.IsProductPurchased(SKU))
+			instance._inventory.purchases.Add(new GooglePurchaseTemplate { SKU = SKU, orderId = "test." + SKU, developerPayload = "" });
 	}
 }
 

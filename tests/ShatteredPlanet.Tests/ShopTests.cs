@@ -173,7 +173,7 @@ public class ShopTests
 	{
 		GamePlayer p = Start("hubscene");
 		HeroInstance hero = Hero();
-		AndroidInAppPurchaseManager.instance.TestMarkPurchased(refID);
+		AndroidInAppPurchaseManager.TestMarkPurchased(refID);
 		p.Execute("send \"UI Root (2D)(Clone)\" ShowIAPShop");
 		GameObject.Find(IAPPanel).GetComponent<IAPShopHandler>().SelectTab(refID == "clone_scientist" ? 1 : 0);
 		StringWriter log = new StringWriter();
@@ -197,8 +197,8 @@ public class ShopTests
 	public void RestorePurchasesGivesBackOwnedPermanentProductsOnly()
 	{
 		GamePlayer p = Start("hubscene");
-		AndroidInAppPurchaseManager.instance.TestMarkPurchased("crystal_doubler");
-		AndroidInAppPurchaseManager.instance.TestMarkPurchased("crystals_small");
+		AndroidInAppPurchaseManager.TestMarkPurchased("crystal_doubler");
+		AndroidInAppPurchaseManager.TestMarkPurchased("crystals_small");
 		p.Execute("send \"UI Root (2D)(Clone)/Camera/Options Panel\" RestorePurchases");
 
 		Assert.Contains("crystal_doubler", IAPShopHandler.purchasedPermanentItems);

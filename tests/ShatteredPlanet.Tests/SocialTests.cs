@@ -44,7 +44,8 @@ public class SocialTests
 	[Fact]
 	public void DeathSubmitsTheScoresAndTheDeathScreenSharesAScreenshot()
 	{
-		GamePlayer p = ShopTests.Start("hubscene", ", \"UseSocialPlatform\": 1");
+		// The cheat menu's KILL: a development build, set by the test's own call
+		GamePlayer p = ShopTests.Start("hubscene", ", \"UseSocialPlatform\": 1", () => BuildInfo.isReleaseBuild = false);
 		ShopTests.Hero().Scrap = 75;
 		OpenCheatMenu(p);
 		p.Execute("gui KILL Player");
@@ -107,7 +108,7 @@ public class SocialTests
 	{
 		try
 		{
-			// As a release build's BuildSetting does on load
+			// The shipped scenes are release builds; the development build is the test's own call
 			GamePlayer p = ShopTests.Start("hubscene", "", () => BuildInfo.isReleaseBuild = releaseBuild);
 			HeroInstance hero = ShopTests.Hero();
 			MetaGameData vault = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
