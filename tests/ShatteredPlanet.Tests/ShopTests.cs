@@ -187,6 +187,7 @@ public class ShopTests
 		finally { Console.SetOut(console); }
 
 		Assert.Contains("Flurry: event \"IAP Purchase Completed\" Item RefID=" + refID, log.ToString());
+		Assert.DoesNotContain("Error", log.ToString()); // Mobile App Tracking's native library measures the purchase
 
 		Assert.Equal(crystals, hero.Crystal);
 		Assert.Equal(multiplier, hero.crystalStandardMultiplier);

@@ -39,6 +39,15 @@ public class TitleScreenTests
 	}
 
 	[Fact]
+	public void TitleStartsMobileAppTrackingThroughItsNativeLibrary()
+	{
+		GamePlayer p = Start();
+		string log = Log(() => p.Execute("wait"));
+		Assert.Contains("----- Triggering Install event -----", log);
+		Assert.DoesNotContain("Error", log);
+	}
+
+	[Fact]
 	public void EscapeClosesTheOpenSettingsWindowInsteadOfQuitting()
 	{
 		GamePlayer p = Start();
