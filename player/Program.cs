@@ -13,10 +13,11 @@ public static class Program
 		{
 			int n;
 			if (args[i] == "--data" && i + 1 < args.Length) dataDir = args[++i];
+			else if (args[i] == "--server" && i + 1 < args.Length) UnityEngine.Application.server = args[++i];
 			else if (args[i] == "--seed" && i + 1 < args.Length && int.TryParse(args[i + 1], out n)) { seed = n; i++; }
 			else if (args[i].StartsWith("--"))
 			{
-				Console.Error.WriteLine("usage: Player [--data DIR] [--seed N] [scene]");
+				Console.Error.WriteLine("usage: Player [--data DIR] [--seed N] [--server URL] [scene]");
 				return 2;
 			}
 			else scene = args[i];

@@ -17,7 +17,9 @@ namespace UnityEngine
 			get { return dataPath ?? Path.Combine(Path.GetTempPath(), "ShatteredPlanet"); }
 			set { dataPath = value; PlayerPrefs.ClearCache(); }
 		}
-		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		// The player's --server (e.g. http://127.0.0.1:8080): Ping and WWW go to that host; unset, no network.
+		public static string server;
+		public static NetworkReachability internetReachability { get { return server == null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		public static void LoadLevel(string name) { Engine.pendingLevel = name; Engine.pendingOperation = null; }
 		public static AsyncOperation LoadLevelAsync(string name)

@@ -85,18 +85,38 @@ namespace UnityEngine
 		}
 	}
 
+	// A GET of the url's path and query from Application.server (never the url's own host), finished when made.
 	public sealed class WWW
 	{
-		public WWW(string url) { Debug.Log("WWW " + url + ": no network"); }
+		static readonly System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+
+		public WWW(string url)
+		{
+			if (Application.server == null) { Debug.Log("WWW " + url + ": no network"); return; }
+			try
+			{
+				System.Net.Http.HttpResponseMessage answer = client.GetAsync(new Uri(new Uri(Application.server), new Uri(url).PathAndQuery)).Result;
+				text = answer.Content.ReadAsStringAsync().Result;
+				error = answer.IsSuccessStatusCode ? null : (int)answer.StatusCode + " " + answer.ReasonPhrase;
+			}
+			catch (AggregateException e) { error = e.InnerException.Message; }
+		}
 		public bool isDone { get { return true; } }
-		public string error { get { return "no network"; } }
-		public string text { get { return ""; } }
-		public string data { get { return ""; } }
+		public string error { get; private set; } = "no network";
+		public string text { get; private set; } = "";
+		public string data { get { return text; } }
 	}
 
+	// Answered when Application.server's host takes a connection (the address the code names is never contacted).
 	public sealed class Ping
 	{
-		public Ping(string address) { }
-		public bool isDone { get { return false; } }
+		public Ping(string address)
+		{
+			if (Application.server == null) return;
+			Uri host = new Uri(Application.server);
+			try { new System.Net.Sockets.TcpClient(host.Host, host.Port).Dispose(); isDone = true; }
+			catch (System.Net.Sockets.SocketException) { }
+		}
+		public bool isDone { get; private set; }
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 using static Play;
@@ -324,23 +326,42 @@ public class HubTests
 	}
 
 	[Fact]
+	public void OnlineTheDailyRewardIsOfferedOnTheFirstStartOfTheDayOnly()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		HttpListener server = GameServer.Start(port, Path.Combine(Engine.DataRoot, "Assets", "Resources", "globalvars.txt"));
+		try
+		{
+			string dir = NewDir();
+			HubTutorialDone(dir);
+			GamePlayer p = Play.Start("hubscene", 1, dir, "http://127.0.0.1:" + port);
+			p.Execute("wait 2");
+			string reward = Text(UI + "Daily Reward Panel/Crystal Label");
+			p.Execute("send \"" + UI + "Daily Reward Panel/Collect\" OnClick");
+			p.Execute("wait 1");
+			Assert.Equal(reward, "+" + Hero.Crystal);
+			PlayerPrefs.Save();	// as Unity does when the app quits
+
+			Play.Start("hubscene", 1, dir, "http://127.0.0.1:" + port).Execute("wait 2");
+			Assert.Null(GameObject.Find(UI + "Daily Reward Panel"));
+			Assert.NotNull(GameObject.Find(UI + "Level Up Panel/Level Up Windows"));
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
 	public void ARunningGekkoEventIsAnnouncedOnce()
 	{
 		string dir = NewDir();
 		HubTutorialDone(dir);
-		SceneLoader.gekkoEventOn = "gekko_spring";
-		SceneLoader.gekkoEventEndDate = DateTime.Now.AddDays(2);
-		try
-		{
-			GamePlayer p = StartHub(dir);
-			Assert.Equal("The Gekkos are in town! Collect Gekko credits and trade them at their shop.", Text(UI + "Incoming Messages/Message Window/Label"));
-			Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_messageShown"));
-			Assert.Null(GameObject.Find(UI + "Gift Window"));	// one start-up window at a time
-		}
-		finally
-		{
-			SceneLoader.gekkoEventOn = "no";
-		}
+		SaveGekkoEvent(dir, "gekko_spring", DateTime.Now.AddDays(2));
+		StartHub(dir);
+		Assert.Equal("The Gekkos are in town! Collect Gekko credits and trade them at their shop.", Text(UI + "Incoming Messages/Message Window/Label"));
+		Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_messageShown"));
+		Assert.Null(GameObject.Find(UI + "Gift Window"));	// one start-up window at a time
 	}
 
 	[Fact]

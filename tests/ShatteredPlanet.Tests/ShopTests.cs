@@ -96,52 +96,45 @@ public class ShopTests
 		Assert.Equal(inventoryFull, Has(vault.metaInventory, refID));
 	}
 
-	// The Gekko event's kiosk on the free hub tile (6;0), as the hub map would place it.
-	public static GameObject PlaceGekkoKiosk(GamePlayer p)
-	{
-		GameObject kiosk = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Shops/Gekko Shop"));
-		kiosk.GetComponent<LocatableObject>().location = new MapCoordinate(6, 0);
-		p.Execute("wait");
-		return kiosk;
-	}
-
 	[Fact]
 	public void GekkoShopRestocksForACreditAndGivesItsRewardOnceEveryCollectableIsFound()
 	{
-		SceneLoader.gekkoEventOn = "gekko_spring";
-		SceneLoader.gekkoEventEndDate = DateTime.Now.AddDays(3);
-		try
+		// The map's kiosk reads the event as it is placed, before the global vars of its own start: back from a level
+		GamePlayer p = Start("loadscreen", "", () =>
 		{
-			GamePlayer p = Start("hubscene");
-			HeroInstance hero = Hero();
-			hero.GekkoCredits = 5;
-			hero.inventory.Clear();
-			ShopPanelManager shop = Get<ShopPanelManager>("Gekko Shop Panel");
-			PlaceGekkoKiosk(p);
-			p.Execute("send \"UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window/Next\" OnClick"); // the event's news
-			p.Execute("tap 384 -192");
-			p.Execute("wait 3");
-			Assert.True(shop.shopWindow.activeSelf);
-			Assert.Equal("CurrencyGekkos", shop.currencyIconNormal.spriteName);
+			PlayerPrefs.SetString("CurrentMissionIndex", "mission_survival");
+			Play.SaveGekkoEvent(Application.persistentDataPath, "gekko_spring", DateTime.Now.AddDays(3));
+		});
+		p.Execute("send \"Hero(Clone)\" Die Normal");
+		p.Execute("wait 3");
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Death Panel\" EndLevel");
+		p.Execute("wait 3");
+		HeroInstance hero = Hero();
+		hero.GekkoCredits = 5;
+		hero.inventory.Clear();
+		ShopPanelManager shop = Get<ShopPanelManager>("Gekko Shop Panel");
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window/Next\" OnClick"); // the event's news
+		p.Execute("tap 384 -192");
+		p.Execute("wait 3");
+		Assert.True(shop.shopWindow.activeSelf);
+		Assert.Equal("CurrencyGekkos", shop.currencyIconNormal.spriteName);
 
-			p.Execute("send \"Gekko Shop Panel\" RestockItems");
-			Assert.Equal(4, hero.GekkoCredits);
-			Assert.NotNull(shop.normalItem.itemData);
+		p.Execute("send \"Gekko Shop Panel\" RestockItems");
+		Assert.Equal(4, hero.GekkoCredits);
+		Assert.NotNull(shop.normalItem.itemData);
 
-			// The Zapper is still to find: no reward
-			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
-			Assert.False(Has(hero.inventory, "item_blink_cloak"));
+		// The Zapper is still to find: no reward
+		p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+		Assert.False(Has(hero.inventory, "item_blink_cloak"));
 
-			DataLogManager.DiscoverGun("item_zapper");
-			p.Execute("send \"Gekko Shop Panel\" CloseShopWindow");
-			p.Execute("tap 384 -192");
-			p.Execute("wait 2");
-			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
-			p.Execute("send \"Gekko Shop Panel\" ClaimReward");
-			Assert.Single(hero.inventory.FindAll(i => i.itemData.refID == "item_blink_cloak"));
-			Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_claimed"));
-		}
-		finally { SceneLoader.gekkoEventOn = "no"; }
+		DataLogManager.DiscoverGun("item_zapper");
+		p.Execute("send \"Gekko Shop Panel\" CloseShopWindow");
+		p.Execute("tap 384 -192");
+		p.Execute("wait 2");
+		p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+		p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+		Assert.Single(hero.inventory.FindAll(i => i.itemData.refID == "item_blink_cloak"));
+		Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_claimed"));
 	}
 
 	[Fact]

@@ -88,17 +88,11 @@ public class SocialTests
 	[Fact]
 	public void AGekkoEventPastItsEndDateIsOffAndNotAnnounced()
 	{
-		SceneLoader.gekkoEventOn = "gekko_spring";
-		SceneLoader.gekkoEventEndDate = DateTime.Now.AddMinutes(-1);
-		try
-		{
-			GamePlayer p = ShopTests.Start("hubscene");
-			Assert.Equal("no", SceneLoader.gekkoEventOn);
-			Assert.True(ShopTests.PlaceGekkoKiosk(p) == null); // its kiosk removes itself
-			Assert.Null(GameObject.Find(Messages));
-			Assert.Equal(0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
-		}
-		finally { SceneLoader.gekkoEventOn = "no"; }
+		ShopTests.Start("hubscene", "", () => SaveGekkoEvent(Application.persistentDataPath, "gekko_spring", DateTime.Now.AddMinutes(-1)));
+		Assert.Equal("no", SceneLoader.gekkoEventOn);
+		Assert.Null(GameObject.Find("Gekko Shop(Clone)")); // the map's kiosk removes itself
+		Assert.Null(GameObject.Find(Messages));
+		Assert.Equal(0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
 	}
 
 	[Theory]

@@ -10,10 +10,11 @@ using Xunit;
 // Starts the game as the player does, in a fresh save folder, and drives it with the player's commands.
 public static class Play
 {
-	public static GamePlayer Start(string scene, int seed = 1, string dataDir = null)
+	public static GamePlayer Start(string scene, int seed = 1, string dataDir = null, string server = null)
 	{
 		if (dataDir == null) dataDir = NewDir();
 		FreshProcess();
+		Application.server = server;                   // the player's --server
 		return new GamePlayer(dataDir, seed, scene);
 	}
 
@@ -31,6 +32,15 @@ public static class Play
 		return log.ToString();
 	}
 
+	// The global vars the last online start saved (globalvars.sav, which an offline start reads): the shipped ones with a Gekko event.
+	public static void SaveGekkoEvent(string dir, string gekkoEvent, DateTime end)
+	{
+		string vars = File.ReadAllText(Path.Combine(Engine.DataRoot, "Assets", "Resources", "globalvars.txt"));
+		vars = vars.Replace("gekkoEventOn : no", "gekkoEventOn : " + gekkoEvent + ", gekkoEventEndDate : " + end.ToString("s"));
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "globalvars.sav"), StringCipher.Encrypt(vars, "SAVE_CIPHER_KEY_PLACEHOLDER"));
+	}
+
 	// The hero of the loaded scene.
 	public static HeroInstance Hero { get { return GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>(); } }
 
@@ -44,7 +54,8 @@ public static class Play
 		Blight.Active = true;                          // a blight freeze potion turns it off
 		MissionSelectorManager.currentMissionInfo = new MissionInfo(); // the hub's Go button picks it
 		SceneLoader.currentSpecialEvent = "None";      // read from the global data file
-		// (SceneLoader.gekkoEventOn comes from Halfbrick's server: the tests that set it before the start put it back themselves)
+		SceneLoader.gekkoEventOn = "no";               // read from the global data file too
+		SceneLoader.gekkoEventEndDate = DateTime.Now;
 		SceneLoader.giftItemInfo = new GiftInfo();
 		IAPShopHandler.purchasedPermanentItems = new List<string>(); // paid IAP items
 		IAPShopHandler.languageChanged = false;

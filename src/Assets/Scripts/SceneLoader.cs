@@ -657,6 +657,8 @@ public class SceneLoader : MonoBehaviour {
         {
             currentSpecialEvent = elements["CurrentSpecialEvent"];
         }
+        if (elements.ContainsKey("gekkoEventOn")) gekkoEventOn = elements["gekkoEventOn"];
+        if (elements.ContainsKey("gekkoEventEndDate")) gekkoEventEndDate = DateTime.Parse(elements["gekkoEventEndDate"]);
 		
 		if(heroInstance.HUBMap)
 		{
