@@ -27,9 +27,10 @@ public class GooglePlayConnection : Singletone<GooglePlayConnection>
 		return state == GPConnectionState.STATE_CONNECTED;
 	}
 
+	// Already connected, the sign-in answers at once with its success (as Google Play's GameHelper does).
 	public void connect()
 	{
-		if (connectionState == GPConnectionState.STATE_CONNECTED || connectionState == GPConnectionState.STATE_CONNECTING)
+		if (connectionState == GPConnectionState.STATE_CONNECTING)
 			return;
 		connectionState = GPConnectionState.STATE_CONNECTING;
 		Debug.Log("Google Play: connected (local)");

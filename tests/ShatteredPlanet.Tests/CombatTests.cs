@@ -378,7 +378,7 @@ public class CombatTests
 				break;
 			case "item_stasis_field": Assert.False(Blight.Active); break;
 			case "item_blink_juice": Assert.Equal(new MapCoordinate(4, 1), Hero.GetComponent<LocatableObject>().location); break;
-			case "item_supply_capsule": Assert.NotEmpty(Hero.inventory); break;
+			case "item_supply_capsule": Assert.NotEmpty(Hero.inventory); Assert.DoesNotContain(Hero.inventory, i => i.itemData is CurrencyData); break;
 			case "item_radar_chip": Assert.True(GameObject.Find("UI Root (2D)(Clone)/Camera/Anchor (Center)/Radar").GetComponent<Radar>().pointer.activeSelf); break;
 		}
 		for (int i = 0; i < turns; i++) Tap(1, i % 2 == 0 ? 2 : 0);

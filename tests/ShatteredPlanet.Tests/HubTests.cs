@@ -161,6 +161,7 @@ public class HubTests
 		p.Execute("send \"" + Vat + "Carousel\" MoveRight");
 		p.Execute("wait 1");
 		Assert.Null(GameObject.Find(Vat + "Go Button"));
+		Assert.Equal("Unlock", Text(Vat + "Unlock Button/Label"));
 
 		p.Execute("send \"" + Vat + "Unlock Button\" OnClick");
 		Assert.Null(GameObject.Find("CloneVatUI(Clone)"));
@@ -272,6 +273,17 @@ public class HubTests
 		Assert.Equal(expected, new[] { hero._strength, hero._wits, hero.maxHealth, 100 - hero.Scrap });
 		Assert.Equal(2, hero.level);
 		Assert.Contains("level : 2", ReadSave(SceneLoader.globalDataFileName));
+	}
+
+	// A training button the scrap can't pay for greys out: its own collider goes off, not the window's.
+	[Fact]
+	public void TrainingGreysOutOnlyTheButtonsTheScrapCannotPay()
+	{
+		GamePlayer p = StartHub();
+		Hero.Scrap = 45;
+		p.Execute("send \"" + UI + "Level Up Panel\" ShowLevelUpWindow");
+		Assert.True(GameObject.Find(UI + "Level Up Panel/Level Up Windows/Strength Button").collider.enabled);
+		Assert.False(GameObject.Find(UI + "Level Up Panel/Level Up Windows/Health Button").collider.enabled);
 	}
 
 	[Fact]

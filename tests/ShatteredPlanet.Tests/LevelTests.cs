@@ -231,6 +231,7 @@ public class LevelTests
 		SceneLoader sceneLoader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
 		Assert.Equal(3, sceneLoader.FinalLevel);
 		Hero.levelDepth = sceneLoader.FinalLevel;
+		Map.teleporter.GetComponent<TeleportLogic>().isFinalTeleporter = true;	// as the map generator makes it on the last level
 		Map.teleporter.SendMessage("OnInteract", Hero.gameObject);
 		NoErrors(p.Execute("wait 6"));
 		Assert.Equal(0, Hero.levelDepth);
@@ -243,6 +244,7 @@ public class LevelTests
 		}
 		Assert.Equal(1, PlayerPrefs.GetInt("mission_rescue_missionComplete"));
 		Assert.Equal("creditsscreen", Application.loadedLevelName);
+		Assert.Equal(0, PlayerPrefs.GetInt("GamePlaySave"));	// Play goes to the hub, not back into the finished run
 	}
 
 	[Fact]
@@ -257,6 +259,19 @@ public class LevelTests
 		p.Execute("send \"" + UI + "Death Panel\" EndLevel");
 		p.Execute("wait 2");
 		Assert.Equal("hubscene", Application.loadedLevelName);
+	}
+
+	// A hero who dies as he steps onto the teleporter is not saved again by the teleport.
+	[Fact]
+	public void AHeroDeadOnTheTeleporterStaysDead()
+	{
+		GamePlayer p = StartLevel();
+		Map.teleporter.SendMessage("OnInteract", Hero.gameObject);
+		for (int i = 0; i < 60 && PlayerPrefs.GetInt("teleportCounter") == 0; i++) p.Execute("wait");	// he steps on: the teleport starts
+		Hero.Die(DeathType.Normal);
+		NoErrors(p.Execute("wait 4"));
+		Assert.Equal(0, PlayerPrefs.GetInt("GamePlaySave"));
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, HeroInstance.heroSaveFileName)));
 	}
 
 	[Fact]

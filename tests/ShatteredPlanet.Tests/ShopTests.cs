@@ -94,6 +94,9 @@ public class ShopTests
 		Assert.Equal(50 - cost, hero.Crystal);
 		Assert.Equal(!inventoryFull, Has(hero.inventory, refID));
 		Assert.Equal(inventoryFull, Has(vault.metaInventory, refID));
+
+		Play.Start("hubscene", 1, Application.persistentDataPath).Execute("wait 3");	// the next start keeps what was bought
+		Assert.True(Has(inventoryFull ? GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>().metaInventory : Hero().inventory, refID));
 	}
 
 	// The Gekko event's kiosk on the free hub tile (6;0), as the hub map would place it.

@@ -194,6 +194,18 @@ public class TitleScreenTests
 		Assert.Equal("Your purchases have been restored.", Get<UILabel>("UI Root (2D)(Clone)/Camera/IAPShopPanel/Message Window/Label").text);
 	}
 
+	// The hub's settings window shows one of its sign-in and sign-out buttons (here signed out: sign in).
+	[Fact]
+	public void HubSettingsShowSignInOrSignOutNotBoth()
+	{
+		GamePlayer p = Start("hubscene");
+		p.Execute("wait 3");
+		string social = "UI Root (2D)(Clone)/Camera/Options Panel/Settings Window/Social Platform";
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Options Panel/Settings Button\" OnClick");
+		Assert.NotNull(GameObject.Find(social + "/Google Plus"));
+		Assert.Null(GameObject.Find(social + "/Sign Out"));
+	}
+
 	[Fact]
 	public void TitleSignInButtonSignsOutAndBackIn()
 	{
@@ -283,6 +295,8 @@ public class TitleScreenTests
 		p.Execute("send \"UI Root (2D)/Credits Window/Back Button\" OnClick");
 		p.Execute("wait 1");
 		Assert.Equal("titlescreen", Application.loadedLevelName);
+		p.Execute("wait 2");
+		Assert.NotNull(GameObject.Find("UI Root (2D)/Sign Out Button"));	// still signed in
 	}
 
 	[Theory]

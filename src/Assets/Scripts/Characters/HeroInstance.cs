@@ -993,6 +993,10 @@ public class HeroInstance : BaseCharacterInstance
 	
 	public void FinishLevel(string scene)
 	{
+		if(isDead)
+		{
+			return; // the obituary leads back to the hub
+		}
 		SceneLoader sceneLoader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
 		if(!HUBMap)
 		{
@@ -1001,6 +1005,15 @@ public class HeroInstance : BaseCharacterInstance
 		sceneLoader.nextLevelName = scene;
 		Save();
 		sceneLoader.FinishLevel();
+	}
+	
+	// Past the final teleporter the run is over, whatever saved the hero since: Play goes to the hub
+	void OnDestroy()
+	{
+		if(PlayerPrefs.GetInt("JustFinishedGame") == 1)
+		{
+			PlayerPrefs.SetInt("GamePlaySave", 0);
+		}
 	}
 	
 	public IEnumerator UseTeleporter(string scene)

@@ -677,6 +677,7 @@ public class ShopPanelManager : MonoBehaviour {
                             item.turnsTilCharge = normalItem.turnsTilCharge;
                             metaGameData.metaInventory.Insert(0, item);
                         }
+                        metaGameData.SaveMetaInventory();
                 }
 
                 if(DataLogManager.ItemDiscovered(normalItem.itemData.refID))
@@ -873,6 +874,7 @@ public class ShopPanelManager : MonoBehaviour {
                             item.turnsTilCharge = mysteryItem.turnsTilCharge;
                             metaGameData.metaInventory.Insert(0, item);
                         }
+                        metaGameData.SaveMetaInventory();
                 }
                 
                 if(DataLogManager.ItemDiscovered(mysteryItem.itemData.refID))
