@@ -480,6 +480,20 @@ public class CombatTests
 		finally { MissionSelectorManager.currentMissionInfo = new MissionInfo(); }
 	}
 
+	// The Zapper shot at a crablet: the bullet flies to it and the shot hits (2 damage) and spends a charge.
+	[Fact]
+	public void AGunShotHitsTheEnemy()
+	{
+		StartTutorial();
+		MapCoordinate at = FreeTile(2);
+		EnemyInstance crablet = Spawn("Crablet", at.x, at.y);
+		UseItem("item_zapper");
+		string log = Log(() => Tap(at.x, at.y));
+		Assert.DoesNotContain("Error", log);
+		Assert.Equal(4, crablet.health);
+		Assert.Equal(2, Hero.inventory[0].currentCharges);
+	}
+
 	// Thrown at a crablet: a grenade blows it up (fire death), a tempest shatters the ground around it, a fire flask sets its tile alight.
 	[Theory]
 	[InlineData("item_grenade")]

@@ -28,7 +28,7 @@ public class DataLogTests
 		Assert.True(UIRootManager.CoverUIOpen);
 		Assert.Equal("TabDatalogIcon", tabIcon.spriteName);
 		Assert.StartsWith("Entries: " + DataLogManager.countDiscoveredEntries() + " / " + DataLogManager.totalEntries, ItemPlay.Text(Log + "Progress Total"));
-		p.Execute("send \"" + Log + "\" TabClicked 4");
+		ItemPlay.Send(p, Log + "Data Log Window/Tab4");
 		Transform grid = GameObject.Find(Log + "Data Log Window/Scroll Panel/Grid").transform;
 		Assert.Equal(DataLogManager.weaponsList.Count, grid.childCount);
 

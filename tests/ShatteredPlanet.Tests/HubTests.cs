@@ -225,7 +225,7 @@ public class HubTests
 		string kit = UI + "HUB Survival Kit Panel";
 		Assert.Equal(3, GameObject.Find(kit).GetComponent<HUBSurvivalKitUIManager>().itemList.Count);
 
-		p.Execute("send \"" + kit + "\" ShowTab 3");	// consumables
+		p.Execute("send \"" + kit + "/Survival Kit Window/Tab3\" OnClick");	// consumables
 		List<UIInventoryItem> shown = GameObject.Find(kit).GetComponent<HUBSurvivalKitUIManager>().itemList;
 		Assert.Equal(new[] { "item_juice" }, shown.ConvertAll(i => i.itemStack.itemData.refID));
 

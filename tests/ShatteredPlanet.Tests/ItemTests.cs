@@ -202,6 +202,22 @@ public class ItemTests
 		Assert.Equal("item_zapper", dropped.GetComponent<ItemPlaceable>().item.itemData.refID);
 	}
 
+	// Opened by the hero, a loot chest goes and leaves its loot on the tiles next to it
+	[Fact]
+	public void ALootChestLeavesItsLootNextToIt()
+	{
+		GamePlayer p = ItemPlay.Start("tutoriallevel");
+		TileInstance chest = ItemPlay.Place("PlaceableObjects/PlaceableObject Prefabs/Level/Loot Chest");
+		ItemPlay.Tap(p, chest.gameObject);
+		p.Execute("wait 1");
+
+		Assert.Null(chest.placeableObjectInstance);
+		MapInstance map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
+		var loot = map.placeableObjects.FindAll(o => o != null && o.name == "Item Drop(Clone)");
+		Assert.NotEmpty(loot);
+		Assert.All(loot, o => Assert.Contains(map.GetNeighbouringTiles(chest.coordinates), t => t.placeableObjectInstance == o));
+	}
+
 	[Fact]
 	public void InTheHubAnItemIsPutBackIntoTheVaultAndSaved()
 	{

@@ -24,6 +24,7 @@ public class LootPlaceable : MonoBehaviour {
             foreach(ItemInstance item in items) {
                 GameObject placeable = Instantiate(itemPlaceablePrefab) as GameObject;
                 placeable.GetComponent<ItemPlaceable>().item = item;
+                placeable.GetComponent<LocatableObject>().location = neighbours[0].coordinates;
                 placeable.transform.parent = neighbours[0].transform; 
                 placeable.transform.localPosition = Vector3.zero; 
                 neighbours.RemoveAt(0); 
