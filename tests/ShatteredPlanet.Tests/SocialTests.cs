@@ -103,7 +103,7 @@ public class SocialTests
 		try
 		{
 			// The shipped scenes are release builds; the development build is the test's own call
-			GamePlayer p = ShopTests.Start("hubscene", "", () => BuildInfo.isReleaseBuild = releaseBuild);
+			GamePlayer p = ShopTests.Start("hubscene", "", releaseBuild ? null : (Action)(() => BuildInfo.isReleaseBuild = false));
 			HeroInstance hero = ShopTests.Hero();
 			MetaGameData vault = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
 			int scrap = hero.Scrap, crystals = hero.Crystal, gekkos = hero.GekkoCredits, stored = vault.metaInventory.Count;
