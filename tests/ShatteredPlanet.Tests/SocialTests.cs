@@ -95,6 +95,15 @@ public class SocialTests
 		Assert.Equal(0, PlayerPrefs.GetInt("gekko_spring_messageShown"));
 	}
 
+	[Fact]
+	public void DuringValentinesTheCrystalShopShowsItsHeartsAndTheGekkoKioskStillLeaves()
+	{
+		// the event an earlier start of the run read from the global vars
+		ShopTests.Start("hubscene", "", () => SceneLoader.currentSpecialEvent = "vday");
+		Assert.True(GameObject.Find("Crystal Shop(Clone)").transform.Find("Hearts").gameObject.activeSelf);
+		Assert.Null(GameObject.Find("Gekko Shop(Clone)"));	// no Gekko event
+	}
+
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
