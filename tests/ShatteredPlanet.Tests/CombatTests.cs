@@ -113,6 +113,53 @@ public class CombatTests
 		Assert.Contains(Map.placeableObjects, o => o != null && o.name.Contains("Drop"));
 	}
 
+	// A burn, blight or poison death clip lasting half a second: the enemy stays until it has played.
+	[Theory]
+	[InlineData(DamageType.Heat, "DeathFire")]
+	[InlineData(DamageType.Blight, "DeathBlight")]
+	[InlineData(DamageType.Chemical, "DeathPoison")]
+	public void EnemyDeathAnimationPlaysToItsEnd(DamageType type, string clip)
+	{
+		StartTutorial();
+		EnemyInstance crablet = Crablet;
+		AnimationClip death = ((GameObject)Resources.Load("Animations/Deaths/" + clip)).animation.clip;
+		death.length = 0.5f;
+		try
+		{
+			crablet.SendMessage("TakeDamage", new AttackEvent(Hero.gameObject, 50, type));
+			p.Execute("wait 0.2");
+			Assert.True(crablet != null);
+			p.Execute("wait 0.5");
+			Assert.True(crablet == null);
+		}
+		finally { death.length = 0f; }
+	}
+
+	// A crablet saved deep in a survival run comes back as it was saved (its attack and defense already scaled, its
+	// health above the prefab's) and, saved aggroed, attacks on its next turn.
+	[Fact]
+	public void SavedEnemyComesBackAsItWasSaved()
+	{
+		StartTutorial();
+		GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().missionInfo.missionType = MissionType.Survival;
+		Hero.levelDepth = 20;
+		string saved = "{location : (1;1), refID : enemy_crablet, currentHealth : 10, attack : 7, defense : 6, aiState : 1, buffs : []}";
+		EnemyInstance crablet = EnemyInstance.DeserializeFromString(saved);
+		Map.enemyHandler.AddEnemy(crablet);
+		p.Execute("wait");
+
+		Assert.Equal(11, crablet.maxHealth);
+		Assert.Equal(10, crablet.health);
+		Assert.Equal(7, crablet.attack);
+		Assert.Equal(6, crablet.defense);
+
+		crablet.enemySpecialAttacks.Clear();
+		int health = Hero.health;
+		crablet.StartCoroutine(crablet.TakeTurn());
+		p.Execute("wait 2");
+		Assert.True(Hero.health < health);
+	}
+
 	[Fact]
 	public void EnemyHitsBack_DamageNumbersAndHealthBar()
 	{
@@ -387,6 +434,19 @@ public class CombatTests
 		Assert.Equal(ObstacleType.none, Hero.obstacleBreakMask);
 		Assert.Equal("RenegadeAnimation", anim.HeroAnimationPrefab.name);
 		Assert.True(Blight.Active);
+	}
+
+	// An achievement reported a part at a time steps on by its part, unlocked only when complete.
+	[Fact]
+	public void ReportAchievementReportsItsProgressPerReport()
+	{
+		StartTutorial();
+		GooglePlayConnection.instance.connect();
+		ReportAchievement report = (ReportAchievement)Object.Instantiate(Resources.Load("Effects/ReportAchievement"));
+		report.progressPerReport = 25;
+		report.OnEffectApplied(Hero.gameObject, null);
+		Assert.Equal(25, Singletone<GooglePlayManager>.instance.achievementSteps[report.achievementName]);
+		Assert.DoesNotContain(report.achievementName, Singletone<GooglePlayManager>.instance.unlockedAchievements);
 	}
 
 	// An event's spawn effect puts a crablet next to the hero; an egg hatches a companion, which the panel offers.

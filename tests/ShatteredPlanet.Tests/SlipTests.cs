@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Tests of the mended slips of issue 13, grouped by the job each one belongs to.
+// Tests of the mended slips of issues 13 and 27, grouped by the job each one belongs to.
 // A "level" here is loaded the way the game loads a saved map (MapInstance/EnemyHandler.DeserializeFromString over the game's
 // prefabs), on a straight corridor of Dirt tiles, and wired as SceneLoader.Init wires it.
 public class SlipTests
@@ -76,6 +76,78 @@ public class SlipTests
 		Assert.Same(jumper, l.map.GetTile(new MapCoordinate(2, 0)).characterOnTile);
 		Assert.NotSame(jumper, l.map.GetTile(new MapCoordinate(3, 0)).characterOnTile);
 		Assert.Equal(new MapCoordinate(3, 0), blocker.GetComponent<LocatableObject>().location);
+	}
+
+	// ---- a placeable's death by fire (PlaceableObjectInstance.DeathFire) ----
+
+	// A burn clip lasting half a second: the placeable stays until it has played.
+	[Fact]
+	public void PlaceableBurnsForItsWholeAnimation()
+	{
+		Level l = LoadLevel(3, 0);
+		GameObject drop = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Level/Items/Item Drop"));
+		drop.GetComponent<LocatableObject>().location = new MapCoordinate(2, 0);
+		PlaceableObjectInstance placeable = drop.GetComponent<PlaceableObjectInstance>();
+		GameObject burn = (GameObject)Resources.Load("Animations/Deaths/DeathFire");
+		placeable.deathFirePrefab = burn;
+		burn.animation.clip.length = 0.5f;
+		try
+		{
+			Run(2);
+			placeable.StartCoroutine("DeathFire");
+			Run(6);
+			Assert.True(drop != null);
+			Run(15);
+			Assert.True(drop == null);
+		}
+		finally { burn.animation.clip.length = 0f; }
+	}
+
+	// ---- spawner AI (IdleSpawnEnemy: a nest spawns crablets on free tiles) ----
+
+	[Fact]
+	public void NestWithNoFreeTileSkipsItsSpawn()
+	{
+		Level l = LoadLevel(2, 1, "{location : (0;0), refID : enemy_crablet_nest, currentHealth : 20, attack : 0, defense : 5, aiState : 0, buffs : []}");
+		EnemyInstance nest = l.enemies.enemies[0];
+		nest.currentTurn = nest.turnsTillSpawn;
+		string log = Play.Log(() =>
+		{
+			nest.StartCoroutine(nest.idleBehaviour.ProcessAI(nest));
+			Run(2);
+		});
+		Assert.DoesNotContain("Exception", log);
+		Assert.Empty(nest.spawnList);
+		Assert.Equal(0, nest.currentTurn);
+	}
+
+	// ---- effects on a creature: stealth that ticks, a root on the root-immune ----
+
+	// A cloak that reapplies every turn gives its stealth once, and takes it back when it runs out.
+	[Fact]
+	public void StealthTickingEveryTurnIsTakenBackOnExpiry()
+	{
+		Level l = LoadLevel(3, 0);
+		BuffData cloaked = (BuffData)UnityEngine.Object.Instantiate(Resources.Load("Buffs/Cloaked"));
+		cloaked.reapplyEffectEveryTick = true;
+		l.hero.SendMessage("AddBuff", new BuffInstance(cloaked, l.hero.gameObject, null));
+		l.hero.SendMessage("EndTurn");
+		Assert.Equal(3, l.hero.stealth);
+		for (int i = 0; i < cloaked.duration && l.hero.buffs.Count > 0; i++) l.hero.SendMessage("EndTurn");
+
+		Assert.Empty(l.hero.buffs);
+		Assert.Equal(0, l.hero.stealth);
+		Assert.Empty(l.hero.stealthTable);
+	}
+
+	[Fact]
+	public void RootImmuneEnemyIsNotRooted()
+	{
+		Level l = LoadLevel(3, 0, Crablet(2));
+		EnemyInstance crablet = l.enemies.enemies[0];
+		crablet.immuneToRoot = true;
+		((Effect)Resources.Load("Effects/Root")).OnEffectApplied(crablet.gameObject, l.hero.gameObject);
+		Assert.False(crablet.isStationary);
 	}
 
 	// ---- CMB3 enemy attack (SimpleEnemyAttackAI, a shooter that hits the first thing on its line) ----

@@ -42,6 +42,9 @@ public class IdleSpawnEnemy : BaseAIBehaviour {
         
         // Get the coords of where to put the enemy
         System.Collections.Generic.List<TileInstance> neighbours = map.GetNeighbouringEmptyTiles(enemy.GetComponent<LocatableObject>().location, 1);
+        if (neighbours.Count == 0) {
+            return;
+        }
         TileInstance spawnTile = neighbours[Random.Range(0, neighbours.Count)];
         
         // Set the location of the monster

@@ -35,10 +35,10 @@ public class ChangeStealthEffect : Effect {
 
         BaseCharacterInstance character = target.GetComponent<BaseCharacterInstance>();
 
-        character.stealth += amount;
         if (character.stealthTable.Find((StealthData s) => { return s.sourceName == name; }) == null)
         {
             Debug.LogWarning("Doesn't exist yet");
+            character.stealth += amount;
             data.sourceName = name;
             character.stealthTable.Add(data);
         }

@@ -73,7 +73,7 @@ public class PlaceableObjectInstance : MonoBehaviour {
 		renderer.enabled = false;
 		
 		float t = 0;
-		while (t < (deathFireAnim.animation.clip.length / deathFireAnim.animation.clip.frameRate)) {
+		while (t < deathFireAnim.animation.clip.length) {
 			t += Time.deltaTime;
 			yield return null;
 		}

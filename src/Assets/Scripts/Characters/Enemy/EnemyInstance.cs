@@ -241,8 +241,12 @@ public class EnemyInstance : BaseCharacterInstance
 			{
 				int levelDepthScaleFactor = levelDepth - maxLevelDepth;
 				maxHealth += levelDepthScaleFactor * Mathf.CeilToInt(maxHealth * .1f);
-				attack += levelDepthScaleFactor * Mathf.CeilToInt(attack * .1f);
-				defense += levelDepthScaleFactor * Mathf.CeilToInt(defense * .1f);
+				//A loaded enemy's saved attack and defense are already scaled
+				if(health == 0)
+				{
+					attack += levelDepthScaleFactor * Mathf.CeilToInt(attack * .1f);
+					defense += levelDepthScaleFactor * Mathf.CeilToInt(defense * .1f);
+				}
 			}
 		}
 		
@@ -252,7 +256,10 @@ public class EnemyInstance : BaseCharacterInstance
 		}
 		
 		map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
-		aiBehaviour = idleBehaviour;
+		if(aiBehaviour == null)
+		{
+			aiBehaviour = idleBehaviour;
+		}
 		aiBehaviour.Init(this);
 		UIHealthBarPanel = GameObject.Find("UI Overlay Panel");
 		
@@ -312,7 +319,7 @@ public class EnemyInstance : BaseCharacterInstance
 		EnemyInstance enemy = enemyObject.GetComponent<EnemyInstance>();
 		
 		enemy.GetComponent<LocatableObject>().location = MapCoordinate.FromString(content["location"]);
-		enemy.Health = System.Convert.ToInt32(content["currentHealth"]);
+		enemy.health = System.Convert.ToInt32(content["currentHealth"]);
 		enemy.attack = System.Convert.ToInt32(content["attack"]);
 		enemy.defense = System.Convert.ToInt32(content["defense"]);
 		enemy.aiState = (EnemyAIState)System.Convert.ToInt32(content["aiState"]);

@@ -14,8 +14,8 @@ public class ImmobileEffect : Effect
 		if (target.tag == Tags.enemy)
 		{
 			EnemyInstance inst = target.GetComponent<EnemyInstance>();
-			//If the character is currently stationary don't change the value
-			if (!inst.isStationary)
+			//If the character is currently stationary or immune to root don't change the value
+			if (!inst.isStationary && !inst.immuneToRoot)
 			{
 				inst.isStationary = true;
 			}

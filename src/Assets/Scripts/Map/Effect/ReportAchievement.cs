@@ -9,6 +9,6 @@ public class ReportAchievement : Effect
 	{
 		base.OnEffectApplied(target, src);
 		SocialPlatformManager socialManager = GameObject.FindGameObjectWithTag("SocialPlatformManager").GetComponent<SocialPlatformManager>();
-		socialManager.ReportAchievement(100.0f, achievementName);
+		socialManager.ReportAchievement(progressPerReport, achievementName);
 	}
 }

@@ -370,7 +370,7 @@ public class BaseAnimManager : MonoBehaviour
 		playingDeathAnim = true;
 		
 		float t = 0;
-		while(t < deathFireAnim.animation.clip.length/deathFireAnim.animation.clip.frameRate)
+		while(t < deathFireAnim.animation.clip.length)
 		{
 			t += Time.deltaTime;
 			yield return null;
@@ -390,7 +390,7 @@ public class BaseAnimManager : MonoBehaviour
 		playingDeathAnim = true;
 		
 		float t = 0;
-		while(t < deathBlightAnim.animation.clip.length/deathBlightAnim.animation.clip.frameRate)
+		while(t < deathBlightAnim.animation.clip.length)
 		{
 			t += Time.deltaTime;
 			yield return null;
@@ -410,7 +410,7 @@ public class BaseAnimManager : MonoBehaviour
 		playingDeathAnim = true;
 		
 		float t = 0;
-		while(t < deathPoisonAnim.animation.clip.length/deathPoisonAnim.animation.clip.frameRate)
+		while(t < deathPoisonAnim.animation.clip.length)
 		{
 			t += Time.deltaTime;
 			yield return null;
