@@ -254,6 +254,11 @@ public class EnemyInstance : BaseCharacterInstance
 		{
 			Health = maxHealth;
 		}
+		else
+		{
+			//A loaded enemy's saved health is held to its max health once that is scaled
+			Health = health;
+		}
 		
 		map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
 		if(aiBehaviour == null)
