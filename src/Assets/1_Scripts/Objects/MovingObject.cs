@@ -647,6 +647,7 @@ public class MovingObject : MonoBehaviour
                     }
                 }
             }
+            yield return null;
         }
         
     }

@@ -55,7 +55,6 @@ public class ChangeStealthEffect : Effect {
 
     public override void OnEffectTick(GameObject target, GameObject src)
     {
-        base.OnEffectApplied(target, src);
         Debug.Log("Tick");
         OnEffectApplied(target, src);
     }

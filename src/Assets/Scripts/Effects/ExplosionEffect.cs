@@ -39,7 +39,6 @@ public class ExplosionEffect : Effect {
 
     public override void OnEffectTick(GameObject target, GameObject src)
     {
-		base.OnEffectTick(target, src);
         OnEffectApplied(target, src);
     }
 }

@@ -919,7 +919,7 @@ public class EnemySpecialAttackData : ScriptableObject
 			if(effect == null)
 			{
 				Debug.Log("Effect is null!");
-				break;
+				continue;
 			}
 			
 			effect.OnEffectApplied(target, src);

@@ -25,6 +25,7 @@ public class StatChangeEffect : Effect
 		if (type == StatChangeType.Override)
 		{
 			HeroInstance instance = target.GetComponent<HeroInstance>();
+			if (instance == null) return;
 			if (strengthChange != 0)
 			{
 				instance.strengthOverride = 0;

@@ -24,7 +24,12 @@ public class HealthChangeEffect : Effect
         {
             if(affectedCharacters[i] == null)
             {
-                return;
+                continue;
+            }
+
+            if ((affectedCharacters[i].typeMask & characterType) == 0)
+            {
+                continue;
             }
 
             if (healthChangeAmount > 0)
@@ -40,11 +45,6 @@ public class HealthChangeEffect : Effect
             }
             else if (healthChangeAmount < 0)
             {
-                if ((affectedCharacters[i].typeMask & characterType) == 0)
-                {
-                    continue;
-                }
-
                 AttackEvent attackEvent = CombatManager.CalculateDamage(
                     new AttackEvent(src, (healthChangeAmount * -1), damageType, playDamageAnim, isUnavoidable, false), 
                     affectedCharacters[i]);
@@ -56,7 +56,7 @@ public class HealthChangeEffect : Effect
             if (headEffectParticle != null)
             {
                 GameObject headParticle = Instantiate(headEffectParticle) as GameObject;
-                headParticle.transform.position = target.transform.position;
+                headParticle.transform.position = affectedCharacters[i].transform.position;
                 headParticle.transform.position = new Vector3(headParticle.transform.position.x, headParticle.transform.position.y + 90, headParticle.transform.position.z - 10);
                 headParticle.SetActive(true);
             }
