@@ -261,6 +261,19 @@ public class LevelTests
 		Assert.Equal("hubscene", Application.loadedLevelName);
 	}
 
+	// A hero with no status dies: the obituary is written without a phrase, the crystal reward is credited and saved.
+	[Fact]
+	public void DeathWithNoStatusStillWritesTheObituaryAndCreditsTheReward()
+	{
+		GamePlayer p = StartLevel();
+		Hero.statusList.Clear();
+		int crystals = Hero.Crystal;
+		Hero.Die(DeathType.Normal);
+		NoErrors(p.Execute("wait 4"));
+		Assert.StartsWith("Here lies Clone 001.", GameObject.Find(UI + "Death Panel/obitLabel").GetComponent<UILabel>().text);
+		Assert.Equal(crystals + Hero.crystalReward, Hero.Crystal);
+	}
+
 	// A hero who dies as he steps onto the teleporter is not saved again by the teleport.
 	[Fact]
 	public void AHeroDeadOnTheTeleporterStaysDead()

@@ -124,7 +124,7 @@ public class DeathPanelManager : MonoBehaviour
         }
 
 
-        string phrase = Localization.instance.Get(statusList[0].name + "_phrase_" + hero.gender).ToLower(); 
+        string phrase = statusList.Count > 0 ? Localization.instance.Get(statusList[0].name + "_phrase_" + hero.gender).ToLower() : string.Empty; 
         string adj1 = string.Empty;
         string adj2 = string.Empty;
 
@@ -147,12 +147,12 @@ public class DeathPanelManager : MonoBehaviour
             fullSentence = fullSentence.Replace("[heroName]", heroName);
             fullSentence = fullSentence.Replace("[phrase]", phrase);
         }
-        else if (statusList.Count == 1)
+        else
         {
             fullSentence = fullSentence.Replace("[adj1], ", string.Empty);
             fullSentence = fullSentence.Replace("[adj2], ", string.Empty);
             fullSentence = fullSentence.Replace("[heroName]", heroName);
-            fullSentence = fullSentence.Replace("[phrase]", phrase);
+            fullSentence = fullSentence.Replace(phrase == string.Empty ? ", [phrase]" : "[phrase]", phrase);
         }
 
         Debug.Log(fullSentence);
