@@ -126,6 +126,19 @@ public class LevelTests
 		Assert.Equal("Inventory full!", GameObject.Find(UI + "Message Panel/MessageLabel").GetComponent<UILabel>().text);
 	}
 
+	// An item that shows a tutorial message, picked up once the tutorials are done (no tutorial manager left).
+	[Fact]
+	public void ATutorialItemIsPickedUpOnceTheTutorialsAreDone()
+	{
+		GamePlayer p = StartLevel();
+		ItemPlaceable scrap = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_scrap_small");
+		scrap.tutorialTrigger = "TutorialLevel_Pickup_Helmet";
+		Seen(p, scrap).OnInteract(Hero.gameObject);
+		p.Execute("wait");
+		Assert.True(Hero.scrap > 0);
+		Assert.True(scrap == null);
+	}
+
 	[Fact]
 	public void TheGlyphKeyOpensTheLockAndItsBridge()
 	{

@@ -79,6 +79,9 @@ public class TutorialManagerLogic : MonoBehaviour
     }
 
     public static void ShowTutorialMessage(string refID) {
+        if (TutorialManagerLogic.instance == null) {
+            return;
+        }
         if (GameObject.FindGameObjectWithTag("UIRoot") != null) {
             UIRootManager uiRoot = GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>();
 
