@@ -74,6 +74,7 @@ public class TutorialManagerLogic : MonoBehaviour
             FlurryReporter.LogEvent("Tutorial Message " + refID, eventParams, false);
         }
         tutorialMessage.hasBeenShown = true;
+        PlayerPrefs.SetInt(refID, 1);
 
         CheckIfAllShown();
     }
