@@ -60,6 +60,22 @@ public class HudTests
 		Assert.Equal(0f, top.alpha);
 	}
 
+	// An item collect started on the effect while it still flies plays once the first is done.
+	[Fact]
+	public void AnItemCollectEffectAskedWhileBusyPlaysAfterTheFirst()
+	{
+		GamePlayer p = StartHub();
+		ItemCollectFXLogic fx = GameObject.Find(Cam + "UIFXHandler").GetComponent<UIFXHandler>().itemCollectFX[0];
+		fx.destinationObject = GameObject.Find(Cam + "Currency Panel/Scrap");
+		fx.gameObject.SetActive(true);
+		fx.StartFX(Vector3.zero);
+		fx.StartFX(Vector3.zero);
+		p.Execute("wait 0.3");
+		Assert.True(fx.gameObject.activeSelf);
+		p.Execute("wait 0.5");
+		Assert.False(fx.gameObject.activeSelf);
+	}
+
 	[Fact]
 	public void StatTooltipOpensOnClickAndHidesAfterThreeSeconds()
 	{

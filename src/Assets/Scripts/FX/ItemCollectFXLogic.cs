@@ -188,8 +188,10 @@ public class ItemCollectFXLogic : MonoBehaviour {
 		}
 		
 		inUse = false;
+		yield return null;
 		
-		thisTransform.gameObject.SetActive(false);
+		// A collect queued meanwhile (waitUntilFree) has started again: deactivating would stop it
+		if(!inUse) thisTransform.gameObject.SetActive(false);
 	}
 	
 	// Update is called once per frame
