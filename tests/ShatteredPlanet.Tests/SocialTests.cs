@@ -66,6 +66,27 @@ public class SocialTests
 		Assert.Contains("Finished screenshot", log);
 	}
 
+	// The screenshot key pressed again while the first capture waits on Twitter's authorization: the cameras come back.
+	[Fact]
+	public void TheScreenshotKeyPressedDuringACaptureLeavesNoCameraDisabled()
+	{
+		GamePlayer p = Play.Start("hubscene");
+		p.Execute("wait 3");
+		int cameras = Camera.allCameras.Length;
+		try
+		{
+			Twitter.instance.isAuthorizing = true;
+			p.Execute("key K");
+			p.Execute("wait");
+			p.Execute("key K");
+			p.Execute("wait");
+		}
+		finally { Twitter.instance.isAuthorizing = false; }
+		p.Execute("wait");
+		Assert.True(cameras > 0);
+		Assert.Equal(cameras, Camera.allCameras.Length);
+	}
+
 	[Fact]
 	public void OfflineTheGlobalVarsSavedFromTheLastOnlineStartAreUsedForTheGift()
 	{

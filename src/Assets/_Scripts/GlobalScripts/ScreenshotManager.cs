@@ -43,7 +43,7 @@ public class ScreenshotManager : MonoBehaviour {
 
 	void LateUpdate()
 	{
-		takeHiResShot |= Input.GetKeyDown("k");
+		takeHiResShot |= Input.GetKeyDown("k") && !takingScreenshot;
 		if (takeHiResShot) {
 			StartCoroutine("CaptureScreenshot");
 			takeHiResShot = false;
