@@ -90,6 +90,8 @@ public class ScreenshotManager : MonoBehaviour {
         Destroy(_GUITexCombiner);
         Destroy(_TCam);
         _targetTex.Release();
+        _tempTex.Release();
+        Destroy(_newTex);
 	}
 	
 	private System.Collections.IEnumerator CaptureScreenshot() {
