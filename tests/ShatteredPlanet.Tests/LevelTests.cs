@@ -224,6 +224,17 @@ public class LevelTests
 		Assert.Equal("biome_finallevel", selector.uniqueThemes[selector.uniqueThemes.Count - 1].theme.refID);
 	}
 
+	// A snowy map plays the title track as its explore music: stopping the explore music stops that track.
+	[Fact]
+	public void TheSnowyExploreMusicStops()
+	{
+		StartLevel();
+		Map.theme = "biome_snowy";
+		string log = Log(() => { AudioManager.PlayExploreMusic(); AudioManager.StopExploreMusic(); });
+		Assert.Contains("Wwise: Play_MusicTitle", log);
+		Assert.Contains("Wwise: Stop_MusicTitle", log);
+	}
+
 	[Fact]
 	public void EventTriggerAndShopKioskOpenTheirWindows()
 	{

@@ -197,6 +197,10 @@ public class AudioManager : MonoBehaviour
         {
             musicEvent = "Stop_MusicIntExplore";
         }
+        else if (map.theme.ToLower().Contains("snowy"))
+        {
+            musicEvent = "Stop_MusicTitle";
+        }
         
         AkSoundEngine.PostEvent(musicEvent, instance.gameObject);
     }
