@@ -106,7 +106,7 @@ public class AudioManager : MonoBehaviour
         sfxVolume = (PlayerPrefs.HasKey("SFXVolume") ? PlayerPrefs.GetInt("SFXVolume") : 50);
         musicVolume = (PlayerPrefs.HasKey("MusicVolume") ? PlayerPrefs.GetInt("MusicVolume") : 50);
         
-        AkSoundEngine.PostEvent("Mute_SFX", instance.gameObject);
+        AkSoundEngine.PostEvent(sfxOn ? "UnMute_SFX" : "Mute_SFX", instance.gameObject);
     }
 
     private void OnDestroy()
