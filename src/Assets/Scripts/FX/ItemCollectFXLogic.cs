@@ -143,7 +143,7 @@ public class ItemCollectFXLogic : MonoBehaviour {
 		}
 		
 		newItemLabel.alpha = 0f;
-		startPosition = new Vector3(0, 0, -20);
+		startPosition = new Vector3(-260 * adjustment, 0, -20);
 		starburstInstance.SetActive(false);
 		
 		t = 0f;
@@ -180,7 +180,7 @@ public class ItemCollectFXLogic : MonoBehaviour {
 		while(t < 1f) {
 			yield return null;
 			t += Time.deltaTime / duration;
-			thisTransform.localPosition = Vector3.Lerp(new Vector3(-260 * adjustment, 0, -20), endPosition, t);
+			thisTransform.localPosition = Vector3.Lerp(startPosition, endPosition, t);
 		}
 		
 		if(listener != null && itemIndex >= 0 ) {
