@@ -37,7 +37,7 @@ public class ItemUseFXLogic : MonoBehaviour {
 	void Update () {
 		
 		if(t < duration) {
-			t += Time.deltaTime / duration;
+			t += Time.deltaTime;
 			endPosition = destination;
 			transform.localPosition = Vector3.Lerp(startPosition, endPosition, t/duration);
 			sprite.color = new Color(1, 1, 1, t/duration);
