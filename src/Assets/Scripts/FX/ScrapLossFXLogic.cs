@@ -38,7 +38,7 @@ public class ScrapLossFXLogic : MonoBehaviour {
 	void Update () {
 		if(t < 1) {
 			t += Time.deltaTime / duration;
-			endPosition = new Vector3(destinationObject.transform.position.x, destinationObject.transform.position.y - 1000, destinationObject.transform.position.z);
+			endPosition = new Vector3(startPosition.x, startPosition.y - 1000, startPosition.z);
 			thisTransform.localPosition = Vector3.Lerp(startPosition, endPosition, t);
 		}
 		else {
