@@ -53,7 +53,7 @@ public class HealthListener : MonoBehaviour
 		while (t < 1)
 		{
 			t += Time.deltaTime / duration;
-			int tempValue = Mathf.FloorToInt(Mathf.Lerp(lastHealth, hero.health, t / duration));
+			int tempValue = Mathf.FloorToInt(Mathf.Lerp(lastHealth, hero.health, t));
 			label.text = tempValue + "/" + hero.maxHealth;
 			yield return null;
 	    }
