@@ -41,6 +41,7 @@ public class HealthListener : MonoBehaviour
 		{
 			StartCoroutine(TweenHealthBar(slider.sliderValue, 0.2f));
 			StartCoroutine(TweenLabel(lastHealth, 0.5f));
+			lastHealth = hero.health;
 
 			displayTime = 0f;
 			label.enabled = true;
@@ -53,7 +54,7 @@ public class HealthListener : MonoBehaviour
 		while (t < 1)
 		{
 			t += Time.deltaTime / duration;
-			int tempValue = Mathf.FloorToInt(Mathf.Lerp(lastHealth, hero.health, t));
+			int tempValue = Mathf.FloorToInt(Mathf.Lerp(currentValue, hero.health, t));
 			label.text = tempValue + "/" + hero.maxHealth;
 			yield return null;
 	    }
