@@ -24,6 +24,7 @@ public class CrystalListener : CurrencyListener {
 		lastAmount = int.Parse(label.text);
 		if (lastAmount != hero.Crystal)
 		{
+			StopAllCoroutines();
 			if (Mathf.Abs(hero.Crystal - lastAmount) > 500)
 			{
 				StartCoroutine(TweenLabel(lastAmount, hero.Crystal, displayDuration * 2.5f));
