@@ -39,6 +39,7 @@ public class MiniMapLogic : MonoBehaviour {
 	void OnDestroy()
 	{
 		DestroyImmediate(mapTexture);
+		DestroyImmediate(GetComponent<UITexture>().material);
 		mapTexture = null;
 		clipTexture = null;
 		map = null;
