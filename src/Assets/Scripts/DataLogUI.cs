@@ -176,9 +176,9 @@ public class DataLogUI : MonoBehaviour
         Debug.Log("Close Datalog");
         UIRootManager.CoverUIOpen = false;
         Dictionary<string, string> flurryParameters = new Dictionary<string, string>();
-        flurryParameters.Add("Gameplay Time", (Time.time - Time.realtimeSinceStartup).ToString());
+        flurryParameters.Add("Gameplay Time", Time.realtimeSinceStartup.ToString());
         flurryParameters.Add("GlobalVarsVersion", SceneLoader.version.ToString());
-		flurryParameters.Add("Length Datalog Was Open", timeDataLogOpened.ToString());
+		flurryParameters.Add("Length Datalog Was Open", (Time.time - timeDataLogOpened).ToString());
         flurryParameters.Add("HeroLevel", GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>().level.ToString());
         FlurryReporter.LogEvent("Datalog Use Info", flurryParameters, false);
         dataLogWindow.SetActive(false);
