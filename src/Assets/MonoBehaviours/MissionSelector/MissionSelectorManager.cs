@@ -298,16 +298,16 @@ public class MissionSelectorManager : MonoBehaviour {
 		
 		AudioManager.TriggerEvent("Stop_AmbientHub", this.gameObject); // Stop the Ambient Hub
 		
-		GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>().turnHandler.lockTurn = true;
-		
-		CloseWindow();
-		
 		// Destroy the created materials so they don't leak
   		Transform[] gos = this.transform.GetComponentsInChildren<Transform>();
  		foreach (Transform go in gos)
 		{
 			go.gameObject.SendMessage("DeleteTexture",SendMessageOptions.DontRequireReceiver );
 		}
+		
+		CloseWindow();
+		
+		GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>().turnHandler.lockTurn = true;
 	}
 	
 	void CloseWindow()
