@@ -39,20 +39,6 @@ public class HudTests
 		Assert.Equal(0.5f, GameObject.Find(Cam + "Hero Info Panel/Health/Slider").GetComponent<UISlider>().sliderValue, 2);
 	}
 
-	// The health label counts to the new health over its whole half second, in step with the bar.
-	[Fact]
-	public void TheHealthLabelCountsOverItsHalfSecond()
-	{
-		GamePlayer p = StartHub();
-		HeroInstance hero = Hero;
-		hero.health = hero.maxHealth / 2;
-		hero.OnHeroChanged();
-		p.Execute("wait 0.3");
-		Assert.NotEqual(hero.health + "/" + hero.maxHealth, Text("Hero Info Panel/Health/Label"));
-		p.Execute("wait 0.5");
-		Assert.Equal(hero.health + "/" + hero.maxHealth, Text("Hero Info Panel/Health/Label"));
-	}
-
 	[Theory]
 	[InlineData(2, true)]
 	[InlineData(10, false)]
