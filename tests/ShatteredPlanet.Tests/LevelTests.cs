@@ -126,6 +126,19 @@ public class LevelTests
 		Assert.Equal("Inventory full!", GameObject.Find(UI + "Message Panel/MessageLabel").GetComponent<UILabel>().text);
 	}
 
+	// An item that shows a tutorial message, picked up once the tutorials are done (no tutorial manager left).
+	[Fact]
+	public void ATutorialItemIsPickedUpOnceTheTutorialsAreDone()
+	{
+		GamePlayer p = StartLevel();
+		ItemPlaceable scrap = Placeables<ItemPlaceable>().First(i => i.item.itemData.refID == "item_scrap_small");
+		scrap.tutorialTrigger = "TutorialLevel_Pickup_Helmet";
+		Seen(p, scrap).OnInteract(Hero.gameObject);
+		p.Execute("wait");
+		Assert.True(Hero.scrap > 0);
+		Assert.True(scrap == null);
+	}
+
 	[Fact]
 	public void TheGlyphKeyOpensTheLockAndItsBridge()
 	{
@@ -211,6 +224,17 @@ public class LevelTests
 		Assert.Equal("biome_finallevel", selector.uniqueThemes[selector.uniqueThemes.Count - 1].theme.refID);
 	}
 
+	// A snowy map plays the title track as its explore music: stopping the explore music stops that track.
+	[Fact]
+	public void TheSnowyExploreMusicStops()
+	{
+		StartLevel();
+		Map.theme = "biome_snowy";
+		string log = Log(() => { AudioManager.PlayExploreMusic(); AudioManager.StopExploreMusic(); });
+		Assert.Contains("Wwise: Play_MusicTitle", log);
+		Assert.Contains("Wwise: Stop_MusicTitle", log);
+	}
+
 	[Fact]
 	public void EventTriggerAndShopKioskOpenTheirWindows()
 	{
@@ -259,6 +283,19 @@ public class LevelTests
 		p.Execute("send \"" + UI + "Death Panel\" EndLevel");
 		p.Execute("wait 2");
 		Assert.Equal("hubscene", Application.loadedLevelName);
+	}
+
+	// A hero with no status dies: the obituary is written without a phrase, the crystal reward is credited and saved.
+	[Fact]
+	public void DeathWithNoStatusStillWritesTheObituaryAndCreditsTheReward()
+	{
+		GamePlayer p = StartLevel();
+		Hero.statusList.Clear();
+		int crystals = Hero.Crystal;
+		Hero.Die(DeathType.Normal);
+		NoErrors(p.Execute("wait 4"));
+		Assert.StartsWith("Here lies Clone 001.", GameObject.Find(UI + "Death Panel/obitLabel").GetComponent<UILabel>().text);
+		Assert.Equal(crystals + Hero.crystalReward, Hero.Crystal);
 	}
 
 	// A hero who dies as he steps onto the teleporter is not saved again by the teleport.

@@ -43,7 +43,7 @@ public class ScreenshotManager : MonoBehaviour {
 
 	void LateUpdate()
 	{
-		takeHiResShot |= Input.GetKeyDown("k");
+		takeHiResShot |= Input.GetKeyDown("k") && !takingScreenshot;
 		if (takeHiResShot) {
 			StartCoroutine("CaptureScreenshot");
 			takeHiResShot = false;
@@ -90,6 +90,8 @@ public class ScreenshotManager : MonoBehaviour {
         Destroy(_GUITexCombiner);
         Destroy(_TCam);
         _targetTex.Release();
+        _tempTex.Release();
+        Destroy(_newTex);
 	}
 	
 	private System.Collections.IEnumerator CaptureScreenshot() {

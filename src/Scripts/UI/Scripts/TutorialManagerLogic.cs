@@ -74,11 +74,15 @@ public class TutorialManagerLogic : MonoBehaviour
             FlurryReporter.LogEvent("Tutorial Message " + refID, eventParams, false);
         }
         tutorialMessage.hasBeenShown = true;
+        PlayerPrefs.SetInt(refID, 1);
 
         CheckIfAllShown();
     }
 
     public static void ShowTutorialMessage(string refID) {
+        if (TutorialManagerLogic.instance == null) {
+            return;
+        }
         if (GameObject.FindGameObjectWithTag("UIRoot") != null) {
             UIRootManager uiRoot = GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>();
 
