@@ -199,6 +199,26 @@ public class HubTests
 		Assert.Contains(got[0], tier);
 	}
 
+	// Each invention is an item of its own: the gold tier's one item invented twice is not one item in two places.
+	[Fact]
+	public void RosaInventingTheSameItemTwiceGivesTwoSeparateItems()
+	{
+		GamePlayer p = StartHub();
+		ReadMessages(p);
+		Hero.Crystal = 100;
+		p.Execute(TapInventor);
+		p.Execute("wait 3");
+		ReadMessages(p);
+		p.Execute("send \"" + Inventor + "Gold\" OnClick");
+		p.Execute("wait 5");
+		p.Execute("send \"" + Inventor + "Gold\" OnClick");
+		p.Execute("wait 5");
+
+		Assert.Equal("item_star_hammer", Hero.weapon.itemData.refID);
+		Assert.Equal(new[] { "item_star_hammer" }, Vault.metaInventory.ConvertAll(i => i.itemData.refID));
+		Assert.NotSame(Hero.weapon, Vault.metaInventory[0]);
+	}
+
 	[Fact]
 	public void RosaWithTooFewCrystalsOpensTheIAPShop()
 	{
@@ -286,6 +306,17 @@ public class HubTests
 		p.Execute("send \"" + UI + "Level Up Panel\" ShowLevelUpWindow");
 		Assert.True(GameObject.Find(UI + "Level Up Panel/Level Up Windows/Strength Button").collider.enabled);
 		Assert.False(GameObject.Find(UI + "Level Up Panel/Level Up Windows/Health Button").collider.enabled);
+	}
+
+	// The health price follows the hero's maximum health, whatever his wounds.
+	[Fact]
+	public void TrainingPricesHealthByTheMaximumHealthOfAHurtHero()
+	{
+		GamePlayer p = StartHub();
+		Hero.Scrap = 100;
+		Hero.Health = 10;
+		p.Execute("send \"" + UI + "Level Up Panel\" ShowLevelUpWindow");
+		Assert.Equal("50", Text(UI + "Level Up Panel/Level Up Windows/Health Button/healthCostLabel"));
 	}
 
 	[Fact]

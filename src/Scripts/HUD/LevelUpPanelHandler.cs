@@ -266,7 +266,7 @@ public class LevelUpPanelHandler : MonoBehaviour
             }
             witsCostLabel.text = witsCost.ToString();
 
-            baseLevel = (hero.Health - hero._baseMaxHealth) / 5 + 1;
+            baseLevel = (hero.MaxHealth - hero._baseMaxHealth) / 5 + 1;
             healthCost = (baseLevel >= 0 && baseLevel < hero.healthCost.Count) ? hero.healthCost[baseLevel] : hero.healthCost[hero.healthCost.Count-1];
             if(hero.Scrap < healthCost)
             {

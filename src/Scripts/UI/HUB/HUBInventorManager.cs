@@ -106,6 +106,12 @@ public class HUBInventorManager : MonoBehaviour
 				inventButtons[i].transform.Find("crystalIcon").GetComponent<UISprite>().alpha = 1;
 				inventButtons[i].transform.Find("textLabel").GetComponent<UILabel>().alpha = 1;
 			}
+			else
+			{
+				inventButtons[i].transform.Find("Background").GetComponent<UISprite>().alpha = .3f;
+				inventButtons[i].transform.Find("crystalIcon").GetComponent<UISprite>().alpha = .3f;
+				inventButtons[i].transform.Find("textLabel").GetComponent<UILabel>().alpha = .3f;
+			}
 		}
 	}
 
@@ -162,11 +168,14 @@ public class HUBInventorManager : MonoBehaviour
 			item = itemList[randomIndex].item;
 		}
 
+		item = new ItemInstance();
+		item.itemData = itemList[randomIndex].item.itemData;
 		item.amount = 1;
 		item.currentCharges = item.itemData.maxCharges;
 		item.turnsTilCharge = item.itemData.turnsBetweenCharges;
 		itemInfo = item;
 
+		showStarAni = false;
 		if(DataLogManager.ItemDiscovered(item.itemData.refID))
 		{
 			showStarAni = true;
