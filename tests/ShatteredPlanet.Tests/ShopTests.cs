@@ -99,6 +99,44 @@ public class ShopTests
 		Assert.True(Has(inventoryFull ? GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>().metaInventory : Hero().inventory, refID));
 	}
 
+	// Each offer is an item of its own: the Valentine's mystery potion (its table's only item) bought three times is three potions.
+	[Fact]
+	public void HubCrystalShopSellsTheSameValentineOfferThreeTimesAsThreeItems()
+	{
+		GamePlayer p = Start("hubscene");
+		SceneLoader.currentSpecialEvent = "vday";
+		HeroInstance hero = Hero();
+		hero.Crystal = 100;
+		hero.inventory.Clear();
+		p.Execute("tap 576 -96");
+		p.Execute("wait 3");
+		for (int i = 0; i < 3; i++)
+		{
+			p.Execute("send \"Shop Panel\" BuyMysteryItem");
+			p.Execute("wait 1");
+		}
+
+		Assert.Equal(70, hero.Crystal);
+		Assert.Equal(3, hero.inventory.Find(i => i.itemData.refID == "item_mystery_base").amount);
+	}
+
+	// A reset data log (the development menu's RESET CHARACTER: no save, its defaults not applied) knows no
+	// consumable: the crystal shop sets the data log up again and offers one of its default consumables.
+	[Fact]
+	public void HubCrystalShopAfterADataLogResetOffersADefaultConsumable()
+	{
+		GamePlayer p = Start("hubscene");
+		File.Delete(Path.Combine(Application.persistentDataPath, DataLogManager.SaveFileName));
+		PlayerPrefs.SetInt("ConsumableDefaultsApplied", 0);
+		DataLogManager.consumablesList.ForEach(e => e.status = DataLogStatus.Undiscovered);
+
+		p.Execute("tap 576 -96");
+		p.Execute("wait 3");
+		ShopPanelManager shop = Get<ShopPanelManager>("Shop Panel");
+		Assert.True(shop.shopWindow.activeSelf);
+		Assert.Contains(shop.normalItem.itemData.refID, new[] { "item_grenade", "item_juice", "item_regen_bandage" });
+	}
+
 	[Fact]
 	public void GekkoShopRestocksForACreditAndGivesItsRewardOnceEveryCollectableIsFound()
 	{
@@ -138,6 +176,36 @@ public class ShopTests
 		p.Execute("send \"Gekko Shop Panel\" ClaimReward");
 		Assert.Single(hero.inventory.FindAll(i => i.itemData.refID == "item_blink_cloak"));
 		Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_claimed"));
+	}
+
+	// With the inventory full the reward goes to the vault, which the next start still holds.
+	[Fact]
+	public void GekkoRewardClaimedWithAFullInventoryIsKeptInTheVault()
+	{
+		GamePlayer p = Start("loadscreen", "", () =>
+		{
+			PlayerPrefs.SetString("CurrentMissionIndex", "mission_survival");
+			Play.SaveGekkoEvent(Application.persistentDataPath, "gekko_spring", DateTime.Now.AddDays(3));
+		});
+		p.Execute("send \"Hero(Clone)\" Die Normal");
+		p.Execute("wait 3");
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Death Panel\" EndLevel");
+		p.Execute("wait 3");
+		HeroInstance hero = Hero();
+		hero.inventory.Clear();
+		for (int i = 0; i < hero.maximumInventoryCapacity; i++)
+			hero.AddToInventory(new ItemInstance { itemData = (ItemData)Resources.Load("Items/Weapons/Wrench") }, false);
+		DataLogManager.DiscoverGun("item_zapper");
+		DataLogManager.DiscoverArmor("item_blink_cloak");
+		p.Execute("send \"UI Root (2D)(Clone)/Camera/Incoming Messages/Message Window/Next\" OnClick");
+		p.Execute("tap 384 -192");
+		p.Execute("wait 3");
+		p.Execute("send \"Gekko Shop Panel\" ClaimReward");
+		p.Execute("wait 3");
+		Assert.Equal(1, PlayerPrefs.GetInt("gekko_spring_claimed"));
+
+		Play.Start("hubscene", 1, Application.persistentDataPath).Execute("wait 3");
+		Assert.True(Has(GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>().metaInventory, "item_blink_cloak"));
 	}
 
 	[Fact]

@@ -76,7 +76,14 @@ public class ShopPanelManager : MonoBehaviour {
                 normalItem = null;
                 mysteryItem = null;
                 SetupShop(isCrystalShop);
-                hero.GekkoCredits--;
+                if(isGekkoEventShop)
+                {
+                    hero.GekkoCredits--;
+                }
+                else
+                {
+                    hero.Crystal--;
+                }
                 hero.OnHeroChanged();
                 GameObject.FindGameObjectWithTag("SceneLoader").SendMessage("SaveGlobalData", SendMessageOptions.DontRequireReceiver);
             }
@@ -99,6 +106,14 @@ public class ShopPanelManager : MonoBehaviour {
             if(itemList.Count < 3)
             {
                 DataLogManager.SetupDataLog();
+                itemList.Clear();
+                foreach (DataLogEntry entry in DataLogManager.consumablesList)
+                {
+                    if (entry.status != DataLogStatus.Undiscovered && DataLogManager.allConsumables[entry.refID].excludeFromShops == false)
+                    {
+                        itemList.Add(DataLogManager.allConsumables[entry.refID]);
+                    }
+                }
             }
 
             item.itemData = itemList[Random.Range(0, itemList.Count)];
@@ -113,7 +128,12 @@ public class ShopPanelManager : MonoBehaviour {
 	{
 		List<ItemInstance> itemList = lootTable.GetItems();
 		
-		return itemList[0];
+		ItemInstance item = new ItemInstance();
+		item.itemData = itemList[0].itemData;
+		item.amount = itemList[0].amount;
+		item.currentCharges = itemList[0].currentCharges;
+		item.turnsTilCharge = itemList[0].turnsTilCharge;
+		return item;
 	}
 
 	public void SetupShop2(bool _isCrystalShop,bool _isGekkoEventShop)
@@ -576,6 +596,7 @@ public class ShopPanelManager : MonoBehaviour {
                             item.turnsTilCharge = rewardItem.turnsTilCharge;
                             metaGameData.metaInventory.Insert(0, item);
                         }
+                        metaGameData.SaveMetaInventory();
                 }
 
                 if(DataLogManager.ItemDiscovered(rewardItem.itemData.refID))
@@ -895,6 +916,7 @@ public class ShopPanelManager : MonoBehaviour {
                 {
 				switch (mysteryItem.itemData.itemType)
 					{
+						case ItemType.Throwable:
 						case ItemType.Potion:	
 							DataLogManager.DiscoverConsumable(mysteryItem.itemData.refID);
 							break;
