@@ -89,7 +89,7 @@ public class DataLogManager : MonoBehaviour {
 		
 		for (int i = 0; i < researchLevels.Count; i++) {
 			if ( researchLevels[i].EntriesNeeded > discoveredEntries) {
-				if( i + 2 < researchLevels.Count ){
+				if( i < researchLevels.Count ){
 					//Found our next level!
 					float levelEntry = (float)researchLevels[i].EntriesNeeded;
 					float prevEntry =  (float)(  i == 0 ? 0 : researchLevels[i-1].EntriesNeeded);
@@ -114,7 +114,7 @@ public class DataLogManager : MonoBehaviour {
 		int numEntries = countDiscoveredEntries();
 		
 		for(int i=0;i<researchLevels.Count;i++){
-			if (researchLevels[i].EntriesNeeded >= numEntries) {
+			if (researchLevels[i].EntriesNeeded > numEntries) {
 				return i+1;
 			}
 		}
@@ -166,15 +166,15 @@ public class DataLogManager : MonoBehaviour {
             if (((ItemData)allItems[i]).itemType == ItemType.Weapon && ((ItemData)allItems[i]).ShippableItem) {
                 WeaponData weapon = (WeaponData)allItems[i];
                 if (weapon.strength != 0) {
-                    descriptionWithBonus += (weapon.strength > 0 ? "[FFF599]+" : "[D187FF]-") + weapon.strength + " " + Localization.instance.Get("stats_str") + "[-]";
+                    descriptionWithBonus += (weapon.strength > 0 ? "[FFF599]+" : "[D187FF]") + weapon.strength + " " + Localization.instance.Get("stats_str") + "[-]";
                 }
                 if (weapon.wits != 0) {
                     if (descriptionWithBonus != "") descriptionWithBonus += ", ";
-                    descriptionWithBonus +=  (weapon.wits > 0 ? "[FFF599]+" : "[D187FF]-" ) + weapon.wits + " " + Localization.instance.Get("stats_wits") + "[-]";
+                    descriptionWithBonus +=  (weapon.wits > 0 ? "[FFF599]+" : "[D187FF]" ) + weapon.wits + " " + Localization.instance.Get("stats_wits") + "[-]";
                 }
                 if (weapon.fate != 0) {
                     if (descriptionWithBonus != "") descriptionWithBonus += ", ";
-                    descriptionWithBonus += ( weapon.fate > 0 ? "[FFF599]+" : "[D187FF]-" ) + weapon.fate + " " + Localization.instance.Get("stats_fate") + "[-]";
+                    descriptionWithBonus += ( weapon.fate > 0 ? "[FFF599]+" : "[D187FF]" ) + weapon.fate + " " + Localization.instance.Get("stats_fate") + "[-]";
                 }
                 if(descriptionWithBonus != "") descriptionWithBonus += "\n";
                 descriptionWithBonus += lz.Get(refID + "_desc");
@@ -184,15 +184,15 @@ public class DataLogManager : MonoBehaviour {
 
                 ArmorData armor = (ArmorData)allItems[i];
                 if (armor.strength != 0) {
-                    descriptionWithBonus += (armor.strength > 0 ? "[FFF599]+": "[D187FF]-") + armor.strength + " "+ Localization.instance.Get("stats_str") +"[-]";
+                    descriptionWithBonus += (armor.strength > 0 ? "[FFF599]+": "[D187FF]") + armor.strength + " "+ Localization.instance.Get("stats_str") +"[-]";
                 }
                 if (armor.wits != 0) {
                     if (descriptionWithBonus != "") descriptionWithBonus += ", ";
-                    descriptionWithBonus += (armor.wits > 0 ? "[FFF599]+": "[D187FF]-") + armor.wits + " "+ Localization.instance.Get("stats_wits") +"[-]";
+                    descriptionWithBonus += (armor.wits > 0 ? "[FFF599]+": "[D187FF]") + armor.wits + " "+ Localization.instance.Get("stats_wits") +"[-]";
                 }
                 if (armor.fate != 0) {
                     if (descriptionWithBonus != "") descriptionWithBonus += ", ";
-                    descriptionWithBonus += (armor.fate > 0 ? "[FFF599]+": "[D187FF]-") + armor.fate + " "+ Localization.instance.Get("stats_fate") +"[-]";
+                    descriptionWithBonus += (armor.fate > 0 ? "[FFF599]+": "[D187FF]") + armor.fate + " "+ Localization.instance.Get("stats_fate") +"[-]";
                 }
                 if(descriptionWithBonus != "") descriptionWithBonus += "\n";
                 descriptionWithBonus += lz.Get(refID + "_desc");
