@@ -8,6 +8,7 @@ public class ShopItemInfoWindowManager : MonoBehaviour
 		{
 			return;
 		}
+		this.amountLabel.enabled = true;
 		this.amountLabel.text = "x" + item.amount.ToString();
 		this.descriptionLabel.text = Localization.Localize(item.itemData.refID + "_desc");
 		this.itemNameLabel.text = Localization.Localize(item.itemData.refID + "_name");

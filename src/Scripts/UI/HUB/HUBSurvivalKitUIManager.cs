@@ -124,8 +124,11 @@ public class HUBSurvivalKitUIManager : MonoBehaviour
 					break;
 				case 4:
 					type = ItemType.Gun;
-					itemStack.currentCharges = itemStack.itemData.maxCharges;
-					itemStack.turnsTilCharge = itemStack.itemData.turnsBetweenCharges;
+					if(itemStack.itemData.itemType == type)
+					{
+						itemStack.currentCharges = itemStack.itemData.maxCharges;
+						itemStack.turnsTilCharge = itemStack.itemData.turnsBetweenCharges;
+					}
 					break;
 				case 5:
 					type = ItemType.Pet;

@@ -125,7 +125,7 @@ public class ItemData : ScriptableObject
 
         item.currentCharges--;
 
-        if(itemType == ItemType.Throwable && buffs.Count >= 0)
+        if(itemType == ItemType.Throwable && buffs.Count > 0)
         {
             if(target.tag == "Hero")
             {
@@ -313,7 +313,7 @@ public class ItemData : ScriptableObject
             }
         }
 
-        if (spriteNamePair.Key != string.Empty && spriteNamePair.Value != string.Empty)
+        if (!string.IsNullOrEmpty(spriteNamePair.Key) && !string.IsNullOrEmpty(spriteNamePair.Value))
         {
             unrevealedNameKey = spriteNamePair.Key;
             spriteName = spriteNamePair.Value;

@@ -43,7 +43,7 @@ public class LootTable : ScriptableObject
 				//---GEKKO ADDITION
 				
 				if(SceneLoader.gekkoEventOn!="no"){
-					for(int j=0;j<tempList.Count;j++)
+					for(int j=0;j<e.items.Count;j++)
 					{
                        
 						if(tempList[j].itemData.refID == "item_scrap_small")
