@@ -16,7 +16,7 @@ public class CurrencyData : ItemData
 		{
 			HeroInstance hero = picker.GetComponent<HeroInstance>();
 			
-			int scrap = Random.Range(scrapMinimum,scrapMaximum);
+			int scrap = Random.Range(scrapMinimum,scrapMaximum + 1);
 			hero.Scrap += (int)(scrap * (1.0f + hero.levelDepth * 0.2f));
 
 			if (scrap > 0)
@@ -32,7 +32,7 @@ public class CurrencyData : ItemData
 				hero.GetComponent<AudioSource>().Play();
 			}
 
-			int crystal = Random.Range(crystalMinimum, crystalMaximum);
+			int crystal = Random.Range(crystalMinimum, crystalMaximum + 1);
 			hero.Crystal += (int)(crystal * hero.crystalStandardMultiplier);
 			
 			if (crystal > 0)
@@ -46,7 +46,7 @@ public class CurrencyData : ItemData
 			}
 			
 			//---GEKKO CREDITS GIVING OUT
-			int gekkoCredits = UnityEngine.Random.Range(gekkoMinimum,gekkoMaximum);
+			int gekkoCredits = UnityEngine.Random.Range(gekkoMinimum,gekkoMaximum + 1);
 			
 			hero.GekkoCredits+=gekkoCredits;
             if (gekkoCredits > 0)
