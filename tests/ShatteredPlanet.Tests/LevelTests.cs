@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static Play;
@@ -8,14 +9,16 @@ using static Play;
 // The levels: generation from the mission's theme, moves, pick-ups, locks, teleporter, mission end, death, save and the tutorial.
 public class LevelTests
 {
-	// The level as the title's Play button starts it once the tutorials are done (loadscreen, then the level scene).
-	static GamePlayer StartLevel(string dataDir = null, string mission = null)
+	// The level as the title's Play button starts it once the tutorials are done (loadscreen, then the level scene);
+	// theme, if given, changes the grasslands (the theme of its depth) first.
+	static GamePlayer StartLevel(string dataDir = null, string mission = null, System.Action<MapTheme> theme = null)
 	{
 		GamePlayer p = Play.Start("loadscreen", 1, dataDir);
 		MissionSelectorManager.currentMissionInfo = null; // the mission the hub's Go button picked: here PlayerPrefs CurrentMissionIndex
 		PlayerPrefs.SetInt("FinishedTutorialMap", 1);
 		PlayerPrefs.SetInt("FinishedTutorial", 1);
 		if (mission != null) PlayerPrefs.SetString("CurrentMissionIndex", mission);
+		if (theme != null) theme((MapTheme)Resources.Load("Map/Themes/Grasslands"));
 		p.Execute("wait 3");
 		return p;
 	}
@@ -80,6 +83,31 @@ public class LevelTests
 		Assert.NotNull(Placeable<ShopSpawner>());
 		Assert.False(map.fog.IsFogAtCoordinate(HeroAt));
 		Assert.Equal(1, PlayerPrefs.GetInt("GamePlaySave"));
+	}
+
+	// Crumbly edges take the crumble type of the biome's tile they border; a biome with only one crumble type gives it to every edge
+	[Fact]
+	public void ABiomeWithOneCrumbleTypeGivesItToEveryCrumblyEdge()
+	{
+		StartLevel(theme: t => t.roomBiomes.ForEach(b => b.secondaryCrumbleType = null));
+		Assert.Contains(Map.tiles.Values, t => t.terrainData != null && t.terrainData.isCrumbleTile);
+		Assert.All(Map.tiles.Values, t => Assert.NotNull(t.terrainData));
+	}
+
+	// More locks asked than off-path bridges into rooms no bridge leaves (off-path rooms branch from each other): the level is
+	// built with a lock on each of those bridges
+	[Fact(Timeout = 120000)]
+	public async Task MoreLocksThanDeadEndBridgesStillBuildTheLevel()
+	{
+		await Task.Run(() => StartLevel(theme: t =>
+		{
+			t.roomTypeData.roomTypes[0].minNumRooms = t.roomTypeData.roomTypes[0].maxNumRooms = 9;	// 3 on the critical path, 6 off it
+			t.minimumLocks = t.maximumLocks = 6;
+			t.glyphKeys = Enumerable.Repeat(t.glyphKeys[0], 6).ToArray();
+		}));
+		Assert.Equal("levelscene", Application.loadedLevelName);
+		Assert.NotNull(Map.teleporter);
+		Assert.InRange(Placeables<LockPlaceable>().Count(), 1, 6);
 	}
 
 	[Fact]

@@ -74,6 +74,10 @@ public class BasicMapGenerator : MapGenerator
 
         for (int i = 1; i < lengthOfCriticalPath; i++) {
             currentParent = CreateRoom(roomTypesToPlace[i], currentParent, biomePlacementList[rnd.Next(biomePlacementList.Count)]);
+            while (currentParent == null) {
+                // No side of the last room is free: the path goes on from one of the rooms placed so far
+                currentParent = CreateRoom(roomTypesToPlace[i], rooms[UnityEngine.Random.Range(0, rooms.Count)], biomePlacementList[rnd.Next(biomePlacementList.Count)]);
+            }
             rooms.Add(currentParent);
         }
 
@@ -151,7 +155,8 @@ public class BasicMapGenerator : MapGenerator
         List<Room> roomsLeadingFromStart = new List<Room>();
 
         // LOCKS AND GLYPHS
-        int numberOfLocks = Math.Min(rnd.Next(theme.minimumLocks, theme.maximumLocks + 1), bridges.Count - (lengthOfCriticalPath - 1));
+        // Only an off critical path bridge into a room that no bridge leaves can take a lock (see the loop below)
+        int numberOfLocks = Math.Min(rnd.Next(theme.minimumLocks, theme.maximumLocks + 1), bridges.Skip(lengthOfCriticalPath - 1).Count(b => !bridges.Exists(o => o.source == b.destination)));
         
         for (int lockNum = 0; lockNum < numberOfLocks && lockNum < theme.glyphKeys.Length; lockNum++) {
             Bridge bridge;
@@ -287,6 +292,8 @@ public class BasicMapGenerator : MapGenerator
                             tileInstance.terrainData = tileRoom.biome.secondaryCrumbleType;
                         } else if (tileRoom.biome.primaryCrumbleType != null && tileRoom.biome.secondaryCrumbleType != null) {
                             tileInstance.terrainData = (rnd.Next(0,2) == 0) ? tileRoom.biome.primaryCrumbleType : tileRoom.biome.secondaryCrumbleType;
+                        } else {
+                            tileInstance.terrainData = (tileRoom.biome.primaryCrumbleType != null) ? tileRoom.biome.primaryCrumbleType : tileRoom.biome.secondaryCrumbleType;
                         }
                         
                         
@@ -362,7 +369,7 @@ public class BasicMapGenerator : MapGenerator
 
             List<Door> roomsInRange = new List<Door>();
             foreach (Door roomInList in listOfDoors) {
-                if (room.coord.x != roomInList.coord.x && room.coord.x != roomInList.coord.y && roomInList.coord.x > topLeftCorner.x && roomInList.coord.x < bottomRightCorner.x && roomInList.coord.y > topLeftCorner.y && roomInList.coord.y < bottomRightCorner.y && roomInList.direction != room.direction) {
+                if (room.coord.x != roomInList.coord.x && room.coord.y != roomInList.coord.y && roomInList.coord.x > topLeftCorner.x && roomInList.coord.x < bottomRightCorner.x && roomInList.coord.y > topLeftCorner.y && roomInList.coord.y < bottomRightCorner.y && roomInList.direction != room.direction) {
                     roomsInRange.Add(roomInList);
                 }
             }
