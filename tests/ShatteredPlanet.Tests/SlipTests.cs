@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Tests of the mended slips of issue 13, grouped by the job each one belongs to.
+// Tests of mended slips (issue 13, and of issue 29 the blight and loot chest ones), grouped by the job each one belongs to.
 // A "level" here is loaded the way the game loads a saved map (MapInstance/EnemyHandler.DeserializeFromString over the game's
 // prefabs), on a straight corridor of Dirt tiles, and wired as SceneLoader.Init wires it.
 public class SlipTests
@@ -126,6 +126,43 @@ public class SlipTests
 		Assert.NotNull(tile.groundEffect);
 		tile.SendMessage("OnEnter", l.hero.gameObject);
 		Assert.Contains(l.hero.buffs, b => b.buffData.refID == "buff_poisoned");
+	}
+
+	[Fact]
+	public void ABlightLaidOnABlightReplacesIt()
+	{
+		Level l = LoadLevel(3, 0);
+		MapCoordinate spot = new MapCoordinate(1, 0);
+		GameObject blight = (GameObject)Resources.Load("FX/Ground FX/blightGroundEffect");
+		l.ground.AddGroundEffect(null, blight, spot, 0f);
+		Blight first = l.map.GetTile(spot).blight;
+		l.ground.AddGroundEffect(null, blight, spot, 0f);
+		Run(2);
+
+		Blight second = l.map.GetTile(spot).blight;
+		Assert.True(first == null);
+		Assert.NotNull(second);
+		Assert.Equal(new GroundEffect[] { second }, l.ground.groundEffects); // only the new one ticks
+	}
+
+	// ---- a loot chest opened (LootPlaceable.OnInteract: its loot on the free tiles next to it) ----
+
+	[Fact]
+	public void ALootChestWithMoreLootThanFreeTilesLeavesWhatFitsAndGoes()
+	{
+		Level l = LoadLevel(3, 0);
+		GameObject chest = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Level/Loot Chest"));
+		chest.GetComponent<LocatableObject>().location = new MapCoordinate(1, 0);
+		LootPlaceable loot = chest.GetComponent<LootPlaceable>();
+		loot.lootTable.elements.RemoveAll(e => e.items.Count < 2); // the roll of two items: tiny scrap and a crystal
+		Run(2);
+
+		// the hero on one side, one free tile on the other
+		loot.OnInteract(l.hero.gameObject);
+		Run(2);
+
+		Assert.True(chest == null);
+		Assert.NotNull(l.map.GetTile(new MapCoordinate(2, 0)).placeableObjectInstance.GetComponent<ItemPlaceable>());
 	}
 
 	// ---- SAV3 global profile (SceneLoader.SaveGlobalData → LoadGlobalData on the next hub load) ----

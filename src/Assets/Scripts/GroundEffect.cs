@@ -101,6 +101,7 @@ public class GroundEffect : MonoBehaviour
 			return;
 		}
 
+		isBlasting = true;
 		StartCoroutine("blast");
 	}
 
@@ -119,5 +120,6 @@ public class GroundEffect : MonoBehaviour
 		}
 
 		transform.localScale = new Vector3(1f, 1f, 1f);
+		isBlasting = false;
 	}
 }

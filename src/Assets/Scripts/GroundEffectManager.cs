@@ -95,6 +95,12 @@ public class GroundEffectManager : MonoBehaviour
 			
 			if (groundEffectSpawner.GetComponent<GroundEffect>().GetType() == typeof(Blight))
 			{
+				if (tileInstance.blight != null)
+				{
+					// A blight already here gives way to the new one, as another ground effect does above
+					groundEffects.Remove(tileInstance.blight);
+					Destroy(tileInstance.blight.gameObject);
+				}
 				tileInstance.blight = (Blight)groundEffectSpawner.GetComponent<Blight>();
 				groundEffects.Add(tileInstance.blight);
 			}

@@ -19,7 +19,8 @@ public class EventSpawner : MonoBehaviour {
     }
 
     public void AttachEvent() {
-        attachedEvent = eventList[Random.Range(0, eventList.Count)];
+        if (eventList.Count > 0)
+            attachedEvent = eventList[Random.Range(0, eventList.Count)];
     }
 
     public void OnGenerated() {

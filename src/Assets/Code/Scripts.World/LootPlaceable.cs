@@ -22,6 +22,7 @@ public class LootPlaceable : MonoBehaviour {
             neighbours.RemoveAll(tile => !map.IsTileEmpty(tile)); 
 
             foreach(ItemInstance item in items) {
+                if (neighbours.Count == 0) break; // no free tile left for the rest
                 GameObject placeable = Instantiate(itemPlaceablePrefab) as GameObject;
                 placeable.GetComponent<ItemPlaceable>().item = item;
                 placeable.GetComponent<LocatableObject>().location = neighbours[0].coordinates;

@@ -370,7 +370,7 @@ public class Blight : GroundEffect
 				groundEffectManager.AddGroundEffect(this.source, base.gameObject, neighbour.coordinates, 0f, false);
 				if (neighbour.groundEffect != null)
 				{
-					UnityEngine.Object.Destroy(neighbour.groundEffect);
+					UnityEngine.Object.Destroy(neighbour.groundEffect.gameObject);
 				}
 				if (!neighbour.gameObject.activeSelf)
 				{

@@ -33,5 +33,6 @@ public class PlaceableFlurryTrigger: MonoBehaviour {
 		data.Add("GlobalVarsVersion", SceneLoader.version.ToString());
 
 		FlurryReporter.LogEvent(TriggerEventName, data, false);
+		eventAlreadyTriggered = true;
 	}
 }
