@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static Play;
@@ -83,6 +86,37 @@ public class SocialTests
 		Assert.Equal("Grenade", GameObject.Find("UI Root (2D)(Clone)/Camera/Gift Window/Item Name").GetComponent<UILabel>().text);
 		Assert.Equal(1, PlayerPrefs.GetInt("gift_launch"));
 		Assert.Equal(25, ShopTests.Hero().healthCost[0]);
+	}
+
+	// The ping finds the host, but its global vars' download fails (404): the start goes on with the vars saved last, else the defaults
+	[Theory]
+	[InlineData(true, "item_grenade", 1)]
+	[InlineData(false, "item_wrench", 6)]
+	public void AFailedGlobalVarsDownloadKeepsTheSavedOrDefaultVars(bool saved, string gift, int healthPrices)
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		HttpListener server = new HttpListener();
+		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		server.Start();
+		_ = Task.Run(async () => { while (server.IsListening) { HttpListenerContext c = await server.GetContextAsync(); c.Response.StatusCode = 404; c.Response.Close(); } });
+		try
+		{
+			string dir = NewDir();
+			Directory.CreateDirectory(dir);
+			if (saved)
+				File.WriteAllText(Path.Combine(dir, "globalvars.sav"), StringCipher.Encrypt("{version : 2, healthChart : {h0 : 25}, strChart : {s0 : 20}, witsChart : {w0 : 20}, "
+					+ "GiftItemEvent : [giftID : gift_launch, title : Welcome, giftedItemRefID : item_grenade, description : Thanks, amount : 2]}", "SAVE_CIPHER_KEY_PLACEHOLDER"));
+			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"ints\": {\"FinishedTutorial\": 1, \"FinishedTutorialMap\": 1}}");
+			Play.Start("hubscene", 1, dir, "http://127.0.0.1:" + port).Execute("wait 3");
+
+			MetaGameData vault = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
+			Assert.Equal(gift, vault.metaInventory[0].itemData.refID);
+			Assert.Equal(healthPrices, ShopTests.Hero().healthCost.Count);
+		}
+		finally { server.Stop(); }
 	}
 
 	[Fact]

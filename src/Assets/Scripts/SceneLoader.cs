@@ -611,11 +611,13 @@ public class SceneLoader : MonoBehaviour {
 			yield return www;
 			
 			serializedString = www.data;
-			elements=JSONHelper.ConvertStringToDict(serializedString);
+			elements = www.error == null ? JSONHelper.ConvertStringToDict(serializedString) : new Dictionary<string, string>();
+			// a failed download keeps the vars saved last, else the defaults, as with no connection
+			bool downloaded = elements.ContainsKey("version");
 			
-			SceneLoader.version=float.Parse(elements["version"]);
+			if(downloaded) SceneLoader.version=float.Parse(elements["version"], System.Globalization.CultureInfo.InvariantCulture);
 			
-			if(!CheckIfFileExists(Application.persistentDataPath + "/" + "globalvars.sav") || SceneLoader.version>PlayerPrefs.GetFloat("version"))
+			if(downloaded && (!CheckIfFileExists(Application.persistentDataPath + "/" + "globalvars.sav") || SceneLoader.version>PlayerPrefs.GetFloat("version")))
 			{			
 				System.IO.StreamWriter sw = new System.IO.StreamWriter(Application.persistentDataPath + "/" + "globalvars.sav");						
 				sw.Write(StringCipher.Encrypt(serializedString,"SAVE_CIPHER_KEY_PLACEHOLDER"));	
@@ -625,10 +627,10 @@ public class SceneLoader : MonoBehaviour {
 				PlayerPrefs.SetFloat("version",SceneLoader.version);
 				PlayerPrefs.Save();
 			}else{
-				serializedString=LoadFromFile("globalvars.sav");
+				serializedString=CheckIfFileExists(Application.persistentDataPath + "/" + "globalvars.sav") ? LoadFromFile("globalvars.sav") : (Resources.Load("globalvars") as TextAsset).text;
 				elements=JSONHelper.ConvertStringToDict(serializedString);
 				if(elements.ContainsKey("version"))
-				PlayerPrefs.SetFloat("version",float.Parse(elements["version"]));
+				PlayerPrefs.SetFloat("version",float.Parse(elements["version"], System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		
