@@ -19,7 +19,7 @@ public class MapInstance : MonoBehaviour {
 	[HideInInspector]
 	public FogSystem fog;
 	public GameObject teleporter;
-	private int viewDistance = Mathf.CeilToInt(Screen.width / 120f);
+	private int viewDistance;
 	private MovementMode movementMask = MovementMode.Walking;
 	private int garbageCount = 0;
 	public Stack<MapCoordinate> path;
@@ -27,6 +27,7 @@ public class MapInstance : MonoBehaviour {
 	private MapCoordinate[] neighbours;
 	
 	public void Awake(){
+		viewDistance = Mathf.CeilToInt(Screen.width / 120f);
 		if (tiles == null){
             tiles = new Dictionary<MapCoordinate, TileInstance>();
 		}

@@ -119,6 +119,9 @@ public class MapRenderer : MonoBehaviour {
 			yield return 0;
 		}
 		
+		if (obj == null) {
+			yield break;
+		}
 		obj.position = original;
 		obj.transform.GetComponent<TileInstance>().isMoving = false;
 		

@@ -47,6 +47,8 @@ public class GlyphBridgeFXHandler : MonoBehaviour {
 			target.transform.localPosition = Vector3.Lerp(target.transform.localPosition, Vector3.zero, t);
 			sprite.color = new Color(1f, 1f, 1f, t / 0.5f);
 		}
+		target.transform.localPosition = Vector3.zero;
+		sprite.color = new Color(1f, 1f, 1f, 1f);
 		GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().TurnHandler.lockTurn = false;
 	}
 }

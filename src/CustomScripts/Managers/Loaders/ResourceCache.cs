@@ -206,7 +206,11 @@ public class ResourceCache : MonoBehaviour {
     private void LoadTileData (string path) {
         Object[] tileData = Resources.LoadAll(path, typeof(TerrainData));
         foreach (Object data in tileData) {
-            terrainData.Add(((TerrainData)data).refID, (TerrainData)data);
+            if (terrainData.ContainsKey(((TerrainData)data).refID)) {
+                Debug.LogError("Terrain RefID duplicate found: " + ((TerrainData)data).refID);
+            }
+            else
+                terrainData.Add(((TerrainData)data).refID, (TerrainData)data);
         }
     }
 
@@ -259,13 +263,23 @@ public class ResourceCache : MonoBehaviour {
 
     private void LoadBuffData(string path) {
         Object[] buffDataPrefabs = Resources.LoadAll(path, typeof(BuffData));
-        foreach (Object data in buffDataPrefabs)
-            buffData.Add(((BuffData)data).refID, (BuffData)data);
+        foreach (Object data in buffDataPrefabs) {
+            if (buffData.ContainsKey(((BuffData)data).refID)) {
+                Debug.LogError("Buff RefID duplicate found: " + ((BuffData)data).refID);
+            }
+            else
+                buffData.Add(((BuffData)data).refID, (BuffData)data);
+        }
     }
 
     private void LoadStatusData(string path) {
         Object[] statusPrefabs = Resources.LoadAll(path, typeof(Status));
-        foreach (Object prefab in statusPrefabs)
-            statusData.Add(((Status)prefab).statusName, (Status)prefab);
+        foreach (Object prefab in statusPrefabs) {
+            if (statusData.ContainsKey(((Status)prefab).statusName)) {
+                Debug.LogError("Status name duplicate found: " + ((Status)prefab).statusName);
+            }
+            else
+                statusData.Add(((Status)prefab).statusName, (Status)prefab);
+        }
     }
 }

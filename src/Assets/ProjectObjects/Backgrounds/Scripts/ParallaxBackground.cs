@@ -160,6 +160,15 @@ public class ParallaxBackground : BasicBackground
             {
                 xAdjust = (Mathf.Round(Mathf.Max(xAdjust + xVelocity, xMin) * 100)) / 100;
             }
+
+            if (yAdjust <= yMax && yVelocity > 0f)
+            {
+                yAdjust = (Mathf.Round(Mathf.Min(yAdjust + yVelocity, yMax) * 100)) / 100;
+            }
+            else if (yAdjust >= yMin && yVelocity < 0f)
+            {
+                yAdjust = (Mathf.Round(Mathf.Max(yAdjust + yVelocity, yMin) * 100)) / 100;
+            }
         }
         else
         {
