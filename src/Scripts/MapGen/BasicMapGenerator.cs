@@ -808,6 +808,7 @@ public class BasicMapGenerator : MapGenerator
                         if (oldPlaceable != null)
                         {
                             GameObject.Destroy(oldPlaceable.gameObject);
+                            newRoom.tiles[newRoom.startingPosition + current].placeableObjectInstance = null;
                         }
                         nextCoord = current.Clone();
                         newRoom.obstaclesCoordinates.Remove(nextCoord);
