@@ -63,6 +63,16 @@ public class LootTable : ScriptableObject
 						}
 					}
 				}
+				// Each item handed out is one of its own, not the table's
+				for(int j=0;j<tempList.Count;j++)
+				{
+					ItemInstance generated = new ItemInstance();
+					generated.itemData = tempList[j].itemData;
+					generated.amount = tempList[j].amount;
+					generated.currentCharges = tempList[j].currentCharges;
+					generated.turnsTilCharge = tempList[j].turnsTilCharge;
+					tempList[j] = generated;
+				}
 				itemsGenerated.AddRange(tempList);
 				
 				break;

@@ -128,12 +128,7 @@ public class ShopPanelManager : MonoBehaviour {
 	{
 		List<ItemInstance> itemList = lootTable.GetItems();
 		
-		ItemInstance item = new ItemInstance();
-		item.itemData = itemList[0].itemData;
-		item.amount = itemList[0].amount;
-		item.currentCharges = itemList[0].currentCharges;
-		item.turnsTilCharge = itemList[0].turnsTilCharge;
-		return item;
+		return itemList[0];
 	}
 
 	public void SetupShop2(bool _isCrystalShop,bool _isGekkoEventShop)
