@@ -69,6 +69,18 @@ public class HubTests
 		return p;
 	}
 
+	// The hub with that many crystals, ROSA's window open.
+	static GamePlayer OpenInventor(int crystals)
+	{
+		GamePlayer p = StartHub();
+		ReadMessages(p);
+		Hero.Crystal = crystals;
+		p.Execute(TapInventor);
+		p.Execute("wait 3");
+		ReadMessages(p);
+		return p;
+	}
+
 	// Reads every incoming message to the end (each one holds the turns until it is read).
 	static void ReadMessages(GamePlayer p)
 	{
@@ -180,12 +192,7 @@ public class HubTests
 	[InlineData("Gold", 50, new[] { "item_star_hammer" })]
 	public void RosaSpendsCrystalsForARandomItemOfHerTier(string button, int price, string[] tier)
 	{
-		GamePlayer p = StartHub();
-		ReadMessages(p);
-		Hero.Crystal = 60;
-		p.Execute(TapInventor);
-		p.Execute("wait 3");
-		ReadMessages(p);
+		GamePlayer p = OpenInventor(60);
 		p.Execute("send \"" + Inventor + button + "\" OnClick");
 		p.Execute("wait 5");
 
@@ -203,12 +210,7 @@ public class HubTests
 	[Fact]
 	public void RosaInventingTheSameItemTwiceGivesTwoSeparateItems()
 	{
-		GamePlayer p = StartHub();
-		ReadMessages(p);
-		Hero.Crystal = 100;
-		p.Execute(TapInventor);
-		p.Execute("wait 3");
-		ReadMessages(p);
+		GamePlayer p = OpenInventor(100);
 		p.Execute("send \"" + Inventor + "Gold\" OnClick");
 		p.Execute("wait 5");
 		p.Execute("send \"" + Inventor + "Gold\" OnClick");
@@ -222,12 +224,7 @@ public class HubTests
 	[Fact]
 	public void RosaWithTooFewCrystalsOpensTheIAPShop()
 	{
-		GamePlayer p = StartHub();
-		ReadMessages(p);
-		Hero.Crystal = 4;
-		p.Execute(TapInventor);
-		p.Execute("wait 3");
-		ReadMessages(p);
+		GamePlayer p = OpenInventor(4);
 		p.Execute("send \"" + Inventor + "Bronze\" OnClick");
 
 		Assert.Equal(4, Hero.Crystal);

@@ -137,10 +137,9 @@ public class ShopTests
 		Assert.Contains(shop.normalItem.itemData.refID, new[] { "item_grenade", "item_juice", "item_regen_bandage" });
 	}
 
-	[Fact]
-	public void GekkoShopRestocksForACreditAndGivesItsRewardOnceEveryCollectableIsFound()
+	// The map's kiosk reads the event as it is placed, before the global vars of its own start: back from a level
+	static GamePlayer BackInTheHubDuringTheGekkoEvent()
 	{
-		// The map's kiosk reads the event as it is placed, before the global vars of its own start: back from a level
 		GamePlayer p = Start("loadscreen", "", () =>
 		{
 			PlayerPrefs.SetString("CurrentMissionIndex", "mission_survival");
@@ -150,6 +149,13 @@ public class ShopTests
 		p.Execute("wait 3");
 		p.Execute("send \"UI Root (2D)(Clone)/Camera/Death Panel\" EndLevel");
 		p.Execute("wait 3");
+		return p;
+	}
+
+	[Fact]
+	public void GekkoShopRestocksForACreditAndGivesItsRewardOnceEveryCollectableIsFound()
+	{
+		GamePlayer p = BackInTheHubDuringTheGekkoEvent();
 		HeroInstance hero = Hero();
 		hero.GekkoCredits = 5;
 		hero.inventory.Clear();
@@ -182,15 +188,7 @@ public class ShopTests
 	[Fact]
 	public void GekkoRewardClaimedWithAFullInventoryIsKeptInTheVault()
 	{
-		GamePlayer p = Start("loadscreen", "", () =>
-		{
-			PlayerPrefs.SetString("CurrentMissionIndex", "mission_survival");
-			Play.SaveGekkoEvent(Application.persistentDataPath, "gekko_spring", DateTime.Now.AddDays(3));
-		});
-		p.Execute("send \"Hero(Clone)\" Die Normal");
-		p.Execute("wait 3");
-		p.Execute("send \"UI Root (2D)(Clone)/Camera/Death Panel\" EndLevel");
-		p.Execute("wait 3");
+		GamePlayer p = BackInTheHubDuringTheGekkoEvent();
 		HeroInstance hero = Hero();
 		hero.inventory.Clear();
 		for (int i = 0; i < hero.maximumInventoryCapacity; i++)
