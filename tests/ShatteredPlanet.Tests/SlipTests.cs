@@ -60,6 +60,14 @@ public class SlipTests
 
 	static void Run(int frames) { for (int i = 0; i < frames; i++) Engine.RunFrame(); }
 
+	// A level placeable at (x;0), placed as the map places it on its Start.
+	static GameObject Placeable(string prefab, int x)
+	{
+		GameObject placeable = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Level/" + prefab));
+		placeable.GetComponent<LocatableObject>().location = new MapCoordinate(x, 0);
+		return placeable;
+	}
+
 	// ---- MOV5 jump / knock-back (Jump effect → MovingObject.Jump) ----
 
 	[Fact]
@@ -85,8 +93,7 @@ public class SlipTests
 	public void PlaceableBurnsForItsWholeAnimation()
 	{
 		Level l = LoadLevel(3, 0);
-		GameObject drop = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Level/Items/Item Drop"));
-		drop.GetComponent<LocatableObject>().location = new MapCoordinate(2, 0);
+		GameObject drop = Placeable("Items/Item Drop", 2);
 		PlaceableObjectInstance placeable = drop.GetComponent<PlaceableObjectInstance>();
 		GameObject burn = (GameObject)Resources.Load("Animations/Deaths/DeathFire");
 		placeable.deathFirePrefab = burn;
@@ -223,8 +230,7 @@ public class SlipTests
 	public void ALootChestWithMoreLootThanFreeTilesLeavesWhatFitsAndGoes()
 	{
 		Level l = LoadLevel(3, 0);
-		GameObject chest = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PlaceableObjects/PlaceableObject Prefabs/Level/Loot Chest"));
-		chest.GetComponent<LocatableObject>().location = new MapCoordinate(1, 0);
+		GameObject chest = Placeable("Loot Chest", 1);
 		LootPlaceable loot = chest.GetComponent<LootPlaceable>();
 		loot.lootTable.elements.RemoveAll(e => e.items.Count < 2); // the roll of two items: tiny scrap and a crystal
 		Run(2);
