@@ -93,28 +93,28 @@ public class MissionCompleteHandler : MonoBehaviour
 	IEnumerator ShowFinalMessage()
 	{
 		
-		SceneLoader missionInfo = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
+		SceneLoader sceneLoader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
 		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
 		
-		if (PlayerPrefs.GetInt(missionInfo.missionInfo.refID + "_missionComplete") == 1)
+		if (PlayerPrefs.GetInt(sceneLoader.missionInfo.refID + "_missionComplete") == 1)
 		{
 			if (hero.inventory.Count < hero.maximumInventoryCapacity)
 			{
-				hero.AddToInventory(missionInfo.missionInfo.rewardItem);
+				hero.AddToInventory(sceneLoader.missionInfo.rewardItem);
 			} else {
 				// Place item in MetaInventory
 				MetaGameData MGD = GameObject.FindGameObjectWithTag("MetaGameData").GetComponent<MetaGameData>();
-				MGD.metaInventory.Insert(0, missionInfo.missionInfo.rewardItem);
+				MGD.metaInventory.Insert(0, sceneLoader.missionInfo.rewardItem);
 			}
 		} else {
 			yield return new WaitForSeconds(0.2f);
-			hero.Crystal += missionInfo.missionInfo.rewardCrystals;
+			hero.Crystal += sceneLoader.missionInfo.rewardCrystals;
 			crystalCounter.SetActive(true);
 		}
 		
-		missionInfo.SaveHero(HeroInstance.heroSaveFileName);
-		missionInfo.SaveMetaInventory(MetaGameData.metaGameDataFileName);
-		missionInfo.SaveGlobalData();
+		sceneLoader.SaveHero(HeroInstance.heroSaveFileName);
+		sceneLoader.SaveMetaInventory(MetaGameData.metaGameDataFileName);
+		sceneLoader.SaveGlobalData();
 		
 		
 		
@@ -202,8 +202,8 @@ public class MissionCompleteHandler : MonoBehaviour
 			inventoryItem.gameObject.SetActive(false);
 			cystalInfo.SetActive(true);
 			crystalAmountLabel.gameObject.SetActive(true);
-			SceneLoader missionInfo = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
-			crystalAmountLabel.text = "+" + missionInfo.missionInfo.rewardCrystals.ToString();
+			SceneLoader sceneLoader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
+			crystalAmountLabel.text = "+" + sceneLoader.missionInfo.rewardCrystals.ToString();
 		} else {
 			inventoryItem.gameObject.SetActive(true);
 			inventoryItem.UpdateItem(GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().missionInfo.rewardItem);
