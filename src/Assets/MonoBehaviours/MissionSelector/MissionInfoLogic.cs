@@ -46,7 +46,7 @@ public class MissionInfoLogic : MonoBehaviour
 	
 	void DeleteTexture()
 	{
-		DestroyImmediate((Material)pictureMat);
+		DestroyImmediate(pictureMat);
 	}
 	
 	public void SetupMissionInfo(MissionInfo missionInfo)

@@ -183,25 +183,25 @@ public class MissionSelectorManager : MonoBehaviour {
 		if (currentMissionInfo != null) {
 			LevelMessages levelMessages = currentMissionInfo.levelMessages.Find(lmx => lmx.distanceOfMessages == _level);
 			if (levelMessages != null) {
-				var randomInts = UnityEngine.Random.Range(0, levelMessages.messages.Count);
+				var randomIndex = UnityEngine.Random.Range(0, levelMessages.messages.Count);
 				
-				for (int i = 0; i < levelMessages.messages[randomInts].message.Count; i++) {
-					levelMessages.messages[randomInts].message[i].message = Localization.instance.Get(currentMissionInfo.refID + "_" + _level + "_" + randomInts + "_" + i);
+				for (int i = 0; i < levelMessages.messages[randomIndex].message.Count; i++) {
+					levelMessages.messages[randomIndex].message[i].message = Localization.instance.Get(currentMissionInfo.refID + "_" + _level + "_" + randomIndex + "_" + i);
 				}
 				
-				GameObject.FindGameObjectWithTag("UIRoot").SendMessage("ShowIncomingMessage", levelMessages.messages[randomInts].message, SendMessageOptions.DontRequireReceiver);
+				GameObject.FindGameObjectWithTag("UIRoot").SendMessage("ShowIncomingMessage", levelMessages.messages[randomIndex].message, SendMessageOptions.DontRequireReceiver);
 				
 			} else if (currentMissionInfo.missionType == MissionType.Survival) {
 				if (_level > currentMissionInfo.randomMessagesAfterThisLevel) { // Load a random message at certain thresholds after a number of levels
 					if ((_level - currentMissionInfo.randomMessagesAfterThisLevel) % currentMissionInfo.randomMessagesEveryXLevels == 0) {
 						levelMessages = currentMissionInfo.levelMessages.Find(lmx => lmx.distanceOfMessages == 0);
-						var randomInts = UnityEngine.Random.Range(0, levelMessages.messages.Count);
+						var randomIndex = UnityEngine.Random.Range(0, levelMessages.messages.Count);
 						
-						for (int i = 0; i < levelMessages.messages[randomInts].message.Count; i++) {
-							levelMessages.messages[randomInts].message[i].message = Localization.instance.Get(currentMissionInfo.refID + "_0_" + randomInts + "_" + i);
+						for (int i = 0; i < levelMessages.messages[randomIndex].message.Count; i++) {
+							levelMessages.messages[randomIndex].message[i].message = Localization.instance.Get(currentMissionInfo.refID + "_0_" + randomIndex + "_" + i);
 						}
 						
-						GameObject.FindGameObjectWithTag("UIRoot").SendMessage("ShowIncomingMessage", levelMessages.messages[randomInts].message, SendMessageOptions.DontRequireReceiver);
+						GameObject.FindGameObjectWithTag("UIRoot").SendMessage("ShowIncomingMessage", levelMessages.messages[randomIndex].message, SendMessageOptions.DontRequireReceiver);
 					}
 					
 				}
