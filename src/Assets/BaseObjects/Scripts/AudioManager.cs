@@ -127,13 +127,13 @@ public class AudioManager : MonoBehaviour
     public static void SetSFXVolume(float volume)
     {
         volume = Mathf.Clamp(volume, 0, 100);
-        AKRESULT result = AkSoundEngine.SetRTPCValue("SFXVolume", volume);
+        AkSoundEngine.SetRTPCValue("SFXVolume", volume);
     }
 
     public static void SetMusicVolume(float volume)
     {
         volume = Mathf.Clamp(volume, 0, 100);
-        AKRESULT result = AkSoundEngine.SetRTPCValue("MusicVolume", volume);
+        AkSoundEngine.SetRTPCValue("MusicVolume", volume);
     }
 
     public static void StopMusic()
