@@ -67,10 +67,10 @@ public class BuffInstance
     public static BuffInstance DeserializeFromString(string serializedBuff)
     {
         BuffInstance buffInstance = new BuffInstance();
-        Dictionary<string, string> buffData = JSONHelper.ConvertStringToDict(serializedBuff);
+        Dictionary<string, string> content = JSONHelper.ConvertStringToDict(serializedBuff);
 
-        buffInstance.buffData = ResourceCache.GetBuffData(buffData["refID"]);
-        buffInstance.turnsRemaining = System.Convert.ToInt32(buffData["turnsRemaining"]);
+        buffInstance.buffData = ResourceCache.GetBuffData(content["refID"]);
+        buffInstance.turnsRemaining = System.Convert.ToInt32(content["turnsRemaining"]);
 
         return buffInstance;
     }
