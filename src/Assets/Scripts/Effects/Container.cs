@@ -13,16 +13,16 @@ public class Container : Effect
 			HeroInstance hero = target.GetComponent<HeroInstance>();
 
 			List<ItemInstance> loot = lootTable.GetItems();
-			foreach(ItemInstance i in loot)
+			foreach(ItemInstance item in loot)
 			{
-				int targetSlot = hero.AddToInventory(i, true);
+				int targetSlot = hero.AddToInventory(item, true);
 				if(targetSlot != -1)
 				{
 					GameObject.Find("UIFXHandler").GetComponent<UIFXHandler>().CollectItemFromWorldPos(targetSlot,false, hero.transform.position);
 				}
 				else
 				{
-					hero.DropItem(i);
+					hero.DropItem(item);
 				}
 			}
 		}
