@@ -11,7 +11,6 @@ public class LowDamageIndicatorManager : MonoBehaviour
 	float timeCount = 0;
 	private HeroInstance hero;
 	bool showingLowDamage = false;
-	private HeroInstance heroInstance;
 	public GameObject lowHealthAnimationGameObject;
 
 	void Start()
@@ -24,18 +23,18 @@ public class LowDamageIndicatorManager : MonoBehaviour
 	{
 		if(showingLowDamage)
 		{
-			float calpha = Mathf.PingPong(timeCount, 1) * currentMaxAlpha;
-			bottomDamage.alpha = calpha;
-			topDamage.alpha = calpha;
+			float alpha = Mathf.PingPong(timeCount, 1) * currentMaxAlpha;
+			bottomDamage.alpha = alpha;
+			topDamage.alpha = alpha;
 			timeCount += Time.deltaTime;
 		}
 	}
 
 	void OnHeroChanged()
 	{
-		float theHeroHealth = hero.health;
+		float heroHealth = hero.health;
 		float heroMaxHealth = hero.maxHealth;
-		float healthPercent = theHeroHealth/heroMaxHealth;
+		float healthPercent = heroHealth/heroMaxHealth;
 		
 		if(healthPercent <= percentOfHealthToAlert)
 		{
@@ -49,8 +48,8 @@ public class LowDamageIndicatorManager : MonoBehaviour
 		
 		if(showingLowDamage)
 		{
-			float percentofThreshold = healthPercent/percentOfHealthToAlert;
-			currentMaxAlpha = maxAlpha - (percentofThreshold * maxAlpha);
+			float percentOfThreshold = healthPercent/percentOfHealthToAlert;
+			currentMaxAlpha = maxAlpha - (percentOfThreshold * maxAlpha);
 		}
 		else
 		{
