@@ -136,16 +136,16 @@ public class MiniMapLogic : MonoBehaviour {
 					{
 						if(mapTexture)
 						{
-							int originX = (x - (currentLocation.x - (mapRadius - 1))) * scaleOfMap + i;
-							int originY = (y - (currentLocation.y - (mapRadius - 1))) * scaleOfMap + j;
+							int pixelX = (x - (currentLocation.x - (mapRadius - 1))) * scaleOfMap + i;
+							int pixelY = (y - (currentLocation.y - (mapRadius - 1))) * scaleOfMap + j;
 
-							if(originX < mapTexture.width && originY < mapTexture.height && originX >= 0 && originY >= 0)
+							if(pixelX < mapTexture.width && pixelY < mapTexture.height && pixelX >= 0 && pixelY >= 0)
 							{
-								mapTexture.SetPixel(originX, originY , color);
+								mapTexture.SetPixel(pixelX, pixelY , color);
 							}
 							else
 							{
-								mapTexture.SetPixel(originX, originY , Color.clear);
+								mapTexture.SetPixel(pixelX, pixelY , Color.clear);
 							}
 						}
 					}
