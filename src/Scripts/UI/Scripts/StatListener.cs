@@ -29,7 +29,7 @@ public class StatListener : MonoBehaviour {
 	public string StatInfo(int baseValue, int tempValue, int bonus){
 		string statText = string.Empty;
 
-		string yellowcolor = " [FFF599]+ ";
+		string yellowColor = " [FFF599]+ ";
 		string purpleColor = " [D187FF]- ";
 		string blueLightColor = " [8FB2FF]+ ";
 		string blueDarkColor = " [8FB2FF]- ";
@@ -42,7 +42,7 @@ public class StatListener : MonoBehaviour {
 			if(tempValue != 0){
 				//Add the "+" symbol if this is a positive bonus
 				if(tempValue >= 0){
-					statText += yellowcolor + tempValue.ToString() + "[-]";}
+					statText += yellowColor + tempValue.ToString() + "[-]";}
 				else{
 					//Add the "-" symbol if this is a negative modifier (only from spells)
 					statText += purpleColor + Mathf.Abs(tempValue).ToString() + "[-]";}
