@@ -5,11 +5,11 @@ public class SystemMessagePanelHandler : MonoBehaviour
     public GameObject messageWindow;
     public UILabel label;
 
-    public void ShowMessage(string text)
+    public void ShowMessage(string key)
     {
         if (label != null && messageWindow != null)
         {
-            label.text = Localization.instance.Get(text);
+            label.text = Localization.instance.Get(key);
             messageWindow.SetActive(true);
         }
     }
