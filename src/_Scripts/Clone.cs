@@ -76,10 +76,10 @@ public class Clone : MonoBehaviour
 
 		boneAnim = GetComponentInChildren<SmoothMoves.BoneAnimation>();
 
-		Transform temp = transform.Find("CloneSprite");
-		if (temp != null)
+		Transform cloneSpriteTransform = transform.Find("CloneSprite");
+		if (cloneSpriteTransform != null)
 		{
-			cloneSprite = temp.GetComponent<UISprite>();
+			cloneSprite = cloneSpriteTransform.GetComponent<UISprite>();
 		}
 
 		if (boneAnim == null)

@@ -30,9 +30,9 @@ public class CloneCarouselHandler : MonoBehaviour
 		{
 			for (int i = 0; i < clonePrefabs.Count; i++)
 			{
-				GameObject temp = Instantiate(clonePrefabs[i]) as GameObject;
-				temp.transform.parent = transform;
-				clones.Add(temp.GetComponent<Clone>());
+				GameObject cloneObject = Instantiate(clonePrefabs[i]) as GameObject;
+				cloneObject.transform.parent = transform;
+				clones.Add(cloneObject.GetComponent<Clone>());
 			}
 		}
 		
