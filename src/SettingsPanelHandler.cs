@@ -32,9 +32,7 @@ public class SettingsPanelHandler : MonoBehaviour
 		if (this.settingsWindow.activeSelf)
 		{
 			Debug.Log("Google Play Connection Fail");
-			GameObject gameObject = GameObject.FindGameObjectWithTag("UIRoot");
-			UIRootManager component = gameObject.GetComponent<UIRootManager>();
-			component.IAPShopPanel.SendMessage("ShowIAPMessage", "system_couldNotConnectServer", SendMessageOptions.RequireReceiver);
+			GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().IAPShopPanel.SendMessage("ShowIAPMessage", "system_couldNotConnectServer", SendMessageOptions.RequireReceiver);
 			this.UpdateSocialPlatformState();
 		}
 	}
@@ -44,8 +42,7 @@ public class SettingsPanelHandler : MonoBehaviour
 		UIRootManager.CoverUIOpen = false;
 		if (!this.titleScreen)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("UIRoot");
-			gameObject.GetComponent<UIRootManager>().inventoryPanel.SetActive(true);
+			GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().inventoryPanel.SetActive(true);
 		}
 		this.settingsWindow.SetActive(false);
 	}
@@ -75,8 +72,7 @@ public class SettingsPanelHandler : MonoBehaviour
 		this.UpdatePushNotifsButtonState();
 		if (!this.titleScreen)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("UIRoot");
-			gameObject.GetComponent<UIRootManager>().inventoryPanel.SetActive(false);
+			GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().inventoryPanel.SetActive(false);
 		}
 		if (this.socialPlatformWindow != null && !this.socialPlatformWindow.activeSelf)
 		{
@@ -99,13 +95,13 @@ public class SettingsPanelHandler : MonoBehaviour
 
 	private void TogglePushNotifs()
 	{
-		bool flag = false;
+		bool pushOn = false;
 		if (PlayerPrefs.GetInt("CanShowPushNotification") == 1)
 		{
-			flag = true;
+			pushOn = true;
 		}
-		flag = !flag;
-		if (flag)
+		pushOn = !pushOn;
+		if (pushOn)
 		{
 			PlayerPrefs.SetInt("CanShowPushNotification", 1);
 			Debug.Log("ON");
@@ -115,7 +111,7 @@ public class SettingsPanelHandler : MonoBehaviour
 			PlayerPrefs.SetInt("CanShowPushNotification", 0);
 			Debug.Log("OFF");
 		}
-		this.pushCheckbox.SendMessage("SetCheckbox", flag, SendMessageOptions.RequireReceiver);
+		this.pushCheckbox.SendMessage("SetCheckbox", pushOn, SendMessageOptions.RequireReceiver);
 	}
 
 	private void ChangeLanguage(string language)
@@ -141,15 +137,15 @@ public class SettingsPanelHandler : MonoBehaviour
 
 	private void UpdateLanguageButtonsState()
 	{
-		foreach (GameObject gameObject in this.languageButtons)
+		foreach (GameObject languageButton in this.languageButtons)
 		{
-			if (gameObject.name.Contains(Localization.instance.currentLanguage))
+			if (languageButton.name.Contains(Localization.instance.currentLanguage))
 			{
-				gameObject.SendMessage("SetActive", true, SendMessageOptions.RequireReceiver);
+				languageButton.SendMessage("SetActive", true, SendMessageOptions.RequireReceiver);
 			}
 			else
 			{
-				gameObject.SendMessage("SetActive", false, SendMessageOptions.RequireReceiver);
+				languageButton.SendMessage("SetActive", false, SendMessageOptions.RequireReceiver);
 			}
 		}
 	}
