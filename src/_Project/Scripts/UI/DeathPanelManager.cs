@@ -77,7 +77,7 @@ public class DeathPanelManager : MonoBehaviour
                 break;
         }
 
-        string heroName = hero.GetComponent<HeroInstance>().heroName;
+        string heroName = hero.heroName;
 
         fullSentence = Localization.instance.Get("death_obituary");
         Debug.Log(fullSentence);
