@@ -34,7 +34,7 @@ public class ClonePanelHandler : MonoBehaviour
 
 	void Start()
 	{
-		GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().MajorUI.Add(transform.parent.transform.parent.gameObject);
+		GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().MajorUI.Add(transform.parent.parent.gameObject);
 	}
 
 	void OnEnable()
@@ -42,7 +42,6 @@ public class ClonePanelHandler : MonoBehaviour
 		if (init)
 		{
 			HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
-			HeroAnimationManager heroAniMan = hero.GetComponent<HeroAnimationManager>();
 			cloneCarousel.InitializeClones();
 			cloneCarousel.MoveCarouselToIndex(cloneCarousel.startClone.index);
 
