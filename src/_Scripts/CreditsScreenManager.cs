@@ -22,16 +22,16 @@ public class CreditsScreenManager : MonoBehaviour {
         string path = Application.persistentDataPath + "/" + SceneLoader.globalDataFileName;
         if (System.IO.File.Exists(path))
         {
-            Dictionary<string, string> d = JSONHelper.ConvertStringToDict(loadDataString);
+            Dictionary<string, string> globalData = JSONHelper.ConvertStringToDict(loadDataString);
 
-            if (d.ContainsKey("scrap"))
+            if (globalData.ContainsKey("scrap"))
             {
-                heroInstance.scrap = System.Convert.ToInt32(d["scrap"]);
+                heroInstance.scrap = System.Convert.ToInt32(globalData["scrap"]);
             }
 
-            if (d.ContainsKey("level"))
+            if (globalData.ContainsKey("level"))
             {
-                heroInstance.level = System.Convert.ToInt32(d["level"]);
+                heroInstance.level = System.Convert.ToInt32(globalData["level"]);
             }
         }
 
@@ -40,11 +40,11 @@ public class CreditsScreenManager : MonoBehaviour {
         if (System.IO.File.Exists(path))
         {
             loadDataString = LoadFromFile(DataLogManager.SaveFileName);
-            Dictionary<string, string> d = JSONHelper.ConvertStringToDict(loadDataString);
+            Dictionary<string, string> dataLog = JSONHelper.ConvertStringToDict(loadDataString);
 
-            if (d.ContainsKey("crystal"))
+            if (dataLog.ContainsKey("crystal"))
             {
-                heroInstance.crystal = System.Convert.ToInt32(d["crystal"]);
+                heroInstance.crystal = System.Convert.ToInt32(dataLog["crystal"]);
             }
         }
 
