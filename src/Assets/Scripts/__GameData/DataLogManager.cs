@@ -18,8 +18,6 @@ public class DataLogManager : MonoBehaviour {
     public static List<DataLogEntry> consumablesList;
     public static List<DataLogEntry> gunsList;
 
-    static Dictionary<string, int> rl;
-
     public static string SaveFileName = "DataLogEnc.sav";
 
     public static int totalEntries = 0;
@@ -82,10 +80,9 @@ public class DataLogManager : MonoBehaviour {
 		return researchLevels[_level-1].rewardItem;
 	}
 
-	public static float PercentageToNextLevel(float entries) 
+	public static float PercentageToNextLevel(float discoveredEntries) 
 	{
 		//NOTE: Levels are not derivatives of each other, they are absolute.
-		float discoveredEntries = entries;
 		
 		for (int i = 0; i < researchLevels.Count; i++) {
 			if ( researchLevels[i].EntriesNeeded > discoveredEntries) {
@@ -210,9 +207,9 @@ public class DataLogManager : MonoBehaviour {
         for (int i = 0; i < allEvents.Length; i++) {
             rarity = 1;
             EventSpawner eventSpawnScript = ((GameObject)allEvents[i]).GetComponent<EventSpawner>();
-            foreach (EventData j in eventSpawnScript.eventList) {
-                rarity = FindRarity(j.eventValue);
-                eventsList.Add(new DataLogEntry(j.name, lz.Get(j.name + "_name"), lz.Get(j.name + "_desc"), rarity, ((GameObject)allEvents[i]).GetComponent<MapPlaceableGraphicAssignerElement>().placeableGraphicInfo[0].animated, ((GameObject)allEvents[i]).GetComponent<MapPlaceableGraphicAssignerElement>().placeableGraphicInfo[0].sprite));
+            foreach (EventData eventData in eventSpawnScript.eventList) {
+                rarity = FindRarity(eventData.eventValue);
+                eventsList.Add(new DataLogEntry(eventData.name, lz.Get(eventData.name + "_name"), lz.Get(eventData.name + "_desc"), rarity, ((GameObject)allEvents[i]).GetComponent<MapPlaceableGraphicAssignerElement>().placeableGraphicInfo[0].animated, ((GameObject)allEvents[i]).GetComponent<MapPlaceableGraphicAssignerElement>().placeableGraphicInfo[0].sprite));
             }
         }
 
@@ -225,9 +222,9 @@ public class DataLogManager : MonoBehaviour {
         }
 
         for (int i = 0; i < allEnemies.Length; i++) {
-            EnemyAnimationManager enemySprightScript = ((GameObject)allEnemies[i]).GetComponent<EnemyAnimationManager>();
+            EnemyAnimationManager enemyAnimationScript = ((GameObject)allEnemies[i]).GetComponent<EnemyAnimationManager>();
             EnemyInstance enemyInstanceScript = ((GameObject)allEnemies[i]).GetComponent<EnemyInstance>();
-            if (enemySprightScript != null && enemyInstanceScript != null) {
+            if (enemyAnimationScript != null && enemyInstanceScript != null) {
                 if (!enemyInstanceScript.isFollower) {
                     if (enemyInstanceScript.isShippable) {
                         rarity = FindRarity(enemyInstanceScript.enemyValue);
@@ -414,7 +411,6 @@ public class DataLogManager : MonoBehaviour {
             GameObject sceneLoaderObject = GameObject.FindGameObjectWithTag("SceneLoader");
             if (sceneLoaderObject == null) { return; }
             var serializedDataLog = sceneLoaderObject.GetComponent<SceneLoader>().LoadDataLog(SaveFileName);
-            var dict = JSONHelper.ConvertStringToDict(serializedDataLog);
             DeserializeFromString(serializedDataLog);
         }
     }
@@ -507,7 +503,7 @@ public class DataLogManager : MonoBehaviour {
         foreach (string weaponRaw in usWeaponList) {
             Dictionary<string, string> weaponItElements = JSONHelper.ConvertStringToDict(weaponRaw);
             if (weaponsList.Find(ent => ent.refID == weaponItElements["RefID"]) != null) {
-                weaponsList.Find(ent => ent.refID == weaponItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(weaponItElements["Status"]));
+                weaponsList.Find(ent => ent.refID == weaponItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(weaponItElements["Status"]));
             }
         }
 
@@ -516,7 +512,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string armorRaw in usArmorList) {
                 Dictionary<string, string> armorItElements = JSONHelper.ConvertStringToDict(armorRaw);
                 if (armorList.Find(ent => ent.refID == armorItElements["RefID"]) != null) {
-                    armorList.Find(ent => ent.refID == armorItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(armorItElements["Status"]));
+                    armorList.Find(ent => ent.refID == armorItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(armorItElements["Status"]));
                 }
             }
         }
@@ -525,7 +521,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string themeRaw in usThemesList) {
                 Dictionary<string, string> themeItElements = JSONHelper.ConvertStringToDict(themeRaw);
                 if (themesList.Find(ent => ent.refID == themeItElements["RefID"]) != null) {
-                    themesList.Find(ent => ent.refID == themeItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(themeItElements["Status"]));
+                    themesList.Find(ent => ent.refID == themeItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(themeItElements["Status"]));
                 }
             }
         }
@@ -534,7 +530,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string eventsRaw in usEventsList) {
                 Dictionary<string, string> eventsItElements = JSONHelper.ConvertStringToDict(eventsRaw);
                 if (eventsList.Find(ent => ent.refID == eventsItElements["RefID"]) != null) {
-                    eventsList.Find(ent => ent.refID == eventsItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(eventsItElements["Status"]));
+                    eventsList.Find(ent => ent.refID == eventsItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(eventsItElements["Status"]));
                 }
             }
         }
@@ -543,7 +539,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string enemyRaw in usEnemyList) {
                 Dictionary<string, string> enemyItElements = JSONHelper.ConvertStringToDict(enemyRaw);
                 if (enemyList.Find(ent => ent.refID == enemyItElements["RefID"]) != null) {
-                    enemyList.Find(ent => ent.refID == enemyItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(enemyItElements["Status"]));
+                    enemyList.Find(ent => ent.refID == enemyItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(enemyItElements["Status"]));
                 }
             }
         }
@@ -552,7 +548,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string companionRaw in usCompanionsList) {
                 Dictionary<string, string> companionItElements = JSONHelper.ConvertStringToDict(companionRaw);
                 if (companionsList.Find(ent => ent.refID == companionItElements["RefID"]) != null) {
-                    companionsList.Find(ent => ent.refID == companionItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(companionItElements["Status"]));
+                    companionsList.Find(ent => ent.refID == companionItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(companionItElements["Status"]));
                 }
             }
         }
@@ -561,7 +557,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string gunRaw in usGunsList) {
                 Dictionary<string, string> gunItElements = JSONHelper.ConvertStringToDict(gunRaw);
                 if (gunsList.Find(ent => ent.refID == gunItElements["RefID"]) != null) {
-                    gunsList.Find(ent => ent.refID == gunItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(gunItElements["Status"]));
+                    gunsList.Find(ent => ent.refID == gunItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(gunItElements["Status"]));
                 }
             }
         }
@@ -570,7 +566,7 @@ public class DataLogManager : MonoBehaviour {
             foreach (string consumableRaw in usConsumableList) {
                 Dictionary<string, string> consumableItElements = JSONHelper.ConvertStringToDict(consumableRaw);
                 if (consumablesList.Find(ent => ent.refID == consumableItElements["RefID"]) != null) {
-                    consumablesList.Find(ent => ent.refID == consumableItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)(int) Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(consumableItElements["Status"]));
+                    consumablesList.Find(ent => ent.refID == consumableItElements["RefID"]).status = (DataLogEntry.DataEntryStatus)Enum.ToObject(typeof(DataLogEntry.DataEntryStatus), System.Convert.ToInt32(consumableItElements["Status"]));
                 }
             }
         }
