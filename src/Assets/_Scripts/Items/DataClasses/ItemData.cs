@@ -97,11 +97,11 @@ public class ItemData : ScriptableObject
 
             //Returns -1 if unable to pickup
 
-            int rand = hero.AddToInventory(instance, false);
+            int inventoryIndex = hero.AddToInventory(instance, false);
 
-			if ( rand != -1)
+			if ( inventoryIndex != -1)
 			{
-				GameObject.Find("UIFXHandler").GetComponent<UIFXHandler>().CollectItemFromWorldPos(rand, false, picker.transform.position);
+				GameObject.Find("UIFXHandler").GetComponent<UIFXHandler>().CollectItemFromWorldPos(inventoryIndex, false, picker.transform.position);
 
                 //Apply option effects
                 foreach (EventOptionEffect effect in pickupEventEffects)
@@ -264,7 +264,7 @@ public class ItemData : ScriptableObject
         Dictionary<string, string> usedSpriteNameList;
 
         ItemSpriteTable itemSpriteTable = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().ItemSpriteTable;
-        bool bSearchingForUnusedSprites = false;
+        bool bSearchFinished = false;
 
         switch (itemType)
         {
@@ -296,19 +296,19 @@ public class ItemData : ScriptableObject
             return spriteName;
         }
 
-        while (!bSearchingForUnusedSprites && spriteNameList.Count > 0)
+        while (!bSearchFinished && spriteNameList.Count > 0)
         {
             spriteNamePair = spriteNameList.ElementAt(UnityEngine.Random.Range(0, spriteNameList.Count));
             if (usedSpriteNameList.Count >= spriteNameList.Count)
             {
                 //All sprites have been used. 
-                bSearchingForUnusedSprites = true;
+                bSearchFinished = true;
                 break;
             }
 
             if (!usedSpriteNameList.ContainsValue(spriteNamePair.Key))
             {
-                bSearchingForUnusedSprites = true;
+                bSearchFinished = true;
                 break;
             }
         }
