@@ -85,9 +85,9 @@ public class ItemSpriteTable : ScriptableObject {
             }
         }
 
-        Dictionary<string, string> serializedUsedGlyphss = JSONHelper.ConvertStringToDict(serializedItemSpriteTable["UsedGlyphs"]);
+        Dictionary<string, string> serializedUsedGlyphs = JSONHelper.ConvertStringToDict(serializedItemSpriteTable["UsedGlyphs"]);
 
-        foreach (KeyValuePair<string, string> item in serializedUsedGlyphss)
+        foreach (KeyValuePair<string, string> item in serializedUsedGlyphs)
         {
             if (!this.UsedGlyphs.ContainsKey(item.Key))
             {
