@@ -14,10 +14,10 @@ public class LootTable : ScriptableObject
 			totalWeight+=e.weight;
 		}
 
-		int randomDraw = ((int)Random.Range(1,totalWeight+1));
+		int randomDraw = Random.Range(1,totalWeight+1);
 		
 		
-		List<ItemInstance> tempList = new List<ItemInstance>();
+		List<ItemInstance> drawnItems = new List<ItemInstance>();
 
 		foreach(LootTableElement e in elements)
 		{
@@ -25,7 +25,7 @@ public class LootTable : ScriptableObject
 			
 			if(randomDraw <= 0)
 			{
-				tempList.AddRange(e.items);
+				drawnItems.AddRange(e.items);
 				
 				//Now go through lootTables
 				
@@ -34,7 +34,7 @@ public class LootTable : ScriptableObject
 					
 					if(t != null)
 					{
-						tempList.AddRange(t.GetItems());
+						drawnItems.AddRange(t.GetItems());
 						
 					}
 					
@@ -46,34 +46,34 @@ public class LootTable : ScriptableObject
 					for(int j=0;j<e.items.Count;j++)
 					{
                        
-						if(tempList[j].itemData.refID == "item_scrap_small")
+						if(drawnItems[j].itemData.refID == "item_scrap_small")
 						{
-							Debug.Log("REPLACE "+tempList[j].itemData.refID);
+							Debug.Log("REPLACE "+drawnItems[j].itemData.refID);
 							if(UnityEngine.Random.Range(0,100)>49)
 							{
-								tempList[j]=(ItemInstance)(GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().gekkoCurrencyItem);
+								drawnItems[j]=GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().gekkoCurrencyItem;
 							}
 							
-						}else if(tempList[j].itemData.refID == "item_scrap_tiny")
+						}else if(drawnItems[j].itemData.refID == "item_scrap_tiny")
 						{
 							if(UnityEngine.Random.Range(0,100)>89){
-								tempList[j]=(ItemInstance)(GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().gekkoCurrencyItem);
+								drawnItems[j]=GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().gekkoCurrencyItem;
 								
 							}
 						}
 					}
 				}
 				// Each item handed out is one of its own, not the table's
-				for(int j=0;j<tempList.Count;j++)
+				for(int j=0;j<drawnItems.Count;j++)
 				{
 					ItemInstance generated = new ItemInstance();
-					generated.itemData = tempList[j].itemData;
-					generated.amount = tempList[j].amount;
-					generated.currentCharges = tempList[j].currentCharges;
-					generated.turnsTilCharge = tempList[j].turnsTilCharge;
-					tempList[j] = generated;
+					generated.itemData = drawnItems[j].itemData;
+					generated.amount = drawnItems[j].amount;
+					generated.currentCharges = drawnItems[j].currentCharges;
+					generated.turnsTilCharge = drawnItems[j].turnsTilCharge;
+					drawnItems[j] = generated;
 				}
-				itemsGenerated.AddRange(tempList);
+				itemsGenerated.AddRange(drawnItems);
 				
 				break;
 			}
