@@ -26,11 +26,11 @@ public class DailyRewardManager : MonoBehaviour {
 	  	DateTime epochTimeOfCurrentTime = new DateTime(1970,1,1).AddSeconds(serverTime);  
 	  	TimeSpan span = epochTimeOfCurrentTime.Subtract(lastBonusTime);
 	  
-	  	int availableBonusSeconds = Convert.ToInt32(span.TotalHours);
+	  	int hoursSinceLastBonus = Convert.ToInt32(span.TotalHours);
 	  
-		Debug.Log("Hours: "+availableBonusSeconds);
+		Debug.Log("Hours: "+hoursSinceLastBonus);
 	  
-		if(availableBonusSeconds >= 18)
+		if(hoursSinceLastBonus >= 18)
 		{
 			Debug.Log("Daily reward!");
 			PlayerPrefs.SetInt("lastBonus", serverTime);
