@@ -77,8 +77,6 @@ public class ArmorData : ItemData
 
     public void OnEquip(GameObject target)
     {
-        HeroInstance hero = target.GetComponent<HeroInstance>();
-
         //Apply buffs
         foreach (BuffData b in buffs)
         {
