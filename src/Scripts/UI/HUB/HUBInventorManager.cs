@@ -39,7 +39,7 @@ public class HUBInventorManager : MonoBehaviour
 	public bool isAnimating;
 
 	private int _crystalAmount;
-	private ItemInstance itemInfo;
+	private ItemInstance inventedItem;
 
 	public List<List<InventionTableElement>> itemLists = new List<List<InventionTableElement>>();
 	public List<InventionTableElement> foundItemsList = new List<InventionTableElement>();
@@ -80,7 +80,7 @@ public class HUBInventorManager : MonoBehaviour
 		crystalAmount = minCrystals;
 
 		crystalFusionFX = (GameObject)Instantiate (crystalFusionAnimationPrefab, new Vector3(1356f, 1380f, 10f), Quaternion.identity);
-		crystalFusionFX.gameObject.SetActive (false);
+		crystalFusionFX.SetActive (false);
 
 		ToggleButtons();
 
@@ -173,7 +173,7 @@ public class HUBInventorManager : MonoBehaviour
 		item.amount = 1;
 		item.currentCharges = item.itemData.maxCharges;
 		item.turnsTilCharge = item.itemData.turnsBetweenCharges;
-		itemInfo = item;
+		inventedItem = item;
 
 		showStarAni = false;
 		if(DataLogManager.ItemDiscovered(item.itemData.refID))
@@ -181,7 +181,7 @@ public class HUBInventorManager : MonoBehaviour
 			showStarAni = true;
 		}
 
-		crystalFusionFX.gameObject.SetActive (true);
+		crystalFusionFX.SetActive (true);
 
 		switch (inventLevel)
 		{
@@ -209,7 +209,7 @@ public class HUBInventorManager : MonoBehaviour
 			break;
 		}
 
-		inventorWindow.gameObject.SetActive(false);
+		inventorWindow.SetActive(false);
 
 		hero.OnInventoryChanged(-1);
 		hero.OnHeroChanged();
@@ -219,9 +219,9 @@ public class HUBInventorManager : MonoBehaviour
 
 		var flurryEventParameters = new Dictionary<String, String>()
 		{
-			{ "Item RefID", itemInfo.itemData.refID },
+			{ "Item RefID", inventedItem.itemData.refID },
 			{ "Item Is New", showStarAni ? "No" : "Yes" },
-			{ "Invention Type", inventLevel.ToString() },
+			{ "Invention Type", inventLevel },
 			{ "Crystals Before Purchase", crystalsBeforeSpend.ToString() },
 			{ "Undiscovered Datalog Entries", DataLogManager.countUndiscoveredEntries().ToString() },
 			{ "PlayerLevel", hero.level.ToString() },
@@ -305,11 +305,11 @@ public class HUBInventorManager : MonoBehaviour
 
 	private void StartBurstAnimation()
 	{
-		if(DataLogManager.ItemDiscovered(itemInfo.itemData.refID))
+		if(DataLogManager.ItemDiscovered(inventedItem.itemData.refID))
 		{
 			if (target == null)
 				target = GameObject.Find("Map(Clone)/Tile(Clone)/Survival Kit Access(Clone)");
-			GameObject.Find("UIFXHandler").GetComponent<UIFXHandler>().CollectMetaItemFromScreenPos(this.gameObject, true, itemInfo.itemData.spriteName, fusionTarget, target, itemInfo.itemData.refID);
+			GameObject.Find("UIFXHandler").GetComponent<UIFXHandler>().CollectMetaItemFromScreenPos(this.gameObject, true, inventedItem.itemData.spriteName, fusionTarget, target, inventedItem.itemData.refID);
 		}
 		else
 		{
@@ -318,12 +318,12 @@ public class HUBInventorManager : MonoBehaviour
 		}
 
 		bool noSlotToSetAsActive = false;
-		switch (itemInfo.itemData.itemType)
+		switch (inventedItem.itemData.itemType)
 		{
 		case ItemType.Weapon:
 			if(hero.weapon.amount == 0)
 			{
-				hero.SelectedItem = itemInfo;
+				hero.SelectedItem = inventedItem;
 			}
 			else
 			{
@@ -333,7 +333,7 @@ public class HUBInventorManager : MonoBehaviour
 		case ItemType.Armor:
 			if(hero.armor.amount == 0)
 			{
-				hero.SelectedItem = itemInfo;
+				hero.SelectedItem = inventedItem;
 			}
 			else
 			{
@@ -344,14 +344,14 @@ public class HUBInventorManager : MonoBehaviour
 		
 		if(noSlotToSetAsActive)
 		{
-			if(metaGameData.metaInventory.Find(it => it.itemData.refID == itemInfo.itemData.refID) != null && itemInfo.itemData.canBeStacked)
+			if(metaGameData.metaInventory.Find(it => it.itemData.refID == inventedItem.itemData.refID) != null && inventedItem.itemData.canBeStacked)
 			{
-				ItemInstance targetItem = metaGameData.metaInventory.Find(it => itemInfo.itemData.refID == it.itemData.refID);
-				targetItem.amount += itemInfo.amount;
+				ItemInstance targetItem = metaGameData.metaInventory.Find(it => inventedItem.itemData.refID == it.itemData.refID);
+				targetItem.amount += inventedItem.amount;
 			}
 			else
 			{
-				metaGameData.metaInventory.Insert(0, itemInfo);
+				metaGameData.metaInventory.Insert(0, inventedItem);
 			}
 			
 			metaGameData.SaveMetaInventory();
@@ -363,22 +363,22 @@ public class HUBInventorManager : MonoBehaviour
 
 		sceneLoader.SaveDataLog(DataLogManager.SaveFileName);
 		
-		switch (itemInfo.itemData.itemType)
+		switch (inventedItem.itemData.itemType)
 		{
 		case ItemType.Weapon:
-			DataLogManager.DiscoverWeapon(itemInfo.itemData.refID);
+			DataLogManager.DiscoverWeapon(inventedItem.itemData.refID);
 			break;
 		case ItemType.Armor:
-			DataLogManager.DiscoverArmor(itemInfo.itemData.refID);
+			DataLogManager.DiscoverArmor(inventedItem.itemData.refID);
 			break;
 		case ItemType.Potion:
-			DataLogManager.DiscoverConsumable(itemInfo.itemData.refID);
+			DataLogManager.DiscoverConsumable(inventedItem.itemData.refID);
 			break;
 		case ItemType.Gun:
-			DataLogManager.DiscoverGun(itemInfo.itemData.refID);
+			DataLogManager.DiscoverGun(inventedItem.itemData.refID);
 			break;
 		case ItemType.Pet:
-			DataLogManager.DiscoverConsumable(itemInfo.itemData.refID);
+			DataLogManager.DiscoverConsumable(inventedItem.itemData.refID);
 			break;
 		}
 	}
@@ -394,17 +394,17 @@ public class HUBInventorManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(duration);
 	
-		inventorWindow.gameObject.SetActive(true);
+		inventorWindow.SetActive(true);
 		hero.turnHandler.lockTurn = false;
 	}
 
 	private float GetNewItemChance ()
 	{
-		int index = foundItemsList.Count;
-		int maxNumberOfItems = index + notFoundItemsList.Count;
-		int distributor = Mathf.Clamp( Mathf.RoundToInt(index * 2f), 1, foundItemsList.Count - 1 );
-		float indexPercent = (maxNumberOfItems - index) / (float)maxNumberOfItems;
-		float percent = Mathf.Clamp (indexPercent * crystalAmount / distributor * 100, 0.1f, 99.9f);
+		int foundCount = foundItemsList.Count;
+		int maxNumberOfItems = foundCount + notFoundItemsList.Count;
+		int distributor = Mathf.Clamp( Mathf.RoundToInt(foundCount * 2f), 1, foundItemsList.Count - 1 );
+		float notFoundFraction = (maxNumberOfItems - foundCount) / (float)maxNumberOfItems;
+		float percent = Mathf.Clamp (notFoundFraction * crystalAmount / distributor * 100, 0.1f, 99.9f);
 		return percent;
 	}
 
