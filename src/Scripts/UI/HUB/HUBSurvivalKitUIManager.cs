@@ -14,7 +14,7 @@ public class HUBSurvivalKitUIManager : MonoBehaviour
 	private int currentTab;
 	public GameObject targetGrid;
 	public GameObject itemPrefab;
-	private GameObject spawner;
+	private GameObject spawnedItem;
 	public List<UIInventoryItem> itemList;
 	private MetaGameData metaGameData;
 
@@ -164,27 +164,27 @@ public class HUBSurvivalKitUIManager : MonoBehaviour
 
 	void SelectItem (ItemInstance item)
 	{
-		itemInfoWindow.transform.gameObject.SetActive(true);
+		itemInfoWindow.SetActive(true);
 		itemInfoWindow.SendMessage("SetSelectedMetaItem", item, SendMessageOptions.DontRequireReceiver);
 	}
 	
 	private void RemoveHighlights()
 	{
-		foreach(UIInventoryItem itemInstance in itemList)
+		foreach(UIInventoryItem inventoryItem in itemList)
 		{
-			itemInstance.highlight.gameObject.SetActive(false);
-			itemInstance.background.color = new Color(itemInstance.background.color.r, itemInstance.background.color.g, itemInstance.background.color.b, .6f);
+			inventoryItem.highlight.gameObject.SetActive(false);
+			inventoryItem.background.color = new Color(inventoryItem.background.color.r, inventoryItem.background.color.g, inventoryItem.background.color.b, .6f);
 		}
 	}
 
 	void AddItem (ItemInstance itemStack)
 	{
-		spawner = (GameObject)Instantiate (itemPrefab, targetGrid.transform.position, Quaternion.identity);
-		spawner.transform.parent = targetGrid.transform;
+		spawnedItem = (GameObject)Instantiate (itemPrefab, targetGrid.transform.position, Quaternion.identity);
+		spawnedItem.transform.parent = targetGrid.transform;
 		targetGrid.GetComponent<UIGrid>().Reposition();
 
-		spawner.transform.localScale = new Vector3(1, 1, 1);
-		UIInventoryItem itemScript = spawner.GetComponent<UIInventoryItem>();
+		spawnedItem.transform.localScale = new Vector3(1, 1, 1);
+		UIInventoryItem itemScript = spawnedItem.GetComponent<UIInventoryItem>();
 
 		if(itemStack.itemData.itemType == ItemType.Gun)
 		{
