@@ -18,10 +18,10 @@ public class Teleport : Effect
 	{
 		base.OnEffectApplied(target, src);
 		if(target == null || target.GetComponent<LocatableObject>() == null) return;
-		map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>() as MapInstance;
-		mapRenderer = map.GetComponent<MapRenderer>() as MapRenderer;
-		anim = target.GetComponent<BaseAnimManager>() as BaseAnimManager;
-		locObj = target.GetComponent<LocatableObject>() as LocatableObject;
+		map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
+		mapRenderer = map.GetComponent<MapRenderer>();
+		anim = target.GetComponent<BaseAnimManager>();
+		locObj = target.GetComponent<LocatableObject>();
 		coords = locObj.location;
 		
 		if(anim == null || locObj == null)
@@ -133,8 +133,8 @@ public class Teleport : Effect
 	private void OnTeleportSuccess(GameObject target, TileInstance tile)
 	{
 		//move the particle system over too
-		GameObject newTransform = Object.Instantiate(teleportParticles, target.transform.position + particleOffset, Quaternion.identity) as GameObject;
-		newTransform.transform.parent = target.transform;
+		GameObject attachedParticles = Object.Instantiate(teleportParticles, target.transform.position + particleOffset, Quaternion.identity) as GameObject;
+		attachedParticles.transform.parent = target.transform;
 		Object.Instantiate(teleportParticles, target.transform.position + particleOffset, Quaternion.identity);
 
 		locObj.location = coords;
@@ -142,7 +142,7 @@ public class Teleport : Effect
 		
 		if(target.tag == Tags.hero)
 		{
-			HeroInstance hero = target.GetComponent<HeroInstance>() as HeroInstance;
+			HeroInstance hero = target.GetComponent<HeroInstance>();
 			map.fog.InstantScanFog(coords, hero.viewRange);
 		}
 		
