@@ -9,7 +9,7 @@ public class MeleeImpactFXHandler : ImpactFXHandler {
 	}
 
 	void SetFacing() {
-		HeroAnimationManager playerAnimation = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroAnimationManager>() as HeroAnimationManager;
+		HeroAnimationManager playerAnimation = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroAnimationManager>();
 
 		switch(playerAnimation.facing) {
 			case Facing.BackRight:

@@ -27,7 +27,7 @@ public class ThrowableFXHandler : MonoBehaviour {
 			yield return null;
 		}
 
-		GameObject impact = Instantiate(Resources.Load("FX/ThrowableImpact") as GameObject, destination, Quaternion.identity) as GameObject;
+		Instantiate(Resources.Load("FX/ThrowableImpact") as GameObject, destination, Quaternion.identity);
 
 		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
 		hero.SendMessage("OnAnimationFinished", SendMessageOptions.DontRequireReceiver);
