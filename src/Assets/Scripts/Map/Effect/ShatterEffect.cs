@@ -4,24 +4,24 @@ public class ShatterEffect : Effect
 {
 	public int damageAmount;
 	public GameObject fxExplosionPrefab;
-	private MapCoordinate location2;
+	private MapCoordinate location;
 	public DamageType damageType;
 	
     public override void OnEffectApplied(GameObject target, GameObject src = null)
     {
         base.OnEffectApplied(target, src);
 		MapInstance map = GameObject.FindGameObjectWithTag(Tags.map).GetComponent<MapInstance>();
-		location2 = new MapCoordinate(0, 0);
+		location = new MapCoordinate(0, 0);
 		switch (target.tag)
 		{
 			case Tags.tile:
-				location2 = target.GetComponent<TileInstance>().coordinates;
+				location = target.GetComponent<TileInstance>().coordinates;
 				break;
 			case Tags.hero:
-				location2 = target.GetComponent<LocatableObject>().location;
+				location = target.GetComponent<LocatableObject>().location;
 				break;
 			case Tags.enemy:
-				location2 = target.GetComponent<LocatableObject>().location;
+				location = target.GetComponent<LocatableObject>().location;
 				break;
 			default:
 				break;
@@ -38,6 +38,6 @@ public class ShatterEffect : Effect
 			CameraSetup.RumbleScreen(2);
 		}
 		
-		map.ShatterArea(location2, radius, damageAmount, damageType, fxExplosionPrefab);
+		map.ShatterArea(location, radius, damageAmount, damageType, fxExplosionPrefab);
     }
 }
