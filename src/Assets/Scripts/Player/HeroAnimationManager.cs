@@ -84,7 +84,6 @@ public class HeroAnimationManager : BaseAnimManager
     /// <returns>The serialized string in the form of a dictionary.</returns>
     public string SerializeToString()
     {
-        HeroAnimationManager thisAnimManager = GetComponent<HeroAnimationManager>();
         string serializedAnim = string.Empty;
         serializedAnim += "animPrefabName : " + standardPrefabName;
         serializedAnim += ", atlasName : " + atlasName;

@@ -24,7 +24,6 @@ public class Extinguish : Effect
 				}
 				
 				//Add smoke
-				MapInstance map = GameObject.FindGameObjectWithTag(Tags.map).GetComponent<MapInstance>();
 				GameObject mapObject = GameObject.FindGameObjectWithTag(Tags.map);
 				Object.Instantiate(smokeFX, mapObject.GetComponent<MapRenderer>().ConvertToRealPosition(tile.coordinates), Quaternion.identity);
 			}
