@@ -6,9 +6,7 @@ using UnityEngine;
  * In the future this may just be an array associating damage types to defence types but
  * will remain this way until i figure that code out :p
  */
-#region Serializable
 [Serializable]
-#endregion Serializable
 public class DefenceModifier
 {
 	public DamageType damageType;
