@@ -19,11 +19,11 @@ public class LockPlaceable : MonoBehaviour {
     private bool isActivated = false;
     
     void Awake() {
-        GameObject p = Instantiate(animPrefab) as GameObject;
-        p.transform.parent = this.transform;
-        p.transform.localPosition = Vector3.zero;
-        p.transform.localScale = Vector3.one;
-        boneAnim = p.GetComponent<BoneAnimation>();
+        GameObject anim = Instantiate(animPrefab) as GameObject;
+        anim.transform.parent = this.transform;
+        anim.transform.localPosition = Vector3.zero;
+        anim.transform.localScale = Vector3.one;
+        boneAnim = anim.GetComponent<BoneAnimation>();
         boneAnim.RegisterUserTriggerDelegate(animationTrigger);
         boneAnim.Play("Idle");
     }
