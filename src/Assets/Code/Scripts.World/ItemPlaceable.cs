@@ -27,8 +27,8 @@ public class ItemPlaceable : MonoBehaviour {
         tk2dSprite sprite = this.GetComponent<tk2dSprite>();
         if (item.itemData.isMysterious) {
             if (item.itemData.refID == "item_mystery_base") {
-                ItemData[] AllItems = System.Array.ConvertAll(Resources.LoadAll("Items/Mystery", typeof(ItemData)), o => (ItemData)o); 
-                List<ItemData> potions = new List<ItemData>(AllItems);
+                ItemData[] allItems = System.Array.ConvertAll(Resources.LoadAll("Items/Mystery", typeof(ItemData)), o => (ItemData)o); 
+                List<ItemData> potions = new List<ItemData>(allItems);
 				potions = potions.FindAll(m => m.excludeFromMysteryPool == false);
                 
                 ItemSpriteTable table = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().ItemSpriteTable;
@@ -46,8 +46,8 @@ public class ItemPlaceable : MonoBehaviour {
                 else if (item.itemData.itemType == ItemType.Consumeable || item.itemData.itemType == ItemType.Throwable) {
                     if (alreadyUsed.Count == 0) {
                         foreach (ItemData d in potions) {
-                            if ((d as ItemData).refID == "item_healing_fluid") {
-                                item.itemData = d as ItemData; 
+                            if (d.refID == "item_healing_fluid") {
+                                item.itemData = d; 
                                 break;
                             }
                         }
