@@ -13,10 +13,6 @@ public class FogSystem : MonoBehaviour
 	[HideInInspector]
 	public Dictionary<MapCoordinate, FogInstance> fogTiles;
 
-	public FogSystem()
-	{
-	}
-
 	public void Awake()
 	{
 		this.fogTiles = new Dictionary<MapCoordinate, FogInstance>();
@@ -58,7 +54,7 @@ public class FogSystem : MonoBehaviour
 		foreach (FogInstance fogInstance in this.fogTiles.Values)
 		{
 			fogInstance.transform.position = this.mapRenderer.ConvertToRealPosition(fogInstance.coordinates) + 20f * Vector3.forward;
-			int visibleRange = Mathf.CeilToInt((float)Screen.width / 120f);
+			int visibleRange = Mathf.CeilToInt(Screen.width / 120f);
 			if (Mathf.Abs(fogInstance.coordinates.x - hero.GetComponent<LocatableObject>().location.x) < visibleRange && Mathf.Abs(fogInstance.coordinates.y - hero.GetComponent<LocatableObject>().location.y) < visibleRange)
 			{
 				fogInstance.SetEnabled(!fogInstance.revealed);
@@ -78,25 +74,17 @@ public class FogSystem : MonoBehaviour
 		{
 			text = text + fogInstance.SerializeToString() + ",";
 		}
-		text = text.TrimEnd(new char[]
-		{
-			',',
-			' '
-		});
+		text = text.TrimEnd(',', ' ');
 		return text + "]";
 	}
 
 	public static FogSystem DeserializeFromString(string source)
 	{
 		FogSystem fogSystem = (UnityEngine.Object.Instantiate(ResourceCache.GetFogPrefab()) as GameObject).GetComponent<FogSystem>();
-		using (IEnumerator<string> enumerator = JSONHelper.ConvertStringToList(source).GetEnumerator())
+		foreach (string serializedFog in JSONHelper.ConvertStringToList(source))
 		{
-			while (enumerator.MoveNext())
-			{
-				string serializedFog = enumerator.Current;
-				FogInstance fogInstance = FogInstance.DeserializeFromString(serializedFog);
-				fogSystem.AddFogInstance(fogInstance.coordinates, fogInstance);
-			}
+			FogInstance fogInstance = FogInstance.DeserializeFromString(serializedFog);
+			fogSystem.AddFogInstance(fogInstance.coordinates, fogInstance);
 		}
 		return fogSystem;
 	}
