@@ -212,7 +212,7 @@ public class Blight : GroundEffect
 		{
 		case Blight.State.Spore:
 		{
-			float duration = (float)this.sporeEvolutionTurns;
+			float duration = this.sporeEvolutionTurns;
 			int levelDepth = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>().levelDepth;
 			for (int i = 0; i < levelDepth; i++)
 			{
@@ -311,7 +311,6 @@ public class Blight : GroundEffect
 			yield return null;
 		}
 		this.SetSprite();
-		yield break;
 	}
 
 	private void Spread()

@@ -101,7 +101,7 @@ public class GroundEffectManager : MonoBehaviour
 					groundEffects.Remove(tileInstance.blight);
 					Destroy(tileInstance.blight.gameObject);
 				}
-				tileInstance.blight = (Blight)groundEffectSpawner.GetComponent<Blight>();
+				tileInstance.blight = groundEffectSpawner.GetComponent<Blight>();
 				groundEffects.Add(tileInstance.blight);
 			}
 			else
