@@ -6,8 +6,6 @@ public class ActivateTeleporter : EventOptionEffect
 	{
 		base.OnEffectApplied(target, src);
 		
-		GameObject map = GameObject.FindGameObjectWithTag("Map");
-		MapInstance instance = map.GetComponent<MapInstance>();
-		instance.teleporter.GetComponent<TeleportLogic>().ActivateByEvent();
+		GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>().teleporter.GetComponent<TeleportLogic>().ActivateByEvent();
 	}
 }
