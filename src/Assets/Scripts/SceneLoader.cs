@@ -250,13 +250,13 @@ public class SceneLoader : MonoBehaviour {
 		
 		missionInfo = MissionSelectorManager.currentMissionInfo;
 		if(missionInfo==null || missionInfo.refID==string.Empty){
-			GameObject misionSelectPrefab=(GameObject)Instantiate(Resources.Load("UI/MissionSelectorPrefab"));
-			missionInfo=misionSelectPrefab.GetComponent<MissionSelectorManager>().missions.Find(mission=>mission.refID==PlayerPrefs.GetString("CurrentMissionIndex"));
+			GameObject missionSelector=(GameObject)Instantiate(Resources.Load("UI/MissionSelectorPrefab"));
+			missionInfo=missionSelector.GetComponent<MissionSelectorManager>().missions.Find(mission=>mission.refID==PlayerPrefs.GetString("CurrentMissionIndex"));
 			MissionSelectorManager.currentMissionInfo=missionInfo;
 			if(missionInfo==null){
 				missionInfo=new MissionInfo();	
 			}
-			DestroyImmediate(misionSelectPrefab);
+			DestroyImmediate(missionSelector);
 		}		
 		
 		Instantiate(ResourceCache.GetDataLogManagerPrefab());
@@ -890,7 +890,7 @@ public class SceneLoader : MonoBehaviour {
 			
 			//saves the current companion
 			if(heroInstance.companion != null) {
-				serializedString = serializedString + "companion" + " : " + ((CompanionInstance)heroInstance.companion).SerializeToString() + ", ";
+				serializedString = serializedString + "companion" + " : " + heroInstance.companion.SerializeToString() + ", ";
 			}
 			
 			serializedString = serializedString + "strength : " + heroInstance._strength + ", ";
