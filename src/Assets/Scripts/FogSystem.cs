@@ -49,8 +49,7 @@ public class FogSystem : MonoBehaviour
 
 	public void DrawFog()
 	{
-		GameObject heroObject = GameObject.FindGameObjectWithTag("Hero");
-		HeroInstance hero = heroObject.GetComponent<HeroInstance>();
+		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
 		foreach (FogInstance fogInstance in this.fogTiles.Values)
 		{
 			fogInstance.transform.position = this.mapRenderer.ConvertToRealPosition(fogInstance.coordinates) + 20f * Vector3.forward;
