@@ -128,7 +128,7 @@ public class ShopTests
 		GamePlayer p = Start("hubscene");
 		File.Delete(Path.Combine(Application.persistentDataPath, DataLogManager.SaveFileName));
 		PlayerPrefs.SetInt("ConsumableDefaultsApplied", 0);
-		DataLogManager.consumablesList.ForEach(e => e.status = DataLogStatus.Undiscovered);
+		DataLogManager.consumablesList.ForEach(e => e.status = DataLogEntry.DataEntryStatus.undiscovered);
 
 		p.Execute("tap 576 -96");
 		p.Execute("wait 3");

@@ -97,7 +97,7 @@ public class ShopPanelManager : MonoBehaviour {
 
             foreach (DataLogEntry entry in DataLogManager.consumablesList)
             {
-                if (entry.status != DataLogStatus.Undiscovered && DataLogManager.allConsumables[entry.refID].excludeFromShops == false)
+                if (entry.status != DataLogEntry.DataEntryStatus.undiscovered && DataLogManager.allConsumables[entry.refID].excludeFromShops == false)
                 {
                     itemList.Add(DataLogManager.allConsumables[entry.refID]);
                 }
@@ -109,7 +109,7 @@ public class ShopPanelManager : MonoBehaviour {
                 itemList.Clear();
                 foreach (DataLogEntry entry in DataLogManager.consumablesList)
                 {
-                    if (entry.status != DataLogStatus.Undiscovered && DataLogManager.allConsumables[entry.refID].excludeFromShops == false)
+                    if (entry.status != DataLogEntry.DataEntryStatus.undiscovered && DataLogManager.allConsumables[entry.refID].excludeFromShops == false)
                     {
                         itemList.Add(DataLogManager.allConsumables[entry.refID]);
                     }
