@@ -318,7 +318,7 @@ public class ShopPanelManager : MonoBehaviour {
 		{
 			shopWindow.SetActive(true);
 			isOpen = true;
-            bool currencyNotEnough = false, currencyNotEnough2 = false;
+            bool normalCurrencyNotEnough = false, mysteryCurrencyNotEnough = false;
             Color itemCol = new Color();
 
                 if(isCrystalShop)
@@ -334,16 +334,16 @@ public class ShopPanelManager : MonoBehaviour {
                         currencyIconMystery.spriteName = "CurrencyGekkos";
                         currencyIconMystery.MakePixelPerfect();
                         currencyIconMystery.transform.localScale = new Vector3(22f, 25f, 1f);
-                        currencyNotEnough = normalItem != null && (normalItemCost > hero.GekkoCredits);
-                        currencyNotEnough2 = mysteryItem != null && (mysteryItemCost > hero.GekkoCredits);
+                        normalCurrencyNotEnough = normalItem != null && (normalItemCost > hero.GekkoCredits);
+                        mysteryCurrencyNotEnough = mysteryItem != null && (mysteryItemCost > hero.GekkoCredits);
                     }
                     else
                     {
                         itemCol = new Color(0.70980394f, 1, 0.77254903f, 1);
                         currencyIconNormal.spriteName = "resources_crystal_icon";
                         currencyIconMystery.spriteName = "resources_crystal_icon";
-                        currencyNotEnough = normalItem != null && (normalItemCost > hero.Crystal);
-                        currencyNotEnough2 = mysteryItem != null && (mysteryItemCost > hero.Crystal);
+                        normalCurrencyNotEnough = normalItem != null && (normalItemCost > hero.Crystal);
+                        mysteryCurrencyNotEnough = mysteryItem != null && (mysteryItemCost > hero.Crystal);
                     }
                 }
                 else
@@ -353,11 +353,11 @@ public class ShopPanelManager : MonoBehaviour {
                     itemCol = new Color(1, 0.7372549f, 0.4392157f, 1);
                     currencyIconNormal.spriteName = "resources_scrap_icon";
                     currencyIconMystery.spriteName = "resources_scrap_icon";
-                    currencyNotEnough = normalItem != null && (normalItemCost > hero.scrap);
-                    currencyNotEnough2 = mysteryItem != null && (mysteryItemCost > hero.scrap);
+                    normalCurrencyNotEnough = normalItem != null && (normalItemCost > hero.scrap);
+                    mysteryCurrencyNotEnough = mysteryItem != null && (mysteryItemCost > hero.scrap);
                 }
 
-                if(currencyNotEnough)
+                if(normalCurrencyNotEnough)
                 {
                     itemCol.a = 0.3f;
                 }
@@ -368,7 +368,7 @@ public class ShopPanelManager : MonoBehaviour {
                 normalItemButton.transform.FindChild("icon").GetComponent<UISprite>().color = new Color(1,1,1,itemCol.a);
                 normalItemButton.transform.FindChild("amount_label").GetComponent<UILabel>().color = itemCol;
 
-                if(currencyNotEnough2)
+                if(mysteryCurrencyNotEnough)
                 {
                     itemCol.a = 0.3f;
                 }
