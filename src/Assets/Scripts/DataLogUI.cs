@@ -18,7 +18,7 @@ public class DataLogUI : MonoBehaviour
     public GameObject dataLogWindow;
 
     public GameObject DataLogIconPrefab;
-    private GameObject iconSpawner;
+    private GameObject spawnedIcon;
 
     int currentTab;
 
@@ -85,80 +85,80 @@ public class DataLogUI : MonoBehaviour
             case 0:
                 foreach (DataLogEntry currEntry in DataLogManager.themesList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
                 }
                 break;
             case 1:
                 foreach (DataLogEntry currEntry in DataLogManager.enemyList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
                 }
                 break;
             case 2:
                 foreach (DataLogEntry currEntry in DataLogManager.eventsList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
                     if (currEntry.animated == true)
                     {
-                        iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
+                        spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
                     }
                     else
                     {
-                        iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID);
+                        spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID);
                     }
                 }
                 break;
             case 3:
                 foreach (DataLogEntry currEntry in DataLogManager.companionsList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.None, currEntry.spriteName, false, currEntry.refID, true);
                 }
                 break;
             case 4:
                 foreach (DataLogEntry currEntry in DataLogManager.weaponsList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Weapon, currEntry.spriteName, false, currEntry.refID);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Weapon, currEntry.spriteName, false, currEntry.refID);
                 }
                 break;
             case 5:
                 foreach (DataLogEntry currEntry in DataLogManager.armorList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Armor, currEntry.spriteName, false, currEntry.refID);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Armor, currEntry.spriteName, false, currEntry.refID);
                 }
                 break;
             case 6:
                 foreach (DataLogEntry currEntry in DataLogManager.consumablesList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Potion, currEntry.spriteName, false, currEntry.refID);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Potion, currEntry.spriteName, false, currEntry.refID);
                 }
                 break;
             case 7:
                 foreach (DataLogEntry currEntry in DataLogManager.gunsList)
                 {
-                    iconSpawner = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
-                    iconSpawner.transform.parent = targetGrid.transform;
-                    iconSpawner.transform.localScale = new Vector3(1f, 1f, 1f);
-                    iconSpawner.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Gun, currEntry.spriteName, false, currEntry.refID);
+                    spawnedIcon = (GameObject)Instantiate(DataLogIconPrefab, targetGrid.transform.position, Quaternion.identity);
+                    spawnedIcon.transform.parent = targetGrid.transform;
+                    spawnedIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    spawnedIcon.GetComponent<DataLogIconPrefabManager>().SetIcon(currEntry.status, ItemType.Gun, currEntry.spriteName, false, currEntry.refID);
                 }
                 break;
         }
@@ -300,11 +300,11 @@ public class DataLogUI : MonoBehaviour
             newData.crystalAmount = 5;
             GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>().Crystal += 5;
             GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>().OnHeroChanged();
-            SceneLoader sl = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
-            if (sl.HUBMap == true)
+            SceneLoader sceneLoader = GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>();
+            if (sceneLoader.HUBMap == true)
             {
-                sl.SaveGlobalData();
-                sl.SaveMetaInventory(MetaGameData.metaGameDataFileName);
+                sceneLoader.SaveGlobalData();
+                sceneLoader.SaveMetaInventory(MetaGameData.metaGameDataFileName);
             }
             newData.itemName = chosenDataEntry.name;
             newData.type = entryType;
@@ -418,82 +418,82 @@ public class DataLogUI : MonoBehaviour
         switch (currentTab)
         {
             case 0:
-                int ii = 0;
+                int themeIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.themesList[ii].status, ItemType.None, DataLogManager.themesList[ii].spriteName, false, DataLogManager.themesList[ii].refID, true);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.themesList[themeIndex].status, ItemType.None, DataLogManager.themesList[themeIndex].spriteName, false, DataLogManager.themesList[themeIndex].refID, true);
                     child.SendMessage("Selected",false,SendMessageOptions.DontRequireReceiver);
-                    ii++;
+                    themeIndex++;
                 }
                 break;
             case 1:
-                int ie = 0;
+                int enemyIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.enemyList[ie].status, ItemType.None, DataLogManager.enemyList[ie].spriteName, false, DataLogManager.enemyList[ie].refID, true);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.enemyList[enemyIndex].status, ItemType.None, DataLogManager.enemyList[enemyIndex].spriteName, false, DataLogManager.enemyList[enemyIndex].refID, true);
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    ie++;
+                    enemyIndex++;
                 }
                 break;
             case 2:
-                int ia = 0;
+                int eventIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    if (DataLogManager.eventsList[ia].animated == true)
+                    if (DataLogManager.eventsList[eventIndex].animated == true)
                     {
-                        child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.eventsList[ia].status, ItemType.None, DataLogManager.eventsList[ia].spriteName, false, DataLogManager.eventsList[ia].refID, true);
+                        child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.eventsList[eventIndex].status, ItemType.None, DataLogManager.eventsList[eventIndex].spriteName, false, DataLogManager.eventsList[eventIndex].refID, true);
                     }
                     else
                     {
-                        child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.eventsList[ia].status, ItemType.None, DataLogManager.eventsList[ia].spriteName, false, DataLogManager.eventsList[ia].refID);
+                        child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.eventsList[eventIndex].status, ItemType.None, DataLogManager.eventsList[eventIndex].spriteName, false, DataLogManager.eventsList[eventIndex].refID);
                     }
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    ia++;
+                    eventIndex++;
                 }
                 break;
             case 3:
-                int ic = 0;
+                int companionIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.companionsList[ic].status, ItemType.None, DataLogManager.companionsList[ic].spriteName, false, DataLogManager.companionsList[ic].refID, true);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.companionsList[companionIndex].status, ItemType.None, DataLogManager.companionsList[companionIndex].spriteName, false, DataLogManager.companionsList[companionIndex].refID, true);
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    ic++;
+                    companionIndex++;
                 }
                 break;
             case 4:
-                int iw = 0;
+                int weaponIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.weaponsList[iw].status, ItemType.Weapon, DataLogManager.weaponsList[iw].spriteName, false, DataLogManager.weaponsList[iw].refID);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.weaponsList[weaponIndex].status, ItemType.Weapon, DataLogManager.weaponsList[weaponIndex].spriteName, false, DataLogManager.weaponsList[weaponIndex].refID);
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    iw++;
+                    weaponIndex++;
                 }
                 break;
             case 5:
-                int is1 = 0;
+                int armorIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.armorList[is1].status, ItemType.Armor, DataLogManager.armorList[is1].spriteName, false, DataLogManager.armorList[is1].refID);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.armorList[armorIndex].status, ItemType.Armor, DataLogManager.armorList[armorIndex].spriteName, false, DataLogManager.armorList[armorIndex].refID);
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    is1++;
+                    armorIndex++;
                 }
                 break;
             case 6:
-                int ip = 0;
+                int consumableIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.consumablesList[ip].status, ItemType.Potion, DataLogManager.consumablesList[ip].spriteName, false, DataLogManager.consumablesList[ip].refID);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.consumablesList[consumableIndex].status, ItemType.Potion, DataLogManager.consumablesList[consumableIndex].spriteName, false, DataLogManager.consumablesList[consumableIndex].refID);
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    ip++;
+                    consumableIndex++;
                 }
                 break;
             case 7:
-                int ig = 0;
+                int gunIndex = 0;
                 foreach (Transform child in targetGrid.transform)
                 {
-                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.gunsList[ig].status, ItemType.Gun, DataLogManager.gunsList[ig].spriteName, false, DataLogManager.gunsList[ig].refID);
+                    child.GetComponent<DataLogIconPrefabManager>().SetIcon(DataLogManager.gunsList[gunIndex].status, ItemType.Gun, DataLogManager.gunsList[gunIndex].spriteName, false, DataLogManager.gunsList[gunIndex].refID);
                     child.SendMessage("Selected", false, SendMessageOptions.DontRequireReceiver);
-                    ig++;
+                    gunIndex++;
                 }
                 break;
         }
