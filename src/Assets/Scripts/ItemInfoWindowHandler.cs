@@ -52,10 +52,10 @@ public class ItemInfoWindowHandler : MonoBehaviour {
 			GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().SaveHero(HeroInstance.heroSaveFileName);
 			GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().SaveGlobalData();
 			
-			GameObject ufxh = GameObject.Find("UIFXHandler");
-			if(ufxh != null)
+			GameObject uiFXHandler = GameObject.Find("UIFXHandler");
+			if(uiFXHandler != null)
 			{
-				ufxh.SendMessage("CollectScrap", SendMessageOptions.DontRequireReceiver);
+				uiFXHandler.SendMessage("CollectScrap", SendMessageOptions.DontRequireReceiver);
 			}
 			
 			hero.OnInventoryChanged();
