@@ -36,33 +36,33 @@ public class MetaGameData : MonoBehaviour
 		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
 		
 		// Serialize start
-		string jSONString = "{"; 
+		string jsonString = "{"; 
 		
 		//Serialize INVENTORY
-		jSONString += "inventory : [";
+		jsonString += "inventory : [";
 		foreach (ItemInstance item in metaInventory)
 		{
-			jSONString += item.SerializeToString() + ", ";
+			jsonString += item.SerializeToString() + ", ";
 		}
 		// trim the last comma;
-		jSONString = jSONString.TrimEnd(',',' ');
-		jSONString += "]";
+		jsonString = jsonString.TrimEnd(',',' ');
+		jsonString += "]";
 		
 		// Serializ end
-		jSONString += "}";
+		jsonString += "}";
 		
-		return jSONString;
+		return jsonString;
 	}
 	
 	public void DeserializeFromString(string serializedMetaData)
 	{
 		HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
 		
-		Dictionary<string,string> heroPropertyValuePairs = JSONHelper.ConvertStringToDict(serializedMetaData);
+		Dictionary<string,string> propertyValuePairs = JSONHelper.ConvertStringToDict(serializedMetaData);
 		
 		//DESERIALIZE INVENTORY
 		metaInventory.Clear();
-		foreach (string itemData in JSONHelper.ConvertStringToList(heroPropertyValuePairs["inventory"]))
+		foreach (string itemData in JSONHelper.ConvertStringToList(propertyValuePairs["inventory"]))
 		{ 
 			metaInventory.Add(ItemInstance.DeserializeFromString(itemData));
 		}
