@@ -228,8 +228,8 @@ public class EventHandler : MonoBehaviour {
     public void InstantiateParticleEffect(GameObject eventObject){
 
         Debug.Log ("Instantiating particle");
-        GameObject particlePrefab = Instantiate(Resources.Load("FX/SmokeParticle")) as GameObject;
-        particlePrefab.transform.parent = eventObject.transform;
-        particlePrefab.transform.position = eventObject.transform.position + new Vector3(0, 0, -10);
+        GameObject smokeParticle = Instantiate(Resources.Load("FX/SmokeParticle")) as GameObject;
+        smokeParticle.transform.parent = eventObject.transform;
+        smokeParticle.transform.position = eventObject.transform.position + new Vector3(0, 0, -10);
     }
 }

@@ -31,19 +31,18 @@ public class ChangeInventoryEffect : EventOptionEffect
             newItemInstance.amount  = item.amount;
             newItemInstance.currentCharges = item.currentCharges;
             newItemInstance.turnsTilCharge = item.turnsTilCharge;
-            int itemResult = hero.AddToInventory(newItemInstance, true);
-            if (itemResult == -1){
+            int slot = hero.AddToInventory(newItemInstance, true);
+            if (slot == -1){
                 hero.DropItem(newItemInstance);
             }
         }
 
         foreach (ItemData item in itemsToRemove)
         {
-            var itemThing = item;
-            ItemInstance itemThingAgain = hero.inventory.Find(delegate (ItemInstance tempItem) { return tempItem.itemData == itemThing; });
-            if (itemThingAgain != null)
+            ItemInstance itemToRemove = hero.inventory.Find(delegate (ItemInstance heldItem) { return heldItem.itemData == item; });
+            if (itemToRemove != null)
             {
-                hero.inventory.Remove(itemThingAgain);
+                hero.inventory.Remove(itemToRemove);
             }
         }
         if (lootTableToAdd != null)
@@ -51,8 +50,8 @@ public class ChangeInventoryEffect : EventOptionEffect
             List<ItemInstance> items = lootTableToAdd.GetItems();
             foreach (ItemInstance item in items)
             {
-                int itemResult = hero.AddToInventory(item, true);
-                if (itemResult == -1)
+                int slot = hero.AddToInventory(item, true);
+                if (slot == -1)
                 {
                     hero.DropItem(item);
                 }

@@ -14,7 +14,7 @@ public class SpawnEnemyEffect : EventOptionEffect
         HeroInstance hero = GameObject.FindGameObjectWithTag("Hero").GetComponent<HeroInstance>();
         MapInstance map = GameObject.FindGameObjectWithTag("Map").GetComponent<MapInstance>();
         List<TileInstance> neighbors = map.GetNeighbouringTiles(target.GetComponent<LocatableObject>().location);
-        neighbors.Insert(0, target.gameObject.GetComponent<LocatableObject>().tile);
+        neighbors.Insert(0, target.GetComponent<LocatableObject>().tile);
         foreach (TileInstance tile in neighbors) 
         {
             if (tile == null)
@@ -24,29 +24,28 @@ public class SpawnEnemyEffect : EventOptionEffect
 
             if (map.IsTileEmptyOfBlockables(tile)
                 & (tile.GetMovementMask(true) & enemy.GetComponent<MovingObject>().movementMask) != 0) {
-                GameObject enemyInstance = Instantiate(enemy.gameObject) as GameObject;
-                enemyInstance.GetComponent<LocatableObject>().location = tile.coordinates;
+                GameObject spawnedEnemy = Instantiate(enemy.gameObject) as GameObject;
+                spawnedEnemy.GetComponent<LocatableObject>().location = tile.coordinates;
                 if (addAsCompanion) {
                     if (hero.companion != null) {
-                        GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().companionPanel.GetComponent<CompanionPanelHandler>().companionObject = enemyInstance;
+                        GameObject.FindGameObjectWithTag("UIRoot").GetComponent<UIRootManager>().companionPanel.GetComponent<CompanionPanelHandler>().companionObject = spawnedEnemy;
                     } else {
-                        hero.AddCompanion(enemyInstance);
-                        GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().EnemyHandler.follower = enemyInstance.GetComponent<EnemyInstance>();
+                        hero.AddCompanion(spawnedEnemy);
+                        GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().EnemyHandler.follower = spawnedEnemy.GetComponent<EnemyInstance>();
                         
                     }
                 } else {
-                    GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().EnemyHandler.AddEnemy(enemyInstance.GetComponent<EnemyInstance>());
+                    GameObject.FindGameObjectWithTag("SceneLoader").GetComponent<SceneLoader>().EnemyHandler.AddEnemy(spawnedEnemy.GetComponent<EnemyInstance>());
                 }
 
                 ItemPlaceable itemSpawner = target.GetComponent<ItemPlaceable>();
                 if (itemSpawner != null && itemSpawner.spawnParent != null)
                 {
-                    itemSpawner.spawnParent.GetComponent<EnemyInstance>().spawnList.Add(enemyInstance);
+                    itemSpawner.spawnParent.GetComponent<EnemyInstance>().spawnList.Add(spawnedEnemy);
                 }
 
                 if (spawnEffect != null) {
                     GameObject mapObject = GameObject.FindGameObjectWithTag("Map");
-                    map = mapObject.GetComponent<MapInstance>();
                     Instantiate(spawnEffect, mapObject.GetComponent<MapRenderer>().ConvertToRealPosition(tile.coordinates), Quaternion.identity);
                 }
 
