@@ -215,31 +215,31 @@ public class ResourceCache : MonoBehaviour {
     }
 
     private void LoadPlaceablePrefabs(string path) {
-        Object[] placeablePrefabs = Resources.LoadAll(path, typeof(GameObject));
-        PlaceableObjectInstance instance;
-        foreach (Object prefab in placeablePrefabs) {
-            instance = ((GameObject)prefab).GetComponent<PlaceableObjectInstance>();
-            if (instance != null) {
-                if (this.placeablePrefabs.ContainsKey(instance.refID)) {
-                    Debug.LogError("Placeables RefID duplicate found: " + instance.refID + " on Object: " + instance.name);
+        Object[] prefabs = Resources.LoadAll(path, typeof(GameObject));
+        PlaceableObjectInstance placeable;
+        foreach (Object prefab in prefabs) {
+            placeable = ((GameObject)prefab).GetComponent<PlaceableObjectInstance>();
+            if (placeable != null) {
+                if (this.placeablePrefabs.ContainsKey(placeable.refID)) {
+                    Debug.LogError("Placeables RefID duplicate found: " + placeable.refID + " on Object: " + placeable.name);
                 }
                 else
-                    this.placeablePrefabs.Add(instance.refID, (GameObject)prefab);
+                    this.placeablePrefabs.Add(placeable.refID, (GameObject)prefab);
             }
         }
     }
 
     private void LoadEnemyPrefabs(string path) {
-        Object[] enemyPrefabs = Resources.LoadAll(path, typeof(GameObject));
-        EnemyInstance instance;
-        foreach (Object prefab in enemyPrefabs) {
-            instance = ((GameObject)prefab).GetComponent<EnemyInstance>();
-            if(instance != null) {
-                if (this.enemyPrefabs.ContainsKey(instance.refID)) {
-                    Debug.LogError("Enemy RefID duplicate found: " + instance.refID);
+        Object[] prefabs = Resources.LoadAll(path, typeof(GameObject));
+        EnemyInstance enemy;
+        foreach (Object prefab in prefabs) {
+            enemy = ((GameObject)prefab).GetComponent<EnemyInstance>();
+            if(enemy != null) {
+                if (this.enemyPrefabs.ContainsKey(enemy.refID)) {
+                    Debug.LogError("Enemy RefID duplicate found: " + enemy.refID);
                 }
                 else
-                    this.enemyPrefabs.Add(instance.refID, (GameObject)prefab);
+                    this.enemyPrefabs.Add(enemy.refID, (GameObject)prefab);
             }
         }
     }
@@ -274,12 +274,12 @@ public class ResourceCache : MonoBehaviour {
 
     private void LoadStatusData(string path) {
         Object[] statusPrefabs = Resources.LoadAll(path, typeof(Status));
-        foreach (Object prefab in statusPrefabs) {
-            if (statusData.ContainsKey(((Status)prefab).statusName)) {
-                Debug.LogError("Status name duplicate found: " + ((Status)prefab).statusName);
+        foreach (Object data in statusPrefabs) {
+            if (statusData.ContainsKey(((Status)data).statusName)) {
+                Debug.LogError("Status name duplicate found: " + ((Status)data).statusName);
             }
             else
-                statusData.Add(((Status)prefab).statusName, (Status)prefab);
+                statusData.Add(((Status)data).statusName, (Status)data);
         }
     }
 }

@@ -75,27 +75,27 @@ public class Obstacle : MonoBehaviour {
 			
 			for (int i = 0; i < itemList.Count && i < tiles.Count; i++) {
 				ItemInstance item = itemList[i];
-				GameObject itemPlaceable;
-				GameObject inst;
+				GameObject dropPrefab;
+				GameObject drop;
 				if (item.itemData.itemType == ItemType.Currency) {
 					if (scrapPlaceablePrefab == null) {
 						Debug.LogWarning("No scrap placeable prefab!");
 						return;
 					}
-					itemPlaceable = scrapPlaceablePrefab;
+					dropPrefab = scrapPlaceablePrefab;
 				} else {
 					if (itemPlaceablePrefab == null) {
 						Debug.LogWarning("No item placeable prefab!");
 						return;
 					}
-					itemPlaceable = itemPlaceablePrefab;
+					dropPrefab = itemPlaceablePrefab;
 				}
 				
-				itemPlaceable.GetComponent<LocatableObject>().location = tiles[i].coordinates;
+				dropPrefab.GetComponent<LocatableObject>().location = tiles[i].coordinates;
 				
-				inst = Instantiate(itemPlaceable, gameObject.transform.position, Quaternion.identity) as GameObject;
-				inst.GetComponent<ItemPlaceable>().item = item;
-				inst.SendMessage("StartLootDropAnimation", tiles[i].transform.position);
+				drop = Instantiate(dropPrefab, gameObject.transform.position, Quaternion.identity) as GameObject;
+				drop.GetComponent<ItemPlaceable>().item = item;
+				drop.SendMessage("StartLootDropAnimation", tiles[i].transform.position);
 				
 			}
 		}
