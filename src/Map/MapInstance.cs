@@ -79,7 +79,7 @@ public class MapInstance : MonoBehaviour {
 		}
 		
 		if (serializedMapDict.ContainsKey("environment")){
-			mapInstance.environment = (Environment)(int)(System.Enum.Parse(typeof (Environment),serializedMapDict["environment"]));
+			mapInstance.environment = (Environment)System.Enum.Parse(typeof (Environment),serializedMapDict["environment"]);
 		}
 		
 		return mapInstance;
@@ -191,26 +191,26 @@ public class MapInstance : MonoBehaviour {
 	public void updateVisibleObject(MapCoordinate centerPosition) {
 		for(int x = -(viewDistance + 2); x < viewDistance + 3; x++) {
 			for(int y = -(viewDistance +2); y < viewDistance + 3; y++) {
-				TileInstance temp = GetTile(new MapCoordinate(centerPosition.x + x, centerPosition.y + y));
+				TileInstance tile = GetTile(new MapCoordinate(centerPosition.x + x, centerPosition.y + y));
 				if(Mathf.Abs(x) < viewDistance && Mathf.Abs(y) < viewDistance) {
-					if(temp != null) {
+					if(tile != null) {
 						
 						// The glyph bridge shouldn't be shown until its door is traveled over.
-						if(temp.terrainData.refID == "Bridge" && temp.gameObject.GetComponent<GlyphBridgeFXHandler>() != null) {
-							if(temp.gameObject.GetComponent<GlyphBridgeFXHandler>().isRevealed) {
-								if(temp.gameObject.activeSelf == false) {
-									temp.gameObject.SetActive(true);
+						if(tile.terrainData.refID == "Bridge" && tile.gameObject.GetComponent<GlyphBridgeFXHandler>() != null) {
+							if(tile.gameObject.GetComponent<GlyphBridgeFXHandler>().isRevealed) {
+								if(tile.gameObject.activeSelf == false) {
+									tile.gameObject.SetActive(true);
 								}
 							}
 							else {
-								if(temp.gameObject.activeSelf == true) {
-									temp.gameObject.SetActive(false);
+								if(tile.gameObject.activeSelf == true) {
+									tile.gameObject.SetActive(false);
 								}
 							}
 						}
 						else {
-							if(temp.gameObject.activeSelf == false) {
-								temp.gameObject.SetActive(true);
+							if(tile.gameObject.activeSelf == false) {
+								tile.gameObject.SetActive(true);
 							}
 							
 							// This will show placeables, which is totally it's own thing.
@@ -228,16 +228,16 @@ public class MapInstance : MonoBehaviour {
 					}
 				}
 				else {
-					if(temp != null) {
+					if(tile != null) {
 						// Allow tiles with active blight on them
-						if(temp.blight != null && temp.blight.allowSpreading) {
-							if(temp.gameObject.activeSelf == false) {
-								temp.gameObject.SetActive(true);
+						if(tile.blight != null && tile.blight.allowSpreading) {
+							if(tile.gameObject.activeSelf == false) {
+								tile.gameObject.SetActive(true);
 							}
 						}
 						else {
-							if(temp.gameObject.activeSelf == true) {
-								temp.gameObject.SetActive(false);
+							if(tile.gameObject.activeSelf == true) {
+								tile.gameObject.SetActive(false);
 							}
 							
 							// This still shows the teleporter and the tile under it
@@ -246,8 +246,8 @@ public class MapInstance : MonoBehaviour {
 									GetPlaceableObject(new MapCoordinate(centerPosition.x + x, centerPosition.y + y)).gameObject.SetActive(false);
 								}
 								else {
-									if(temp.gameObject.activeSelf == false) {
-										temp.gameObject.SetActive(true);
+									if(tile.gameObject.activeSelf == false) {
+										tile.gameObject.SetActive(true);
 									}
 								}
 							}
@@ -272,7 +272,7 @@ public class MapInstance : MonoBehaviour {
 	
 	public void setupMapHiding() {
 		foreach (TileInstance tile in tiles.Values) {
-			PlaceableObjectInstance val = GetPlaceableObject(tile.coordinates);
+			PlaceableObjectInstance placeable = GetPlaceableObject(tile.coordinates);
 			
 			// Allow tiles with active blight on them
 			if(tile.blight != null && tile.blight.allowSpreading) {
@@ -287,9 +287,9 @@ public class MapInstance : MonoBehaviour {
 			}
 			
 			// This still shows the teleporter and the tile under it
-			if(val != null) {
-				if(val.gameObject.tag != "Teleporter") {
-					val.gameObject.SetActive(false);
+			if(placeable != null) {
+				if(placeable.gameObject.tag != "Teleporter") {
+					placeable.gameObject.SetActive(false);
 				}
 				else {
 					if(tile.gameObject.activeSelf == false) {
@@ -374,7 +374,7 @@ public class MapInstance : MonoBehaviour {
 		}
 		
 		// destroy all the placeables, except teleporter. The teleporter is invincible
-		List<PlaceableObjectInstance> destroyedPlaceables = GetPleacablesWithinRadius(location, radius);
+		List<PlaceableObjectInstance> destroyedPlaceables = GetPlaceablesWithinRadius(location, radius);
 		while (destroyedPlaceables.Count > 0) {
 			if (destroyedPlaceables[destroyedPlaceables.Count-1].gameObject.tag != "Teleporter") {
 				Destroy(destroyedPlaceables[destroyedPlaceables.Count-1].gameObject);
@@ -386,7 +386,7 @@ public class MapInstance : MonoBehaviour {
 	// for about tempest spell
 	public void ShatterArea(MapCoordinate location, float radius, int damage, DamageType damageType, GameObject fxPrefab) {
 		// Setup scene for pathfinding
-		List<MapCoordinate> path_array = new List<MapCoordinate>();
+		List<MapCoordinate> teleporterPath = new List<MapCoordinate>();
 		path = new Stack<MapCoordinate>();
 		neighbours = new MapCoordinate[4];
 		neighbours[0] = new MapCoordinate(0,0);
@@ -400,7 +400,7 @@ public class MapInstance : MonoBehaviour {
 			charactersWithin[i].TakeDamage(new AttackEvent(hero.gameObject,damage,damageType));
 		}
 		
-		path_array = FindPath(hero.GetComponent<LocatableObject>().location, teleporter.GetComponent<LocatableObject>().location);
+		teleporterPath = FindPath(hero.GetComponent<LocatableObject>().location, teleporter.GetComponent<LocatableObject>().location);
 		
 		for (int x = -Mathf.FloorToInt(radius); x < Mathf.FloorToInt(radius)+1; x++){
 			for (int y = -Mathf.FloorToInt(radius); y < Mathf.FloorToInt(radius)+1; y++){
@@ -421,7 +421,7 @@ public class MapInstance : MonoBehaviour {
 						}
 												
 						// tiles on the path to the teleporter are kept and turned to bone
-						if (!path_array.Contains(topleft) && !originPortal){
+						if (!teleporterPath.Contains(topleft) && !originPortal){
 							if (!tempTile.terrainData.indestructible) {
 								tiles.Remove(tempTile.coordinates);
 								tempTile.Shatter(tempDelay);
@@ -441,12 +441,12 @@ public class MapInstance : MonoBehaviour {
 	}
 	
 	private IEnumerator changeToBoneWithDelay(float delay, Transform tileTrans) {
-		MapRenderer findMapRend = FindObjectOfType(typeof(MapRenderer)) as MapRenderer;
+		MapRenderer mapRenderer = FindObjectOfType(typeof(MapRenderer)) as MapRenderer;
 				
 		yield return new WaitForSeconds(delay);
 		
 		
-		findMapRend.UpdateTileSprites(tileTrans);
+		mapRenderer.UpdateTileSprites(tileTrans);
 	}
 	
 	private IEnumerator spawnWithDelay(float delay, GameObject fxPrefab, Vector3 position) {
@@ -457,7 +457,7 @@ public class MapInstance : MonoBehaviour {
 	
 	// give a radius from a map coordinate, then it returns all placeable objects in order
 	// 		1. Within the edges defined by randius, 2. Does have a placeable on the tile
-	public List<PlaceableObjectInstance> GetPleacablesWithinRadius(MapCoordinate location, float radius){
+	public List<PlaceableObjectInstance> GetPlaceablesWithinRadius(MapCoordinate location, float radius){
 		List<PlaceableObjectInstance> placeables = new List<PlaceableObjectInstance>();
 		
 		for (int x = -Mathf.FloorToInt(radius); x < Mathf.FloorToInt(radius)+1; x++){
@@ -479,34 +479,34 @@ public class MapInstance : MonoBehaviour {
 	
 	// use the same method as the GetPlaceablesWithinRadius method but for tiles. We want every tile (in diamond form because of the isometric view) in a radius
 	public List<TileInstance> GetTilesWithinRadius(MapCoordinate location, float radius){
-		List<TileInstance> tilesInA = new List<TileInstance>();
+		List<TileInstance> tilesInRadius = new List<TileInstance>();
 		
 		for (int x = -Mathf.FloorToInt(radius); x < Mathf.FloorToInt(radius)+1; x++){
 			for (int y = -Mathf.FloorToInt(radius); y < Mathf.FloorToInt(radius)+1; y++){
 				if (Vector2.Distance(new Vector2(x,y), new Vector2(0,0)) <= radius){
 					MapCoordinate topleft = new MapCoordinate(location.x + x, location.y + y);
 					if (tiles.ContainsKey(topleft)){
-						tilesInA.Add(tiles[topleft]);
+						tilesInRadius.Add(tiles[topleft]);
 					}
 				}
 			}
 		}
 		
-		return tilesInA;
+		return tilesInRadius;
 	}
 	
 	// use GetTilesWithinRadius to retrieve all of the characters loated within that radius. For this we only need the player an nemies. 
 	public List<BaseCharacterInstance> GetCharactersWithinRadius(MapCoordinate location, float radius){
-		List<BaseCharacterInstance> charactersInA = new List<BaseCharacterInstance>();
+		List<BaseCharacterInstance> charactersInRadius = new List<BaseCharacterInstance>();
 		
-		List<TileInstance> tilesInA = GetTilesWithinRadius(location, radius);
-		for (int i=0; i<tilesInA.Count;i++) {
-			if (tilesInA[i].characterOnTile != null) {
-				charactersInA.Add(tilesInA[i].characterOnTile);
+		List<TileInstance> tilesInRadius = GetTilesWithinRadius(location, radius);
+		for (int i=0; i<tilesInRadius.Count;i++) {
+			if (tilesInRadius[i].characterOnTile != null) {
+				charactersInRadius.Add(tilesInRadius[i].characterOnTile);
 			}
 		}
 		
-		return charactersInA;
+		return charactersInRadius;
 	}
 	
 	// only needed to reduce calculations in path finding
@@ -520,9 +520,6 @@ public class MapInstance : MonoBehaviour {
 	// A* pathfinding to the portal. We ported in the components we needed from the enemy's move to attack method
 	public List<MapCoordinate> FindPath(MapCoordinate origin, MapCoordinate destination) {
 		List<MapCoordinate> path = new List<MapCoordinate>();
-		
-		GoalFunction goal;
-		HeuristicFunction heuristic;
 		
 		Dictionary<MapCoordinate, float> openQueue = new Dictionary<MapCoordinate, float>();
 		List<MapCoordinate> closedQueue = new List<MapCoordinate>();
@@ -541,12 +538,6 @@ public class MapInstance : MonoBehaviour {
 		MapCoordinate bestChoice = null;
 		float leastCost;
 		
-		float movementPenalty = 0f;
-		
-		Vector2 deltaS;
-		float normalizedMovementPenalty = 0f;
-		MapCoordinate SS = hero.GetComponent<LocatableObject>().location;
-		
 		while (openQueue.Count > 0) {
 			leastCost = Mathf.Infinity;
 			foreach(KeyValuePair<MapCoordinate, float> pair in openQueue) {
@@ -561,8 +552,6 @@ public class MapInstance : MonoBehaviour {
 			// unwind path
 			if(choice.x == destination.x && choice.y == destination.y) {
 				this.path = new Stack<MapCoordinate>();
-				deltaS = new Vector2(choice.x - origin.x, choice.y - origin.y);
-				normalizedMovementPenalty = 1/deltaS.magnitude;
 				path.Add(destination);
 				
 				while(bestStep.ContainsKey(choice)) {

@@ -4,7 +4,7 @@ using System.Collections;
 public class MapRenderer : MonoBehaviour {
 	public GameObject tileTemplate;
 	public GameObject animationTemplate;
-	private GameObject spawner;
+	private GameObject newGround;
 	public Vector2 TileSize;
 	public MapTileTypeAssigner tileTypeAssigner;
 	public MapPlaceableGraphicAssigner placeableGraphicAssigner;
@@ -30,21 +30,21 @@ public class MapRenderer : MonoBehaviour {
 		
 		Transform groundObj = tile.FindChild("Ground");
 		if(groundObj == null) {
-			spawner = (GameObject)Instantiate(tileTemplate, tile.position, Quaternion.identity);
-			spawner.GetComponent<tk2dSprite>().SetSprite(assignedTile.collection, assignedTile.name);
-			spawner.name = "Ground";
-			spawner.transform.parent = tile.transform;
+			newGround = (GameObject)Instantiate(tileTemplate, tile.position, Quaternion.identity);
+			newGround.GetComponent<tk2dSprite>().SetSprite(assignedTile.collection, assignedTile.name);
+			newGround.name = "Ground";
+			newGround.transform.parent = tile.transform;
 			
 			if (!tile.GetComponent<TileInstance>().terrainData.doNotRandFlip && Random.Range(0, 2) == 0){
-				spawner.GetComponent<tk2dSprite>().FlipX = true;
+				newGround.GetComponent<tk2dSprite>().FlipX = true;
 			}
 			
 			// Locks grade spaces from being seen under floors
 			if(tile.GetComponent<TileInstance>().placeableObjectInstance != null && tile.GetComponent<TileInstance>().placeableObjectInstance.GetComponent<LockPlaceable>() != null) {
-				spawner.transform.localScale = tile.GetComponent<TileInstance>().placeableObjectInstance.transform.localScale;
+				newGround.transform.localScale = tile.GetComponent<TileInstance>().placeableObjectInstance.transform.localScale;
 			}
 			
-			groundObj = spawner.transform;
+			groundObj = newGround.transform;
 		}
 		else {
 			groundObj.GetComponent<tk2dSprite>().SetSprite(assignedTile.collection, assignedTile.name);
