@@ -160,21 +160,21 @@ public class BasicMapGenerator : MapGenerator
         
         for (int lockNum = 0; lockNum < numberOfLocks && lockNum < theme.glyphKeys.Length; lockNum++) {
             Bridge bridge;
-            int dumbOver2Tiles = 0;
+            int bridgesFromDestination = 0;
             do {
                 // Ignore critical path bridges
                 bridge = bridges[rnd.Next(lengthOfCriticalPath - 1, bridges.Count)];
 
                 // Make sure we don't glyph door another glyphed room... it gets weird
-                dumbOver2Tiles = 0;
-                foreach (Bridge extraCheck in bridges) {
-                    if (extraCheck.source == bridge.destination) {
-                        dumbOver2Tiles++;
+                bridgesFromDestination = 0;
+                foreach (Bridge otherBridge in bridges) {
+                    if (otherBridge.source == bridge.destination) {
+                        bridgesFromDestination++;
                     }
                 }
 
 
-            } while (bridge.isGlyphed || dumbOver2Tiles > 0);
+            } while (bridge.isGlyphed || bridgesFromDestination > 0);
 
             Room lockRoom = bridge.source;
 
@@ -345,135 +345,134 @@ public class BasicMapGenerator : MapGenerator
         }
 
         // For each door, find other doors within a certain range that are not in the same direction, and add them to a list
-        foreach (Door room in listOfDoors) {
+        foreach (Door door in listOfDoors) {
             MapCoordinate topLeftCorner = new MapCoordinate(0, 0);
             MapCoordinate bottomRightCorner = new MapCoordinate(0, 0);
-            switch (room.direction) {
+            switch (door.direction) {
                 case 0:
-                    topLeftCorner = new MapCoordinate(room.coord.x - connectionBridgeSearchLength / 2, room.coord.y + 1);
-                    bottomRightCorner = new MapCoordinate(room.coord.x + connectionBridgeSearchLength / 2, room.coord.y + connectionBridgeSearchLength);
+                    topLeftCorner = new MapCoordinate(door.coord.x - connectionBridgeSearchLength / 2, door.coord.y + 1);
+                    bottomRightCorner = new MapCoordinate(door.coord.x + connectionBridgeSearchLength / 2, door.coord.y + connectionBridgeSearchLength);
                     break;
                 case 1:
-                    topLeftCorner = new MapCoordinate(room.coord.x + 1, room.coord.y - connectionBridgeSearchLength / 2);
-                    bottomRightCorner = new MapCoordinate(room.coord.x + connectionBridgeSearchLength, room.coord.y + connectionBridgeSearchLength / 2);
+                    topLeftCorner = new MapCoordinate(door.coord.x + 1, door.coord.y - connectionBridgeSearchLength / 2);
+                    bottomRightCorner = new MapCoordinate(door.coord.x + connectionBridgeSearchLength, door.coord.y + connectionBridgeSearchLength / 2);
                     break;
                 case 2:
-                    topLeftCorner = new MapCoordinate(room.coord.x - connectionBridgeSearchLength / 2, room.coord.y - connectionBridgeSearchLength);
-                    bottomRightCorner = new MapCoordinate(room.coord.x + connectionBridgeSearchLength / 2, room.coord.y - 1);
+                    topLeftCorner = new MapCoordinate(door.coord.x - connectionBridgeSearchLength / 2, door.coord.y - connectionBridgeSearchLength);
+                    bottomRightCorner = new MapCoordinate(door.coord.x + connectionBridgeSearchLength / 2, door.coord.y - 1);
                     break;
                 case 3:
-                    topLeftCorner = new MapCoordinate(room.coord.x - connectionBridgeSearchLength, room.coord.y - connectionBridgeSearchLength / 2);
-                    bottomRightCorner = new MapCoordinate(room.coord.x - 1, room.coord.y + connectionBridgeSearchLength / 2);
+                    topLeftCorner = new MapCoordinate(door.coord.x - connectionBridgeSearchLength, door.coord.y - connectionBridgeSearchLength / 2);
+                    bottomRightCorner = new MapCoordinate(door.coord.x - 1, door.coord.y + connectionBridgeSearchLength / 2);
                     break;
             }
 
-            List<Door> roomsInRange = new List<Door>();
-            foreach (Door roomInList in listOfDoors) {
-                if (room.coord.x != roomInList.coord.x && room.coord.y != roomInList.coord.y && roomInList.coord.x > topLeftCorner.x && roomInList.coord.x < bottomRightCorner.x && roomInList.coord.y > topLeftCorner.y && roomInList.coord.y < bottomRightCorner.y && roomInList.direction != room.direction) {
-                    roomsInRange.Add(roomInList);
+            List<Door> doorsInRange = new List<Door>();
+            foreach (Door otherDoor in listOfDoors) {
+                if (door.coord.x != otherDoor.coord.x && door.coord.y != otherDoor.coord.y && otherDoor.coord.x > topLeftCorner.x && otherDoor.coord.x < bottomRightCorner.x && otherDoor.coord.y > topLeftCorner.y && otherDoor.coord.y < bottomRightCorner.y && otherDoor.direction != door.direction) {
+                    doorsInRange.Add(otherDoor);
                 }
             }
-            if (roomsInRange.Count > 0) {
-                connectingDoors.Add(new Door(room.coord, room.direction, roomsInRange));
+            if (doorsInRange.Count > 0) {
+                connectingDoors.Add(new Door(door.coord, door.direction, doorsInRange));
             }
         }
 
         // Get some random target from the valid ones and draw a bridge from source to destination
-        foreach (Door room in connectingDoors) {
-            Door target = room.validTargets[UnityEngine.Random.Range(0, room.validTargets.Count)];
-            if (DrawBridgeLine(room, target, mapInstance, terrainD)) {
-            }
+        foreach (Door door in connectingDoors) {
+            Door target = door.validTargets[UnityEngine.Random.Range(0, door.validTargets.Count)];
+            DrawBridgeLine(door, target, mapInstance, terrainD);
         }
     }
 
     private bool DrawBridgeLine(Door sourceDoor, Door targetDoor, MapInstance mapInstance, TerrainData terrainD) {
         List<MapCoordinate> appendageTileCoordinates = new List<MapCoordinate>();
         int oppositeCoordinate = 0;
-        int yPos = Mathf.Abs(sourceDoor.coord.x - targetDoor.coord.x) + 1;
-        int xPos = Mathf.Abs(sourceDoor.coord.y - targetDoor.coord.y) + 1;
-        bool swapBool = false;
+        int spanX = Mathf.Abs(sourceDoor.coord.x - targetDoor.coord.x) + 1;
+        int spanY = Mathf.Abs(sourceDoor.coord.y - targetDoor.coord.y) + 1;
+        bool pastCrossing = false;
         switch (sourceDoor.direction) {
             case 0:
                 oppositeCoordinate = Mathf.Abs(targetDoor.coord.y - sourceDoor.coord.y + 1) / 2;
-                for (int i = 0; i < xPos; i++) {
+                for (int i = 0; i < spanY; i++) {
                     if (i == oppositeCoordinate) {
-                        swapBool = true;
-                        for (int j = 0; j < yPos; j++) {
+                        pastCrossing = true;
+                        for (int j = 0; j < spanX; j++) {
                             if (sourceDoor.coord.x - targetDoor.coord.x > 0)
                                 appendageTileCoordinates.Add(new MapCoordinate(targetDoor.coord.x + j, sourceDoor.coord.y + i));
                             else
                                 appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + j, sourceDoor.coord.y + i));
                         }
                     }
-                    else if (swapBool) { appendageTileCoordinates.Add(new MapCoordinate(targetDoor.coord.x, sourceDoor.coord.y + i)); }
+                    else if (pastCrossing) { appendageTileCoordinates.Add(new MapCoordinate(targetDoor.coord.x, sourceDoor.coord.y + i)); }
                     else { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x, sourceDoor.coord.y + i)); }
                 }
                 break;
             case 1:
                 oppositeCoordinate = Mathf.Abs(targetDoor.coord.x - sourceDoor.coord.x + 1) / 2;
-                for (int i = 0; i < yPos; i++) {
+                for (int i = 0; i < spanX; i++) {
                     if (i == oppositeCoordinate) {
-                        swapBool = true;
-                        for (int j = 0; j < xPos; j++) {
+                        pastCrossing = true;
+                        for (int j = 0; j < spanY; j++) {
                             if (sourceDoor.coord.y - targetDoor.coord.y > 0)
                                 appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + i, targetDoor.coord.y + j));
                             else
                                 appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + i, sourceDoor.coord.y + j));
                         }
                     }
-                    else if (swapBool) { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + i, targetDoor.coord.y)); }
+                    else if (pastCrossing) { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + i, targetDoor.coord.y)); }
                     else { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + i, sourceDoor.coord.y)); }
                 }
                 break;
             case 2:
                 oppositeCoordinate = Mathf.Abs(targetDoor.coord.y - sourceDoor.coord.y + 1) / 2;
-                for (int i = 0; i < xPos; i++) {
+                for (int i = 0; i < spanY; i++) {
                     if (i == oppositeCoordinate) {
-                        swapBool = true;
-                        for (int j = 0; j < yPos; j++) {
+                        pastCrossing = true;
+                        for (int j = 0; j < spanX; j++) {
                             if (sourceDoor.coord.x - targetDoor.coord.x > 0)
                                 appendageTileCoordinates.Add(new MapCoordinate(targetDoor.coord.x + j, sourceDoor.coord.y - i));
                             else
                                 appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x + j, sourceDoor.coord.y - i));
                         }
                     }
-                    else if (swapBool) { appendageTileCoordinates.Add(new MapCoordinate(targetDoor.coord.x, sourceDoor.coord.y - i)); }
+                    else if (pastCrossing) { appendageTileCoordinates.Add(new MapCoordinate(targetDoor.coord.x, sourceDoor.coord.y - i)); }
                     else { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x, sourceDoor.coord.y - i)); }
                 }
                 break;
             case 3:
                 oppositeCoordinate = Mathf.Abs(targetDoor.coord.x - sourceDoor.coord.x + 1) / 2;
-                for (int i = 0; i < yPos; i++) {
+                for (int i = 0; i < spanX; i++) {
                     if (i == oppositeCoordinate) {
-                        swapBool = true;
-                        for (int j = 0; j < xPos; j++) {
+                        pastCrossing = true;
+                        for (int j = 0; j < spanY; j++) {
                             if (sourceDoor.coord.y - targetDoor.coord.y > 0)
                                 appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x - i, targetDoor.coord.y + j));
                             else
                                 appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x - i, sourceDoor.coord.y + j));
                         }
                     }
-                    else if (swapBool) { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x - i, targetDoor.coord.y)); }
+                    else if (pastCrossing) { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x - i, targetDoor.coord.y)); }
                     else { appendageTileCoordinates.Add(new MapCoordinate(sourceDoor.coord.x - i, sourceDoor.coord.y)); }
                 }
                 break;
         }
 
         List<MapCoordinate> notDuplicateCoordinates = new List<MapCoordinate>();
-        foreach (MapCoordinate tile in appendageTileCoordinates) {
-            if (mapInstance.tiles.ContainsKey(tile))
+        foreach (MapCoordinate tileCoord in appendageTileCoordinates) {
+            if (mapInstance.tiles.ContainsKey(tileCoord))
                 return false;
-            if (!notDuplicateCoordinates.Contains(tile))
-                notDuplicateCoordinates.Add(tile);
+            if (!notDuplicateCoordinates.Contains(tileCoord))
+                notDuplicateCoordinates.Add(tileCoord);
         }
 
 
-        foreach (MapCoordinate tile in notDuplicateCoordinates) {
+        foreach (MapCoordinate tileCoord in notDuplicateCoordinates) {
             GameObject tileGameObject = Instantiate(tilePrefab) as GameObject;
             TileInstance tileInstance = tileGameObject.GetComponent<TileInstance>();
             tileInstance.terrainData = terrainD;
-            tileInstance.coordinates = tile;
-            mapInstance.AddTileInstance(tile, tileInstance);
+            tileInstance.coordinates = tileCoord;
+            mapInstance.AddTileInstance(tileCoord, tileInstance);
         }
         return true;
     }
@@ -521,10 +520,10 @@ public class BasicMapGenerator : MapGenerator
             }
             bool found = false;
             newRoomOffsetAmount = UnityEngine.Random.Range(bridgeLengthMin, bridgeLengthMax + 1);
-            foreach (int var in tryOrder) {
+            foreach (int side in tryOrder) {
                 newRoom.startingPosition.x = parent.startingPosition.x;
                 newRoom.startingPosition.y = parent.startingPosition.y;
-                switch (var) {
+                switch (side) {
                     case 0:
                         newRoom.startingPosition.x += parent.doorCoordinates[0].x - newRoom.doorCoordinates[2].x;
                         newRoom.startingPosition.y += parent.height + newRoomOffsetAmount;
@@ -544,7 +543,7 @@ public class BasicMapGenerator : MapGenerator
                 }
 
                 if (!DoesRoomOverlap(newRoom)) {
-                    doorToUse = var;
+                    doorToUse = side;
                     found = true;
                     break;
                 }
@@ -638,29 +637,29 @@ public class BasicMapGenerator : MapGenerator
         }
 
         if (roomType.hasLake && newRoom.biome.lakeTileType != null) {
-            HashSet<TileInstance> outerOnlyTileOptions = new HashSet<TileInstance>();
+            HashSet<TileInstance> innerTileOptions = new HashSet<TileInstance>();
             MapCoordinate surrounding = new MapCoordinate(0, 0);
-            bool isTruelyOuter = false;
+            bool isOnEdge = false;
             foreach (TileInstance tile in newRoom.tiles.Values) {
-                isTruelyOuter = false;
+                isOnEdge = false;
                 for (int x = tile.coordinates.x - 1; x <= tile.coordinates.x + 1; x++) {
                     for (int y = tile.coordinates.y - 1; y <= tile.coordinates.y + 1; y++) {
                         surrounding.x = x;
                         surrounding.y = y;
                         if (!newRoom.tiles.ContainsKey(surrounding)) {
-                            isTruelyOuter = true;
+                            isOnEdge = true;
                         }
                     }
                 }
-                if (!isTruelyOuter) {
-                    outerOnlyTileOptions.Add(tile);
+                if (!isOnEdge) {
+                    innerTileOptions.Add(tile);
                 }
             }
 
             int lakeGenAmount = rnd.Next(3, 10);
             Queue<TileInstance> tilesToFill = new Queue<TileInstance>();
             HashSet<TileInstance> alreadyFilled = new HashSet<TileInstance>();
-            tilesToFill.Enqueue(outerOnlyTileOptions.ElementAt(rnd.Next(outerOnlyTileOptions.Count)));
+            tilesToFill.Enqueue(innerTileOptions.ElementAt(rnd.Next(innerTileOptions.Count)));
             MapCoordinate[] lakeSurroundings = new MapCoordinate[4];
             lakeSurroundings[0] = new MapCoordinate(0,0);
             lakeSurroundings[1] = new MapCoordinate(0, 0);
@@ -683,7 +682,7 @@ public class BasicMapGenerator : MapGenerator
                 TileInstance lakeTile;
                 foreach (MapCoordinate coord in lakeSurroundings) {
                     lakeTile = newRoom.tiles[coord];
-                    if (outerOnlyTileOptions.Contains(lakeTile) && !alreadyFilled.Contains(lakeTile)) {
+                    if (innerTileOptions.Contains(lakeTile) && !alreadyFilled.Contains(lakeTile)) {
                         tilesToFill.Enqueue(lakeTile);
                     }
                 }
@@ -710,19 +709,19 @@ public class BasicMapGenerator : MapGenerator
         }
 
         int obstaclesToGenerate = Mathf.RoundToInt(newRoom.biome.proportionOfRoomObstacles * newRoom.freeTileCoordinates.Count);
-        TileInstance coordInRoom;
+        TileInstance obstacleTile;
         for (int i = 0; i < obstaclesToGenerate; i++) {
-            coordInRoom = newRoom.tiles[newRoom.startingPosition + tilesToGenerate[i].Key];
+            obstacleTile = newRoom.tiles[newRoom.startingPosition + tilesToGenerate[i].Key];
             GameObject placeableGameObject;
-            if (coordInRoom.terrainData != newRoom.biome.secondaryTileType) {
+            if (obstacleTile.terrainData != newRoom.biome.secondaryTileType) {
                 placeableGameObject = Instantiate(newRoom.biome.primaryObstacles[rnd.Next(0, newRoom.biome.primaryObstacles.Count)].gameObject) as GameObject;
             } else {
                 placeableGameObject = Instantiate(newRoom.biome.secondaryObstacles[rnd.Next(0, newRoom.biome.secondaryObstacles.Count)].gameObject) as GameObject;
             }
 
             PlaceableObjectInstance placeableInstance = placeableGameObject.GetComponent<PlaceableObjectInstance>();
-            coordInRoom.placeableObjectInstance = placeableInstance;
-            placeableInstance.GetComponent<LocatableObject>().location = coordInRoom.coordinates;
+            obstacleTile.placeableObjectInstance = placeableInstance;
+            placeableInstance.GetComponent<LocatableObject>().location = obstacleTile.coordinates;
             newRoom.freeTileCoordinates.Remove(tilesToGenerate[i].Key);
             newRoom.obstaclesCoordinates.Add(tilesToGenerate[i].Key);
         }
@@ -930,31 +929,31 @@ public class BasicMapGenerator : MapGenerator
     {
         // Our twoDimensionalMap being initialised
         int[,] twoDimensionalMap = new int[room.width, room.height];
-        int[,] twoDimensionalMap2 = new int[room.width, room.height];
+        int[,] smoothedMap = new int[room.width, room.height];
 
-        for (int y = 0; y < room.width; y++)
+        for (int x = 0; x < room.width; x++)
         {
-            for (int x = 0; x < room.height; x++)
+            for (int y = 0; y < room.height; y++)
             {
                 // Generating a fully random map with seedRoomDensity as percent chance of a tile in each spot
                 float randValue = UnityEngine.Random.value;
                 if (randValue > seedRoomDensity)
                 {
-                    twoDimensionalMap[y, x] = 0;
+                    twoDimensionalMap[x, y] = 0;
                 }
                 else
                 {
-                    twoDimensionalMap[y, x] = 1;
+                    twoDimensionalMap[x, y] = 1;
                 }
             }
         }
 
         // Generating large clump to guarantee min size is met
-        int startSizeX = rnd.Next(0, room.width - roomType.minWidth);
-        int startSizeY = rnd.Next(0, room.height - roomType.minHeight);
-        for (int i = startSizeX; i < startSizeX + roomType.minWidth; i++)
+        int clumpStartX = rnd.Next(0, room.width - roomType.minWidth);
+        int clumpStartY = rnd.Next(0, room.height - roomType.minHeight);
+        for (int i = clumpStartX; i < clumpStartX + roomType.minWidth; i++)
         {
-            for (int j = startSizeY; j < startSizeY + roomType.minHeight; j++)
+            for (int j = clumpStartY; j < clumpStartY + roomType.minHeight; j++)
             {
                 twoDimensionalMap[i, j] = 1;
             }
@@ -964,40 +963,40 @@ public class BasicMapGenerator : MapGenerator
         for (int i = 0; i < numberOfSmoothingPasses; i++)
         {
             // looping through each tile in the map
-            for (int y = 0; y < room.width; y++)
+            for (int x = 0; x < room.width; x++)
             {
-                for (int x = 0; x < room.height; x++)
+                for (int y = 0; y < room.height; y++)
                 {
                     surroundingCount = 0;
-                    for (int Y = Math.Max(0, x - 1); Y <= Math.Min(x + 1, room.height - 1); Y++)
+                    for (int ny = Math.Max(0, y - 1); ny <= Math.Min(y + 1, room.height - 1); ny++)
                     {
-                        for (int X = Math.Max(0, y - 1); X <= Math.Min(y + 1, room.width - 1); X++)
+                        for (int nx = Math.Max(0, x - 1); nx <= Math.Min(x + 1, room.width - 1); nx++)
                         {
-                            if (twoDimensionalMap[X, Y] == 1) {
+                            if (twoDimensionalMap[nx, ny] == 1) {
                                 surroundingCount++;
                             }
                         }
                     }
 
-                    if (twoDimensionalMap[y, x] == 1) {
+                    if (twoDimensionalMap[x, y] == 1) {
                         if (surroundingCount >= 4) {
-                            twoDimensionalMap2[y, x] = 1;
+                            smoothedMap[x, y] = 1;
                         }
                         else {
-                            twoDimensionalMap2[y, x] = 0;
+                            smoothedMap[x, y] = 0;
                         }
                     }
                     else {
                         if (surroundingCount >= 4) {
-                            twoDimensionalMap2[y, x] = 1;
+                            smoothedMap[x, y] = 1;
                         }
                         else {
-                            twoDimensionalMap2[y, x] = 0;
+                            smoothedMap[x, y] = 0;
                         }
                     }
                 }
             }
-            System.Array.Copy(twoDimensionalMap2, twoDimensionalMap, twoDimensionalMap2.Length);
+            System.Array.Copy(smoothedMap, twoDimensionalMap, smoothedMap.Length);
         }
 
         List<MapCoordinate> validTiles = new List<MapCoordinate>();
@@ -1011,59 +1010,59 @@ public class BasicMapGenerator : MapGenerator
         }
 
         //Door Generation
-        List<MapCoordinate> upFour = new List<MapCoordinate>();
-        List<MapCoordinate> rightFour = new List<MapCoordinate>();
-        List<MapCoordinate> downFour = new List<MapCoordinate>();
-        List<MapCoordinate> leftFour = new List<MapCoordinate>();
+        List<MapCoordinate> topDoorOptions = new List<MapCoordinate>();
+        List<MapCoordinate> rightDoorOptions = new List<MapCoordinate>();
+        List<MapCoordinate> bottomDoorOptions = new List<MapCoordinate>();
+        List<MapCoordinate> leftDoorOptions = new List<MapCoordinate>();
         room.doorCoordinates = new List<MapCoordinate>();
 
         for (int j = room.height - 1; j >= 0; j--) {
             for (int i = 0; i < room.width; i++) {
                 if (twoDimensionalMap[i, j] == 1) {
-                    upFour.Add(new MapCoordinate(i, j));
+                    topDoorOptions.Add(new MapCoordinate(i, j));
                 }
             }
-            if (upFour.Count > 0) {
+            if (topDoorOptions.Count > 0) {
                 break;
             }
         }
-        room.doorCoordinates.Add(upFour[rnd.Next(0, upFour.Count)]);
+        room.doorCoordinates.Add(topDoorOptions[rnd.Next(0, topDoorOptions.Count)]);
 
         for (int i = room.width - 1; i >= 0; i--) {
             for (int j = 0; j < room.height; j++) {
                 if (twoDimensionalMap[i, j] == 1) {
-                    rightFour.Add(new MapCoordinate(i, j));
+                    rightDoorOptions.Add(new MapCoordinate(i, j));
                 }
             }
-            if (rightFour.Count > 0) {
+            if (rightDoorOptions.Count > 0) {
                 break;
             }
         }
-        room.doorCoordinates.Add( rightFour[rnd.Next(0, rightFour.Count)]);
+        room.doorCoordinates.Add( rightDoorOptions[rnd.Next(0, rightDoorOptions.Count)]);
         
         for (int j = 0; j < room.height; j++) {
             for (int i = 0; i < room.width; i++) {
                 if (twoDimensionalMap[i, j] == 1) {
-                    downFour.Add(new MapCoordinate(i, j));
+                    bottomDoorOptions.Add(new MapCoordinate(i, j));
                 }
             }
-            if (downFour.Count > 0) {
+            if (bottomDoorOptions.Count > 0) {
                 break;
             }
         }
-        room.doorCoordinates.Add( downFour[rnd.Next(0, downFour.Count)]);
+        room.doorCoordinates.Add( bottomDoorOptions[rnd.Next(0, bottomDoorOptions.Count)]);
 
         for (int i = 0; i < room.width; i++) {
             for (int j = 0; j < room.height; j++) {
                 if (twoDimensionalMap[i, j] == 1) {
-                    leftFour.Add(new MapCoordinate(i, j));
+                    leftDoorOptions.Add(new MapCoordinate(i, j));
                 }
             }
-            if (leftFour.Count > 0) {
+            if (leftDoorOptions.Count > 0) {
                 break;
             }
         }
-        room.doorCoordinates.Add(leftFour[rnd.Next(0, leftFour.Count)]);
+        room.doorCoordinates.Add(leftDoorOptions[rnd.Next(0, leftDoorOptions.Count)]);
         
 
         return validTiles;
