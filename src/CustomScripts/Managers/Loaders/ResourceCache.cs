@@ -215,31 +215,31 @@ public class ResourceCache : MonoBehaviour {
     }
 
     private void LoadPlaceablePrefabs(string path) {
-        Object[] prefabs = Resources.LoadAll(path, typeof(GameObject));
-        PlaceableObjectInstance placeable;
-        foreach (Object prefab in prefabs) {
-            placeable = ((GameObject)prefab).GetComponent<PlaceableObjectInstance>();
-            if (placeable != null) {
-                if (this.placeablePrefabs.ContainsKey(placeable.refID)) {
-                    Debug.LogError("Placeables RefID duplicate found: " + placeable.refID + " on Object: " + placeable.name);
+        Object[] placeablePrefabs = Resources.LoadAll(path, typeof(GameObject));
+        PlaceableObjectInstance instance;
+        foreach (Object prefab in placeablePrefabs) {
+            instance = ((GameObject)prefab).GetComponent<PlaceableObjectInstance>();
+            if (instance != null) {
+                if (this.placeablePrefabs.ContainsKey(instance.refID)) {
+                    Debug.LogError("Placeables RefID duplicate found: " + instance.refID + " on Object: " + instance.name);
                 }
                 else
-                    this.placeablePrefabs.Add(placeable.refID, (GameObject)prefab);
+                    this.placeablePrefabs.Add(instance.refID, (GameObject)prefab);
             }
         }
     }
 
     private void LoadEnemyPrefabs(string path) {
-        Object[] prefabs = Resources.LoadAll(path, typeof(GameObject));
-        EnemyInstance enemy;
-        foreach (Object prefab in prefabs) {
-            enemy = ((GameObject)prefab).GetComponent<EnemyInstance>();
-            if(enemy != null) {
-                if (this.enemyPrefabs.ContainsKey(enemy.refID)) {
-                    Debug.LogError("Enemy RefID duplicate found: " + enemy.refID);
+        Object[] enemyPrefabs = Resources.LoadAll(path, typeof(GameObject));
+        EnemyInstance instance;
+        foreach (Object prefab in enemyPrefabs) {
+            instance = ((GameObject)prefab).GetComponent<EnemyInstance>();
+            if(instance != null) {
+                if (this.enemyPrefabs.ContainsKey(instance.refID)) {
+                    Debug.LogError("Enemy RefID duplicate found: " + instance.refID);
                 }
                 else
-                    this.enemyPrefabs.Add(enemy.refID, (GameObject)prefab);
+                    this.enemyPrefabs.Add(instance.refID, (GameObject)prefab);
             }
         }
     }
