@@ -274,12 +274,12 @@ public class ResourceCache : MonoBehaviour {
 
     private void LoadStatusData(string path) {
         Object[] statusPrefabs = Resources.LoadAll(path, typeof(Status));
-        foreach (Object prefab in statusPrefabs) {
-            if (statusData.ContainsKey(((Status)prefab).statusName)) {
-                Debug.LogError("Status name duplicate found: " + ((Status)prefab).statusName);
+        foreach (Object data in statusPrefabs) {
+            if (statusData.ContainsKey(((Status)data).statusName)) {
+                Debug.LogError("Status name duplicate found: " + ((Status)data).statusName);
             }
             else
-                statusData.Add(((Status)prefab).statusName, (Status)prefab);
+                statusData.Add(((Status)data).statusName, (Status)data);
         }
     }
 }
