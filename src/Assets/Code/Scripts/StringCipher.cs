@@ -13,11 +13,11 @@ public class StringCipher
     
     public static string Encrypt(string plainText, string passPhrase)
     {
-    	byte[] initVectorBytes = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_0123456789ABCDEF"); 
+    	byte[] keyBytes = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_0123456789ABCDEF"); 
         byte[] plainTextBytes = Encoding.UTF8.GetBytes(plainText);
 
         RijndaelManaged symmetricKey = new RijndaelManaged();
-        symmetricKey.Key =  initVectorBytes; 
+        symmetricKey.Key =  keyBytes; 
         symmetricKey.IV = Encoding.UTF8.GetBytes(initVector);
         symmetricKey.Mode = System.Security.Cryptography.CipherMode.CBC; 
         symmetricKey.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
@@ -29,11 +29,11 @@ public class StringCipher
     
     public static string Decrypt(string cipherText, string passPhrase)
     {
-        byte[] initVectorBytes = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_0123456789ABCDEF");
+        byte[] keyBytes = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_0123456789ABCDEF");
      	byte[] cipherText_bytes = Convert.FromBase64String(cipherText);
 
         RijndaelManaged symmetricKey = new RijndaelManaged();
-        symmetricKey.Key = initVectorBytes;
+        symmetricKey.Key = keyBytes;
         symmetricKey.IV = Encoding.UTF8.GetBytes(initVector);
         symmetricKey.Mode = System.Security.Cryptography.CipherMode.CBC; 
         symmetricKey.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
